@@ -1,0 +1,61 @@
+using Xamarin.Forms;
+using CyroTix.Layouts;
+
+namespace CyroTix
+{
+    public partial class App : Application
+    {
+        public static double ScreenWidth;
+        public static double ScreenHeight;
+
+        public App()
+        {
+            InitializeComponent();
+
+            #region Cor de fundo padrao das paginas
+            // Replaces the dictionary after InitializeComponent, so any resources declared in
+            // App.xaml would be discarded here.
+            this.Resources = new ResourceDictionary();
+
+            // Has no key, so it applies to every ContentPage and, through ApplyToDerivedTypes, to
+            // every page subclass.
+            var backgroundColorPageStyle = new Style(typeof(ContentPage))
+            {
+                ApplyToDerivedTypes = true,
+                Setters = {
+                    new Setter {Property = VisualElement.BackgroundColorProperty, Value = Color.FromHex("#E9F0FA")},
+                },
+            };
+			this.Resources.Add(backgroundColorPageStyle);
+			#endregion
+			#region Cores reutilizadas no aplicativo
+			// Pages look these colors up by key, so renaming a key breaks those lookups.
+			this.Resources.Add("DarkBlueTextColor", Color.FromHex("#FF1E2846"));
+			this.Resources.Add("LightGrayColor", Color.FromHex("#FF1E2846"));
+			this.Resources.Add("GrayColor", Color.FromHex("#FF1E2846"));
+			this.Resources.Add("lineSeparatorColor", Color.FromHex("#FF1E2846"));
+			this.Resources.Add("HeaderRedColor", Color.FromHex("#FF1E2846"));
+			this.Resources.Add("HighlightColor", Color.FromHex("#FF1E2846"));
+
+			#endregion
+            // Set before the login page is built, so that page finds the database ready.
+            Global.database = new LocalDatabase();
+            MainPage = new LoginPage();
+        }
+
+        protected override void OnStart()
+        {
+
+        }
+
+        protected override void OnSleep()
+        {
+
+        }
+
+        protected override void OnResume()
+        {
+
+        }
+    }
+}

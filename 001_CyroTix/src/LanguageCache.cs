@@ -1,0 +1,18 @@
+using SQLite;
+
+namespace CyroTix
+{
+    /// <summary>
+    /// One SQLite-net table row holding a single string value; ID is assigned by SQLite on insert.
+    /// </summary>
+    public class LanguageCache
+    {
+        public LanguageCache()
+        {
+        }
+
+        [PrimaryKey, AutoIncrement]
+        public int ID { get; set; }
+        public string Valor { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using SQLite;
+
+namespace CyroTix.Layouts.Prospeccao
+{
+    public class ProprietarioProspeccao
+    {
+        public ProprietarioProspeccao()
+        {
+        }
+    }
+}

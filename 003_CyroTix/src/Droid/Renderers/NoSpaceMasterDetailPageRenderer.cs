@@ -1,0 +1,52 @@
+using System.Reflection;
+using Android.Content;
+using Android.Views;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Xamarin.Forms.Platform.Android.AppCompat;
+
+using CyroTix;
+using Droid.Renderers;
+
+[assembly: ExportRenderer(typeof(NoSpaceMasterDetailPage), typeof(NoSpaceMasterDetailPageRenderer))]
+namespace Droid.Renderers
+{
+    /// <summary>
+    /// Sets the detail page's top padding to zero when the master-detail page sits inside a
+    /// NavigationPage.
+    /// </summary>
+    public class NoSpaceMasterDetailPageRenderer : MasterDetailPageRenderer
+    {
+        public override void AddView(Android.Views.View child)
+        {
+            try
+            {
+                // Reads private members by reflection; if a name is absent, the padding is left
+                // unchanged and the view is still added.
+                var field = child.GetType().GetField("_isMaster", BindingFlags.Instance | BindingFlags.NonPublic);
+                if (field == null) return;
+
+                var value = field.GetValue(child);
+                // The master pane keeps its padding; only the detail container is adjusted.
+                if ((bool)value == true) return;
+
+                var field2 = child.GetType().GetField("_parent", BindingFlags.Instance | BindingFlags.NonPublic);
+                if (field2 == null) return;
+                var parent = field2.GetValue(child) as MasterDetailPage;
+                if (parent == null || !(parent.Parent is NavigationPage)) return;
+
+                var property = child.GetType().GetProperty("TopPadding", BindingFlags.Instance | BindingFlags.Public);
+                if(property != null)
+                {
+                    property.SetValue(child, 0);
+                }
+            }
+            finally
+            {
+                // In finally so the child is always added, even when the reflection exits early or
+                // throws.
+                base.AddView(child);
+            }
+        }
+    }
+}
