@@ -271,7 +271,7 @@ namespace CyroTix
 		/// </summary>
 		public async void FecharAccao()
 		{
-			if (await webcalls.FinalizarAccaoComercial(acc.Id))
+			if (await webcalls.finalizarAccaoComercial(acc.Id))
 			{
                 UserDialogs.Instance.ShowSuccess(AppResources.CorpoSucessoDadosAtualizadosAlerta,1000);
                 // The page is popped only on success, so after a failure the user stays here and

@@ -160,7 +160,7 @@ namespace CyroTix
 
 		public async void GetAccoesList()
 		{
-			bool a = await webcalls.GetAccoesComerciais(Global.accaoEntidade, Global.accaoImovel);
+			bool a = await webcalls.getAccoesComerciaisLista();
 			if (a)
 			{
 				// On failure the previous ItemsSource is kept, which on the first load is the

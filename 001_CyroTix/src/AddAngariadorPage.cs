@@ -99,7 +99,7 @@ namespace CyroTix {
         /// On success the page pops back; on failure it stays open and only an alert is shown.
         /// </summary>
         public async void SetAngariador(AngariadorCache x) {
-            bool success = await webcalls.SetAngariadores(idimovel, x.MyId.ToString(), "1");
+            bool success = await webcalls.setAngariadorImovel(idimovel, x.MyId.ToString(), "1");
 
             if (success) {
                 Navigation.PopAsync(true);

@@ -135,7 +135,7 @@ namespace CyroTix
             {
                 // Adds the room with empty measures and notes; the seventh argument is "1" here
                 // and "0" when an edit is saved.
-                if (await webcalls.SetDivisoes(idimovel, divi, "", "", "", "", "1", ""))
+                if (await webcalls.setDivisaoDetails(idimovel, divi, "", "", "", "", "", "1"))
                 {
                     UserDialogs.Instance.ShowSuccess(AppResources.CorpoDIvisaoAdicionadaSucessoAlerta, 2000);
                 }

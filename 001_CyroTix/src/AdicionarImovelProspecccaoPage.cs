@@ -423,7 +423,7 @@ namespace CyroTix
         {
             if(await Global.CheckLogged())
             {
-                bool task = await webcalls.GetZonas();
+                bool task = await webcalls.GetZonasFromWeb("");
                 if (task)
                 {
                     // Zones come from the server into Global.zonas, and CriarImovel indexes
@@ -447,7 +447,7 @@ namespace CyroTix
             {
                 // Runs the postal code lookup on the two code parts; on success the result is read
                 // back from Global.tempMorada rather than from a return value.
-                bool task = await webcalls.GetMoradasPostal(cp1.Text, cp2.Text);
+                bool task = await webcalls.getMorada(cp1.Text, cp2.Text);
                 if (task)
                 {
                     // Same top-down cascade as SetCampos: each SelectedIndex assignment fires the
@@ -497,7 +497,7 @@ namespace CyroTix
                             }
                         }
                     }
-                    local.Text = Global.tempMorada.Local;
+                    local.Text = Global.tempMorada.Localidade;
                 }
             }
         }
@@ -680,9 +680,7 @@ namespace CyroTix
                     }
                 }
             }
-            // Fills address fields from Global.tempMorada.Localidade and Morada, whereas
-            // GetMoradas reads tempMorada.Local, so the two paths read different members of the
-            // same object.
+            // Fills address fields from Global.tempMorada.Localidade and Morada.
             this.local.Text = Global.tempMorada.Localidade;
             this.morada.Text = Global.tempMorada.Morada;
             // Clearing the flag keeps the next OnAppearing, for example after returning from

@@ -445,7 +445,7 @@ namespace CyroTix
             // The date is sent as dd/MM/yyyy and the times use the invariant "c" format. For
             // example, 8 hours is sent as 08:00:00. The property and client Ids come from the
             // Global fields set in OnAppearing.
-            if (await webcalls.CriarEventoAgenda("", tipoAccao, Global.accaoImovel, Global.accaoEntidade, data.Date.ToString("dd/MM/yyyy"), horaini.Time.ToString("c"), horafim.Time.ToString("c"), assunto.Text, descricao.Text))
+            if (await webcalls.setAgenda("", tipoAccao, Global.accaoImovel, Global.accaoEntidade, data.Date.ToString("dd/MM/yyyy"), horaini.Time.ToString("c"), horafim.Time.ToString("c"), assunto.Text, descricao.Text))
             {
                 // The page is popped only when the server accepts the appointment. On failure the
                 // form keeps its values, so the user can retry after the alert.

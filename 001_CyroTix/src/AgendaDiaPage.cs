@@ -86,7 +86,7 @@ namespace CyroTix
             await Global.CheckLogged();
 
             // Start and end are the same day, so the range covers one day.
-            var result = await webcalls.GetEventos(today.ToString("dd/MM/yyyy"), today.ToString("dd/MM/yyyy"));
+            var result = await webcalls.getAgendaLista2Vs(today.ToString("dd/MM/yyyy"), today.ToString("dd/MM/yyyy"));
             // On a failed call ItemsSource keeps its previous value, so an earlier list can stay
             // on screen.
             if (result)

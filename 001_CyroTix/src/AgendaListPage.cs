@@ -74,7 +74,7 @@ namespace CyroTix
         {
             // Requests can overlap as the user pages through months, and the one that ends last
             // fills the calendar.
-            var result = await webcalls.GetEventos(ini, end);
+            var result = await webcalls.getAgendaLista2Vs(ini, end);
             if (result)
             {
 

@@ -186,7 +186,7 @@ namespace CyroTix
         {
             if (await Global.CheckLogged())
             {
-                if (await webcalls.GetEntidadesAccao(searchBar.Text))
+                if (await webcalls.getClientesListPesquisa(searchBar.Text))
                 {
                     // The list is rebound only on success. After a failure it keeps its previous
                     // source, which is empty or the last results.
@@ -467,7 +467,7 @@ namespace CyroTix
         /// </summary>
         public async void FecharAccao()
         {
-            if (await webcalls.FecharCompromisso(evento.Id))
+            if (await webcalls.finalizarAgenda(evento.Id))
             {
                 UserDialogs.Instance.ShowSuccess(AppResources.CorpoSucessoConcluirCompromissoAlerta, 1000);
                 // The pop is not awaited, so the login check below can run while the page is

@@ -225,7 +225,7 @@ namespace CyroTix
 		{
 			if (await Global.CheckLogged())
 			{
-				if (await webcalls.GetCombinacaoDetalhe(id))
+				if (await webcalls.getImoveisCombinacoesShow(id))
 				{
 					// Each bound defaults to "0", so a missing bound still shows as a number. For
 					// example, a minimum of "2" with a blank maximum shows "2 - 0".
@@ -341,7 +341,7 @@ namespace CyroTix
 								Name = "Add. Selecção",
 								Command = new Command(async () =>
 								{
-									if (await DisplayAlert(AppResources.TituloAvisoAlerta, AppResources.CertezaSelecaoAlerta, AppResources.Sim, AppResources.Nao))
+									if (await DisplayAlert(AppResources.TituloAvisoAlerta, AppResources.CertezaSelecaoAlerta, AppResources.RespostaPositiva, AppResources.RespostaNegativa))
 									{
 										AddSelecao();
 									}
@@ -389,7 +389,7 @@ namespace CyroTix
 		{
 			if (await Global.CheckLogged())
 			{
-				if (await webcalls.CombinacaoAddSelecao(Global.combo.Id))
+				if (await webcalls.getImoveisCombinacoesAddSelecao(Global.combo.Id))
 				{
 					await DisplayAlert(AppResources.Sucesso, "", "Ok");
 				}

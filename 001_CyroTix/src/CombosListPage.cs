@@ -189,7 +189,7 @@ namespace CyroTix
         {
             if (await Global.CheckLogged())
             {
-                if (await webcalls.GetCombinacoes(Global.page.ToString()))
+                if (await WebCalls.getCombos(Global.page.ToString()))
                 {
                     // Set to null first so the ListView rebinds even though the same list object
                     // is assigned again.

@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 
 using Xamarin.Forms;
 
-using CyroTix.Behaviors;
 using Newtonsoft.Json;
 
 namespace CyroTix
@@ -281,7 +280,7 @@ namespace CyroTix
                 // The date goes out as a two-digit day, two-digit month and four-digit year joined
                 // by slashes. Finished and calendar are sent as "1" or "0". The linked property or
                 // client id is whichever one OnAppearing last copied into Global.
-                if (await webcalls.CriarAccaoComercial(accao, Global.accaoImovel, Global.accaoEntidade, data.Date.ToString("dd/MM/yyyy"), hIni, hFim, tempo.Text, assunto.Text, descricao.Text, agenda, aaa))
+                if (await webcalls.setAccaoComercial(accao, Global.accaoImovel, Global.accaoEntidade, data.Date.ToString("dd/MM/yyyy"), hIni, hFim, tempo.Text, assunto.Text, descricao.Text, agenda, aaa))
                 {
                     Navigation.PopAsync(true);
                 }

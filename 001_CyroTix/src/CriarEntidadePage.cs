@@ -519,7 +519,7 @@ namespace CyroTix
 		/// </summary>
 		public async void GetNewRef()
 		{
-			var res = await webcalls.GetRefAutomatica(tipocriar);
+			var res = await webcalls.getEntidadeRefAutomaticaDataService(tipocriar);
 
 			if (res)
 			{
@@ -591,7 +591,7 @@ namespace CyroTix
 
 			var resutl = false;
 			if (tipocriar == "1")
-				resutl = await webcalls.CriarCliente(refauto,
+				resutl = await webcalls.setClienteDataService(refauto,
 						referencia.Text,
 						nome.Text,
 						email.Text,
@@ -609,7 +609,7 @@ namespace CyroTix
 						proxAccDataPicker.Date.ToString("dd/MM/yyyy"),
 						proxAccResumo.Text);
 			else if (tipocriar == "2")
-				resutl = await webcalls.CriarProprietario(refauto,
+				resutl = await webcalls.setProprietarioNovo(refauto,
 						referencia.Text,
 						nome.Text,
 						email.Text,
@@ -618,16 +618,9 @@ namespace CyroTix
 						"PT",
 						distritoid,
 						concelhoid,
-						freguesiaid,
-						estadoid,
-						intereresadoid,
-						situacaoid,
-						niveid,
-						observacao.Text,
-						proxAccDataPicker.Date.ToString("dd/MM/yyyy"),
-						proxAccResumo.Text);
+						freguesiaid);
 			else
-				resutl = await webcalls.CriarPromotor(refauto,
+				resutl = await webcalls.setPromotorNovo(refauto,
 						referencia.Text,
 						nome.Text,
 						email.Text,
@@ -636,14 +629,7 @@ namespace CyroTix
 						"PT",
 						distritoid,
 						concelhoid,
-						freguesiaid,
-						estadoid,
-						intereresadoid,
-						situacaoid,
-						niveid,
-						observacao.Text,
-						proxAccDataPicker.Date.ToString("dd/MM/yyyy"),
-						proxAccResumo.Text);
+						freguesiaid);
 
 			// On success the page is closed. On failure the user stays on the filled form so it
 			// can be sent again.
@@ -666,7 +652,7 @@ namespace CyroTix
 		public async void VerificarExistente()
 		{
 			await Global.CheckLogged();
-			if (await webcalls.VerifyExiste(tipocriar, nome.Text, telefone.Text, telem.Text, email.Text))
+			if (await webcalls.getEntidadeExiste(tipocriar, nome.Text, telefone.Text, telem.Text, email.Text))
 			{
 				if (Global.jaExisteEnt == "0")
 					CriarEntidade();

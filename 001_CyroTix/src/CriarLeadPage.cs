@@ -752,7 +752,7 @@ namespace CyroTix
                 permissao = "3";
             }
             // The phone text is passed in both phone positions of the call.
-            if (await webcalls.VerifyExiste(permissao, nome.Text, telefone.Text, telefone.Text, email.Text) == true)
+            if (await webcalls.getEntidadeExiste(permissao, nome.Text, telefone.Text, telefone.Text, email.Text) == true)
             {
 
                 // "0" means no matching entity was found. Any other value is taken as the id of
@@ -825,9 +825,9 @@ namespace CyroTix
 
             // Every flag goes as the string "0" or "1". Global.accaoImovel and
             // Global.accaoEntidade are filled in OnAppearing after the picker pages return.
-            if (await webcalls.CriarLead(origemToSend, interesseToSend, anuncio, atribuicaoToSend, observacoes.Text
-                , Global.accaoImovel, "", Global.accaoEntidade, existeid, nome.Text, telefone.Text, morada.Text, email.Text,
-                client, prop, prom, "", avisar) == true)
+            if (await WebCalls.setLead(origemToSend, anuncio, interesseToSend, Global.accaoEntidade, nome.Text, telefone.Text, email.Text, morada.Text
+                , client, prop, prom, Global.accaoImovel, "", observacoes.Text, atribuicaoToSend,
+                avisar, existeid, "") == true)
             {
 
 

@@ -287,7 +287,7 @@ namespace CyroTix
             }
             // answerId is null or blank for a new message and holds the id of the message being
             // replied to otherwise; the constructor uses the same test to choose the title.
-            bool res = await webcalls.CriarMensagem(destinatariosString, Global.accaoImovel, Global.accaoEntidade, assunto.Text, descricao.Text, answerId);
+            bool res = await webcalls.setMensagem(destinatariosString, Global.accaoImovel, Global.accaoEntidade, assunto.Text, descricao.Text, answerId);
             if (res)
             {
                 // The shared selections are cleared only on success, so after a failure the user

@@ -561,7 +561,7 @@ using Plugin.MediaManager.Forms;
 
             // The labels are only overwritten when the call reports success. On failure they keep
             // the values from the last visit, or stay empty on the first.
-            if (await webcalls.GetDashBoardContadores())
+            if (await WebCalls.getDashboardContadores())
             {
                 // The static fields are read only after GetDashBoardContadores has completed.
                 // Reading them earlier would show whatever an earlier call left in them. "Act"

@@ -171,7 +171,7 @@ namespace CyroTix
 			{
 				// The "2" argument selects deletion in SetDivisoes; the empty strings fill the
 				// name, area and other fields that a delete does not use.
-				if (await webcalls.SetDivisoes(imo, divisao, "", "", "", "", "2", ""))
+				if (await webcalls.setDivisaoDetails(imo, divisao, "", "", "", "", "", "2"))
 				{
 					// On success the owning page reloads the whole list from the server rather
 					// than removing the row locally.
@@ -331,7 +331,7 @@ namespace CyroTix
 			{
 				// Same delete request as in DivisaoRow, but on success this closes the page
 				// instead of reloading the list.
-				if (await webcalls.SetDivisoes(idimovel, id, "", "", "", "", "2", ""))
+				if (await webcalls.setDivisaoDetails(idimovel, id, "", "", "", "", "", "2"))
 				{
 					Navigation.PopAsync(true);
 				}

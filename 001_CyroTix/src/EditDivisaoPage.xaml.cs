@@ -189,10 +189,8 @@ namespace CyroTix
             loading.IsRunning = true;
             loadingLayout.IsVisible = true;
 
-            // Argument order differs from the field order on screen: walls (paredes) come before
-            // floors (pavimentos). Keep the order when changing this call. Unlike AddDivisao, this
-            // does not call Global.CheckLogged first.
-            if (await webcalls.SetDivisoes(imovel, divisao, area.Text, paredes.Text, pavimentos.Text, tectos.Text, "0", obs.Text))
+            // Unlike AddDivisao, this does not call Global.CheckLogged first.
+            if (await webcalls.setDivisaoDetails(imovel, divisao, area.Text, pavimentos.Text, paredes.Text, tectos.Text, obs.Text, "0"))
             {
                 // The pop is not awaited, so the overlay is reset while the page is already
                 // closing.

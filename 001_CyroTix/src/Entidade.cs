@@ -76,6 +76,16 @@ namespace CyroTix
 
         public string InteresseNivel { get; set; }
 
+        public string TipoCliente { get; set; }
+        public string NomeFiscal { get; set; }
+        public string Telemovel { get; set; }
+        public string Telefax { get; set; }
+        public string Nib { get; set; }
+        public string Contribuinte { get; set; }
+        public string DataPartida { get; set; }
+        public string OrigemPreenchimento { get; set; }
+        public string TipoPropriedade { get; set; }
+
         /// <summary>
         /// These lists are not created here and stay null until assigned.
         /// </summary>

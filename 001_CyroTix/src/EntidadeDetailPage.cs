@@ -497,7 +497,7 @@ namespace CyroTix
                 // The call returns only success or failure. The data itself is read from
                 // Global.entidade, which is shared, so it must be read here before another load
                 // can replace it.
-                var result = await webcalls.GetClienteDetalhe(idcli, editcli);
+                var result = await webcalls.cNomecliService(idcli, editcli);
                 if (result)
                 {
                     nome.Text = Global.entidade.Nome;
@@ -642,7 +642,7 @@ namespace CyroTix
         {
             if (await Global.CheckLogged())
             {
-                var result = await webcalls.GetProprietarioDetalhe(idcli, editcli);
+                var result = await webcalls.cNomecliProprDataService(idcli, editcli);
                 if (result)
                 {
                     nome.Text = Global.entidade.Nome;
@@ -764,7 +764,7 @@ namespace CyroTix
         {
             if (await Global.CheckLogged())
             {
-                var result = await webcalls.GetPromotorDetalhe(idcli, editcli);
+                var result = await webcalls.cNomecliPromService(idcli, editcli);
                 if (result)
                 {
                     nome.Text = Global.entidade.Nome;

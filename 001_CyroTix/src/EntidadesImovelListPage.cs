@@ -229,7 +229,7 @@ namespace CyroTix
             loadingLayout.IsVisible = false;
 
             // With no items, the whole ListView is hidden instead of showing empty rows.
-            if (listView.ItemsSource.ToArray<object>().Length <= 0)
+            if (listView.ItemsSource.ToArray(typeof(object)).Length <= 0)
             {
 
                 listView.IsVisible = false;

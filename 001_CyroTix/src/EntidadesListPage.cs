@@ -463,7 +463,7 @@ namespace CyroTix
             // The page number is sent as text; for page 1 the list arrives as a fresh set, and for
             // later pages it builds on Global.entidades. A false result counts as no data, and the
             // list is emptied.
-            if (await webcalls.GetClientes("", searchBar.Text, "", "", "", "", Global.page.ToString()))
+            if (await webcalls.getClientesLista2VSdataService("", searchBar.Text, "", "", "", "", Global.page.ToString()))
             {
                 listView.ItemsSource = Global.entidades;
                 listView.ItemTemplate = new DataTemplate(() => { return new ContactListRow(); }); //força a refazer o template, caso contrário metia as checkboxes marcadas
@@ -499,7 +499,7 @@ namespace CyroTix
         public async void GetProprietarios()
         {
             await Global.CheckLogged();
-            if (await webcalls.GetProprietarios("", searchBar.Text, "", "", "", "", Global.page.ToString()))
+            if (await webcalls.getProprietariosLista2VSdataService("", searchBar.Text, "", "", "", "", Global.page.ToString()))
             {
                 listView.ItemsSource = Global.entidades;
                 listView.ItemTemplate = new DataTemplate(() => { return new ContactListRow(); });
@@ -531,7 +531,7 @@ namespace CyroTix
         public async void GetPromotores()
         {
             await Global.CheckLogged();
-            if (await webcalls.GetPromotores("", searchBar.Text, "", "", "", "", Global.page.ToString()))
+            if (await webcalls.getPromotoresLista2VSdataService("", searchBar.Text, "", "", "", "", Global.page.ToString()))
             {
                 listView.ItemsSource = Global.entidades;
                 listView.ItemTemplate = new DataTemplate(() => { return new ContactListRow(); });

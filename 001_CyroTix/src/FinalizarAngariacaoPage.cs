@@ -258,7 +258,7 @@ namespace CyroTix
                 autoRef = "1";
 
 
-            if(await webcalls.SetImovelAngariacao(autoRef,referEntry.Text,idimovel))
+            if(await webcalls.setAngariacao(idimovel,autoRef,referEntry.Text))
             {
                 // The server outcome is in Global.angariacaoResposta. "0" means rejected, "1"
                 // means saved with a contract to fill in, and any other value means a plain

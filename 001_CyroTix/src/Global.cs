@@ -101,6 +101,7 @@ namespace CyroTix
         public static Lead lead = new Lead();
         public static List<OrigemCache> origens = new List<OrigemCache>();
         public static List<AnuncioCache> anuncios = new List<AnuncioCache>();
+        public static List<Aviso> avisos = new List<Aviso>();
         public static string accaoEntidade = "";
         public static string accaoImovel = "";
         //Acções Comerciais 

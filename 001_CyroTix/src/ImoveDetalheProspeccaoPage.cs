@@ -931,11 +931,11 @@ namespace CyroTix
             var dt = Global.database.GetDistritos();
             var cn = Global.database.GetConcelhos();
             var fr = Global.database.GetFreguesias();
-            var emp = Global.database.GetEmpreendimentos();
-            var obj = Global.database.GetObjectivos();
-            var est = Global.database.GetEstados();
-            var tip = Global.database.GetImovelTipos();
-            var tipl1 = Global.database.GetTipologias();
+            var emp = Global.database.GetEmpreendimentos().ToList();
+            var obj = Global.database.GetObjectivos().ToList();
+            var est = Global.database.GetEstados().ToList();
+            var tip = Global.database.GetImovelTipos().ToList();
+            var tipl1 = Global.database.GetTipologias().ToList();
 
             if (paisP.SelectedIndex >= 0)
             {
@@ -1025,9 +1025,9 @@ namespace CyroTix
                 tipologiaP1 = (tipl1[tipologiaP.SelectedIndex].MyId).ToString();
             }
 
-            // Parameter order must match EditImovelProspeccao. The empty string sits in the
-            // position after local.Text. The prospecting status is sent as its picker index.
-            bool editImovel = await webcalls.EditImovelProspeccao(thisid, paisP1, distritoP1, concelhoP1, freguesiaP1, zonaP1, cp1.Text, cp2.Text, morada.Text, local.Text, "", tipoP1, tipologiaP1, estadoP1, objectivoP1, areautil.Text, areabruta.Text, areaprivada.Text, areaterreno.Text, preco.Text.Replace(".", ""), proprietId.Id, empreendimentoP1, estadoProspeccaoP.SelectedIndex.ToString(), textoPub.Text, Global.thisImovel.Latitude, Global.thisImovel.Longitude);
+            // Parameter order must match setDadosImovel. The prospecting status is sent as its
+            // picker index.
+            bool editImovel = await webcalls.setDadosImovel(thisid, estadoProspeccaoP.SelectedIndex.ToString(), tipoP1, tipologiaP1, estadoP1, objectivoP1, preco.Text.Replace(".", ""), empreendimentoP1, proprietId.Id, areautil.Text, areabruta.Text, areaprivada.Text, areaterreno.Text, cp1.Text, cp2.Text, morada.Text, local.Text, paisP1, distritoP1, concelhoP1, freguesiaP1, zonaP1, textoPub.Text, Global.thisImovel.Latitude, Global.thisImovel.Longitude);
 
             if (editImovel)
             {
@@ -1113,7 +1113,7 @@ namespace CyroTix
 
                     // Zones come from the server, not the local database. On failure the zone
                     // picker stays empty and the rest of the form still loads.
-                    if (await webcalls.GetZonas())
+                    if (await webcalls.GetZonasFromWeb(""))
                     {
                         zonaP.ItemsSource = Global.zonas;
                         zonaP.ItemDisplayBinding = new Binding("Nome");

@@ -6,6 +6,7 @@ using System.Globalization;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using static Plugin.Geolocator.CrossGeolocator;
+using Position = Xamarin.Forms.Maps.Position;
 
 namespace CyroTix
 {
@@ -301,10 +302,10 @@ namespace CyroTix
             // GetImoveis takes the search filters from Global plus the page number as a string. A
             // true result means the request succeeded; the results are then read from
             // Global.imoveis.
-            if (await webcalls.GetImoveis(Global.CurrentRefSearch, Global.CurrentPaisSearch, Global.CurrentDistritoSearch, Global.CurrentConcelhoSearch, Global.CurrentFreguesiaSearch,
+            if (await webcalls.getImoveisLista2VS(Global.CurrentRefSearch, Global.CurrentPaisSearch, Global.CurrentDistritoSearch, Global.CurrentConcelhoSearch, Global.CurrentFreguesiaSearch,
                   Global.CurrentObjectivoSearch, Global.CurrentEstadoNegSearch, Global.CurrentTipoSearch, Global.CurrentMinQuarto, Global.CurrentMaxQuarto,
                   Global.CurrentEstadoSearch, Global.CurrentMinPreco, Global.CurrentMaxPreco, Global.CurrentMinArea, Global.CurrentMaxArea,
-                  Global.CurrentFotoOrNot, Global.CurrentOnlineOrNot, Global.CurrentOrdenar, "", Global.page.ToString(), ""))
+                  Global.CurrentFotoOrNot, Global.CurrentOnlineOrNot, Global.CurrentOrdenar, "", Global.page.ToString()))
             {
                 if (Global.imoveis == null)
                 {

@@ -6,9 +6,9 @@ namespace CyroTix
     /// <summary>
     /// Property list cell: photo, then title and place, then price and reference, in a white grid.
     /// </summary>
-    public class ImoveisListRow : ViewCell
+    public partial class ImoveisListRow : ViewCell
     {
-        public ImoveisListRow()
+        public ImoveisListRow(bool compacto)
         {
             // "Background.png" is shown until the bound "Image" value is set. Opacity 0.8 lets the
             // white grid show through the photo.

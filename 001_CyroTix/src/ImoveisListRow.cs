@@ -6,7 +6,7 @@ namespace CyroTix
     /// Property list cell: photo with a price badge, then a title, reference and location
     /// underneath.
     /// </summary>
-    public class ImoveisListRow : ViewCell
+    public partial class ImoveisListRow : ViewCell
     {
         public ImoveisListRow()
         {

@@ -606,7 +606,7 @@ namespace CyroTix
 
 			// Every filter is sent as a string. An empty string means "not filtered", and the
 			// photo and online flags are "1" or "0".
-			bool ok = await webcalls.GetImoveis(Global.CurrentRefSearch, Global.CurrentPaisSearch, Global.CurrentDistritoSearch, Global.CurrentConcelhoSearch, Global.CurrentFreguesiaSearch, Global.CurrentObjectivoSearch, Global.CurrentEstadoNegSearch, Global.CurrentTipoSearch, Global.CurrentMinQuarto, Global.CurrentMaxQuarto, Global.CurrentEstadoSearch, Global.CurrentMinPreco, Global.CurrentMaxPreco, Global.CurrentMinArea, Global.CurrentMaxArea, Global.CurrentFotoOrNot, Global.CurrentOnlineOrNot, Global.CurrentOrdenar, "", "1", "");
+			bool ok = await webcalls.getImoveisLista2VS(Global.CurrentRefSearch, Global.CurrentPaisSearch, Global.CurrentDistritoSearch, Global.CurrentConcelhoSearch, Global.CurrentFreguesiaSearch, Global.CurrentObjectivoSearch, Global.CurrentEstadoNegSearch, Global.CurrentTipoSearch, Global.CurrentMinQuarto, Global.CurrentMaxQuarto, Global.CurrentEstadoSearch, Global.CurrentMinPreco, Global.CurrentMaxPreco, Global.CurrentMinArea, Global.CurrentMaxArea, Global.CurrentFotoOrNot, Global.CurrentOnlineOrNot, Global.CurrentOrdenar, "", "1");
 			bool logged = await Global.CheckLogged();
 			// Navigation needs both results. A successful query is not shown if CheckLogged
 			// returns false.

@@ -325,7 +325,7 @@ namespace CyroTix
 				if (reatribuirCliente.IsToggled) {
 					reatribuir = "1";
 				}
-				if (await webcalls.AtribuirLead(thisLead.Id, atribuicaoToSend, reatribuir)){
+				if (await WebCalls.reatribuirLead(thisLead.Id, atribuicaoToSend, reatribuir)){
 					await DisplayAlert (AppResources.Sucesso, AppResources.CorpoSuccessoCriarLeadAlerta, "Ok");
 					// PopAsync is not awaited, so the two globals below are cleared while the page
 					// is still being removed from the stack.

@@ -190,7 +190,7 @@ namespace CyroTix
         public async void GetLeads()
         {
             await Global.CheckLogged();
-            if (await webcalls.GetLeads(Global.page.ToString()))
+            if (await WebCalls.getLeadsLista2Vs(Global.page.ToString()))
             {
 
                 // Reassigns the same shared list after each page, so rows already shown are
@@ -223,7 +223,7 @@ namespace CyroTix
             await Global.CheckLogged();
             // A false result from the call shows an error alert. The loading overlay is hidden
             // afterwards either way.
-            if (!await webcalls.MarcarLido("1",id,"1"))
+            if (!await webcalls.MarkAsRead("1",id,"1"))
             {
                 DisplayAlert(AppResources.TituloErroAlerta, AppResources.CorpoErroMarcarLeadAlerta, "Ok");
 

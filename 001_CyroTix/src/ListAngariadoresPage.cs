@@ -133,7 +133,7 @@ namespace CyroTix {
             if (hasConnectivity) {
                 // On success the list switches from the local empty source to Global.angList,
                 // which the web call is expected to fill.
-                if (await webcalls.GetAngariadoresProspeccao(idimovel)) {
+                if (await webcalls.getAngariadoresImovel(idimovel)) {
                     listView.ItemsSource = Global.angList;
                 } else {
                     this.DisplayAlert ("Erro", "Aconteceu algo ao tentar carregar os angariadores.", "Ok");
@@ -145,7 +145,7 @@ namespace CyroTix {
             loadingLayout.IsVisible = false;
             // The list is hidden when it has no rows, including when the load was skipped and the
             // initial empty source remains.
-            if (listView.ItemsSource.ToArray().Length <= 0) {
+            if (listView.ItemsSource.ToArray(typeof(object)).Length <= 0) {
                 listView.IsVisible = false;
             } else {
                 listView.IsVisible = true;

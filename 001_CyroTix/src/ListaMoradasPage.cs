@@ -147,7 +147,7 @@ namespace CyroTix
 			if (logged == true)
 			{
 			// cod1 and cod2 are passed as given, with no check for empty or malformed parts.
-			bool valcalls = await webcalls.GetMoradasPostal(cod1, cod2);
+			bool valcalls = await webcalls.getMorada(cod1, cod2);
 
 			if (valcalls == true)
 			{

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using SQLite;
-using CyroTix.Local;
 
 namespace CyroTix
 {

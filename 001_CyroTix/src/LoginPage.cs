@@ -458,7 +458,7 @@ namespace CyroTix
         {
             // When it returns true, webcalls.Login is expected to have filled Global.ven and
             // WebCalls.IdEmpresa, which are read below.
-            bool resultcalls = await webcalls.Login(empresa.Text, utilizador.Text, password.Text);
+            bool resultcalls = await WebCalls.Login(empresa.Text, utilizador.Text, password.Text);
             if (resultcalls)
             {
                 // GetStuff runs before the session is saved. On an app version change it drops and
@@ -528,7 +528,7 @@ namespace CyroTix
                     loadingLabel.Text = AppResources.CarregarPaises;
                     // The "0" argument is passed unchanged to the web call for all four location
                     // lists.
-                    if (!await webcalls.GetPaises("0"))
+                    if (!await webcalls.GetPaisesFromWeb("0"))
                     {
                         isItReady = false;
                     }
@@ -540,7 +540,7 @@ namespace CyroTix
                 {
 
                     loadingLabel.Text = AppResources.CarregarDistritos;
-                    if (!await webcalls.GetDistritos("0"))
+                    if (!await webcalls.GetDistritosFromWeb("0"))
                     {
                         isItReady = false;
                     }
@@ -549,7 +549,7 @@ namespace CyroTix
                 if (Global.database.CountConcelhos() == 0)
                 {
                     loadingLabel.Text = AppResources.CarregarConcelhos;
-                    if (!await webcalls.GetConcelhos("0"))
+                    if (!await webcalls.GetConcelhosFromWeb("0"))
                     {
                         isItReady = false;
                     }
@@ -559,7 +559,7 @@ namespace CyroTix
                 if (Global.database.CountFreguesias() == 0)
                 {
                     loadingLabel.Text = AppResources.CarregarFreguesias;
-                    if (!await webcalls.GetFreguesias("0"))
+                    if (!await webcalls.GetFreguesiasFromWeb("0"))
                     {
                         isItReady = false;
                     }
@@ -658,7 +658,7 @@ namespace CyroTix
                 if (Global.database.CountInteresses() == 0)
                 {
                     loadingLabel.Text = AppResources.CarregarInteresses;
-                    if (!await webcalls.GetInteresses())
+                    if (!await webcalls.getDado())
                     {
                         isItReady = false;
                     }

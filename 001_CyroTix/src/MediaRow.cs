@@ -99,6 +99,7 @@ namespace CyroTix
 	/// </summary>
 	public class MediaImovel
 	{
+		[JsonConstructor]
 		public MediaImovel (String ur, String urico, String tipo, String nom, String id)
 		{
 			Url = ur;

@@ -139,7 +139,7 @@ namespace CyroTix
         {
             await Global.CheckLogged();
 
-            if (await webcalls.GetMensagens(Global.page.ToString()))
+            if (await WebCalls.getMensagensLista(Global.page.ToString()))
             {
                 // The same list instance is assigned again after each page so the ListView rebinds
                 // and shows the appended items.
@@ -172,7 +172,7 @@ namespace CyroTix
 
             // The string arguments are passed through as they stand; a failure only shows an
             // alert, and the item is still opened.
-            if (!await webcalls.MarcarLido("2", id, "1"))
+            if (!await webcalls.MarkAsRead("2", id, "1"))
                 await DisplayAlert(AppResources.TituloErroAlerta, AppResources.CorpoErroMarcarMensagemAlerta, "Ok");
 
             loadingLayout.IsVisible = false;

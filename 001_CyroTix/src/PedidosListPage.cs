@@ -156,7 +156,7 @@ namespace CyroTix
             await Global.CheckLogged();
 
             // The web call returns true on success and is taken to fill Global.pedidos itself.
-            if(await webcalls.GetPedidos(Global.page.ToString()))
+            if(await WebCalls.getPedidosLista2Vs(Global.page.ToString()))
             {
 
                 pedidosList.ItemsSource = Global.pedidos;
@@ -188,7 +188,7 @@ namespace CyroTix
 
             // The server returning false shows an alert; the list row is not updated here either
             // way.
-            if(!await webcalls.MarcarLido("1", id, "1"))
+            if(!await webcalls.MarkAsRead("1", id, "1"))
             {
                 await DisplayAlert(AppResources.TituloErroAlerta, AppResources.CorpoErroMarcarPedidoAlerta, "Ok");
             }

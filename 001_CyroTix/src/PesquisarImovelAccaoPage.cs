@@ -130,7 +130,7 @@ namespace CyroTix
 
             await Global.CheckLogged();
 
-            var response = await webcalls.GetimoveisAccao(this.searchBar.Text);
+            var response = await webcalls.getImoveisListPesquisa(this.searchBar.Text);
             if (response)
             {
                 // The list is assigned again so it shows Global.imoveis as it is after the call.

@@ -316,7 +316,7 @@ Constraint.RelativeToParent((parent) => { return parent.Height; })
             {
                 // This uploads whatever imgBytes holds for the property whose id was passed to the
                 // constructor.
-                if (await webcalls.EnviarFoto(thisid, imgBytes))
+                if (await webcalls.setImg(imgBytes, thisid))
                 {
                     // Refreshes the property details before the page closes, so the previous
                     // screen reflects the new photo.

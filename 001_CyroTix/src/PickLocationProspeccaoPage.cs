@@ -10,6 +10,7 @@ using Xamarin.Forms.Xaml;
 using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
 using Acr.UserDialogs;
+using Position = Xamarin.Forms.Maps.Position;
 
 namespace CyroTix
 {

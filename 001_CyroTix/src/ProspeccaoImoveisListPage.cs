@@ -268,7 +268,7 @@ namespace CyroTix
         {
             if (await Global.CheckLogged())
             {
-                if (await webcalls.GetImoveisProspeccaoLista(Global.CurrentEstadoProspSearch,Global.CurrentPaisSearch, Global.CurrentDistritoSearch, Global.CurrentConcelhoSearch, Global.CurrentFreguesiaSearch, Global.CurrentObjectivoSearch, Global.CurrentTipoSearch, Global.CurrentTipologiaSearch, Global.CurrentEstadoSearch, Global.CurrentMinPreco, Global.CurrentMaxPreco, Global.CurrentOrdenar, Global.CurrentFotoOrNot, Global.page.ToString()))
+                if (await webcalls.getDadosImoveis(Global.CurrentEstadoProspSearch,Global.CurrentPaisSearch, Global.CurrentDistritoSearch, Global.CurrentConcelhoSearch, Global.CurrentFreguesiaSearch, Global.CurrentObjectivoSearch, Global.CurrentTipoSearch, Global.CurrentTipologiaSearch, Global.CurrentEstadoSearch, Global.CurrentMinPreco, Global.CurrentMaxPreco, Global.CurrentOrdenar, Global.CurrentFotoOrNot, Global.page.ToString()))
                 {
                     // Global.imoveis is a plain List that raises no change events. Resetting
                     // ItemsSource to null first forces the ListView to rebind to the same

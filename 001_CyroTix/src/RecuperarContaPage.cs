@@ -272,7 +272,7 @@ namespace CyroTix
 		/// </summary>
 		public async void RecoverPass()
 		{
-			if (await webcalls.RecuperarPassword(empresa.Text, email.Text))
+			if (await WebCalls.semPass(empresa.Text, email.Text))
 			{
 				// Awaited so the message is dismissed before the page closes.
 				await DisplayAlert(AppResources.Sucesso, AppResources.AlertaEmailEnviadoCorpo, "Ok");

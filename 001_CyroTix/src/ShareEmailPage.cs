@@ -288,7 +288,7 @@ namespace CyroTix
 		{
 			if (await Global.CheckLogged())
 			{
-				if (await webcalls.GetContactosEntidade(entidade))
+				if (await webcalls.getEntidadesContactos(entidade))
 				{
 					emails = null;
 					emails = Global.combo.Emails;
@@ -357,7 +357,7 @@ namespace CyroTix
 					traducao = idioma.SelectedIndex.ToString();
 				}
 
-				if (await webcalls.CombinacaoSendEmail(Global.combo.IdImovel, Global.combo.IdEntidade, idContacto, emailEnviar, remetente.Text, copiaRemetente.Text, assunto.Text, mensagem.Text, "PT" + traducao, assinaturaState))
+				if (await webcalls.sendImoveisCombinacoesEmail(Global.combo.IdEntidade, idContacto, Global.combo.IdImovel, emailEnviar, remetente.Text, copiaRemetente.Text, assunto.Text, mensagem.Text, "PT" + traducao, assinaturaState))
 				{
 					await DisplayAlert(AppResources.Sucesso, "", "Ok");
 					// The page closes only after a successful send. On failure it stays open with

@@ -122,6 +122,10 @@ namespace CyroTix
 
                     if (login == "1")
                     {
+                        App.UserEmresa = empresa;
+                        App.UserId = user;
+                        App.UserPass = pass;
+                        await App.Current.SavePropertiesAsync();
                         return true;
                     }
                     return false;
@@ -299,7 +303,7 @@ namespace CyroTix
             }
         }
 
-        protected async static Task<Boolean> getCombos(string page)
+        public async static Task<Boolean> getCombos(string page)
         {
             try
             {

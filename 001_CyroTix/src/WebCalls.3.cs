@@ -515,16 +515,16 @@ namespace CyroTix
                         string mail;
                         kvp.TryGetValue("email", out mail);
                         string estado;
-                        // The value read from estadoNegocio goes into EstadoNegocio; absent keys
+                        // The value read from estadoNegocio goes into EstadoNome; absent keys
                         // leave the fields null.
                         kvp.TryGetValue("estadoNegocio", out estado);
 
                         newImovel.Id = id;
-                        newImovel.Refe = refe;
-                        newImovel.Name = name;
-                        newImovel.Tel = tel;
-                        newImovel.Mail = mail;
-                        newImovel.EstadoNegocio = estado;
+                        newImovel.Referencia = refe;
+                        newImovel.Nome = name;
+                        newImovel.Telefone = tel;
+                        newImovel.Email = mail;
+                        newImovel.EstadoNome = estado;
 
                         Global.entidades.Add(newImovel);
                     }

@@ -225,7 +225,7 @@ public partial class WebCalls
         }
     }
     /// <summary>
-    /// Loads the single client record identified by id and stores it in Global.e. There is no try
+    /// Loads the single client record identified by id and stores it in Global.entidade. There is no try
     /// block, so network errors, a missing "d" property, an empty array or any absent field
     /// propagate to the caller as exceptions rather than a false result; the method only ever
     /// returns true.
@@ -286,17 +286,17 @@ public partial class WebCalls
         ent.Nib = nib.ToString();
         ent.Contribuinte = contribuinte.ToString();
         ent.Pais = pais.ToString();
-        ent.Gerente = gerente.ToString();
-        ent.Estado = estado.ToString();
-        ent.Situacao = situacao.ToString();
-        ent.InteressadoEm = interessadoem.ToString();
-        ent.NivelInteresse = nivelint.ToString();
+        ent.Gestor = gerente.ToString();
+        ent.EstadoNome = estado.ToString();
+        ent.SituacaoNome = situacao.ToString();
+        ent.InteressadoNome = interessadoem.ToString();
+        ent.InteresseNivel = nivelint.ToString();
         ent.Observacoes = obs.ToString();
-        Global.e = ent;
+        Global.entidade = ent;
         return true;
     }
     /// <summary>
-    /// Loads one promoter record into Global.e. Like the client detail, failures propagate as
+    /// Loads one promoter record into Global.entidade. Like the client detail, failures propagate as
     /// exceptions and the result is true whenever it returns.
     /// </summary>
     public async Task<Boolean> cNomecliPromService(String id, String edit)
@@ -354,12 +354,12 @@ public partial class WebCalls
         ent.Nib = nib.ToString();
         ent.Contribuinte = contribuinte.ToString();
         ent.Pais = pais.ToString();
-        ent.Gerente = gerente.ToString();
-        Global.e = ent;
+        ent.Gestor = gerente.ToString();
+        Global.entidade = ent;
         return true;
     }
     /// <summary>
-    /// Loads one owner record into Global.e. The owner-specific keys TipoProprietario and
+    /// Loads one owner record into Global.entidade. The owner-specific keys TipoProprietario and
     /// OrigemPreenchimento must be present in the response, or reading them throws. Failures
     /// propagate as exceptions.
     /// </summary>
@@ -419,8 +419,8 @@ public partial class WebCalls
         ent.Nib = nib.ToString();
         ent.Contribuinte = contribuinte.ToString();
         ent.Pais = pais.ToString();
-        ent.Gerente = gerente.ToString();
-        Global.e = ent;
+        ent.Gestor = gerente.ToString();
+        Global.entidade = ent;
         return true;
     }
     /// <summary>

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
-using CyroTix.EditFicha;
-using CyroTix.EditImovel;
 
 namespace CyroTix
 {

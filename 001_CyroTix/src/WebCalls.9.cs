@@ -284,7 +284,7 @@ namespace CyroTix
 
                     model.Id                    = idimovel;
                     model.AcedeFicha            = acedeFicha;
-                    model.Locatione             = localidade;
+                    model.Local                 = localidade;
                     model.Latitude              = latitude;
                     model.Longitude             = longitude;
                     model.Morada                = morada;
@@ -292,7 +292,7 @@ namespace CyroTix
                     model.Localidade            = localidade;
                     model.Pais                  = pais;
 
-                    Global.detailImovel = model;
+                    Global.thisImovel = model;
                 }
 
                 return true;
@@ -374,6 +374,7 @@ namespace CyroTix
                     model.Localidade = localidade.ToString();
 
                     Global.tempMoradas.Add(model);
+                    Global.tempMorada = model;
                 }
 
                 return true;
