@@ -6,13 +6,6 @@ namespace CyroTix.Droid {
     public partial class Resource {
         
         public partial class Style {
-            
-            static Style() {
-                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
-            }
-            
-            private Style() {
-            }
         }
     }
 }
