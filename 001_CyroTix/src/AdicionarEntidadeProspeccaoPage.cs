@@ -249,7 +249,7 @@ namespace CyroTix {
             }
 
             // Text fields that were never edited pass their Text value as it is.
-            bool result = await webcalls.setProprietarioNovo("1", "", nome.Text, email.Text, telefone.Text, telemovel.Text, pd, dd, cc, ff);
+            bool result = await webcalls.setProprietarioNovo("1", "", nome.Text, email.Text, telefone.Text, telemovel.Text, pd, dd, cc, ff, observacoes.Text);
 
             if (result) {
                 Navigation.PopAsync(true);

@@ -209,8 +209,9 @@ namespace CyroTix
         {
             base.OnAppearing();
             listView.SelectedItem = null;
-            // The list reloads every time the page appears, including on return from the detail or
-            // add pages, using whatever page number Global holds.
+            // The list reloads from page 1 every time the page appears, including on return from the
+            // detail or add pages.
+            Global.page = 1;
             GetProprietarios();
         }
        

@@ -21,7 +21,7 @@ namespace CyroTix
     public partial class WebCalls
     {
         // CRIAR NOVO PROPRIETARIO
-        public async Task<bool> setProprietarioNovo(string autoRef, string referencia, string nome, string email, string telefone, string telemovel, string isoPais, string idDistrito, string idConcelho, string idFreguesia)
+        public async Task<bool> setProprietarioNovo(string autoRef, string referencia, string nome, string email, string telefone, string telemovel, string isoPais, string idDistrito, string idConcelho, string idFreguesia, string obs = "")
         {
             // Every method here follows one pattern: build a fresh HttpClient with a 30 second
             // timeout, POST a JSON body, read the "d" member of the reply, and turn any exception
@@ -54,7 +54,8 @@ namespace CyroTix
                                                     + "\"isoPais\":" + JsonConvert.ToString(isoPais) + ","
                                                     + "\"idDistrito\":" + JsonConvert.ToString(idDistrito) + ","
                                                     + "\"idConcelho\":" + JsonConvert.ToString(idConcelho) + ","
-                                                    + "\"idFreguesia\":" + JsonConvert.ToString(idFreguesia) + "}",
+                                                    + "\"idFreguesia\":" + JsonConvert.ToString(idFreguesia) + ","
+                                                    + "\"obs\":" + JsonConvert.ToString(obs) + "}",
                                                     Encoding.UTF8, "application/json");//CONTENT-TYPE header
 
                 // This adds a second "application/json" Accept value on top of the one set above,
