@@ -26,6 +26,8 @@ namespace CyroTix
 		Entry descricao;
 
 		WebCalls webcalls = new WebCalls();
+		// The contact or property this list is for: pages opened from here set Global to others.
+		string imovel = Global.accaoImovel, entidade = Global.accaoEntidade;
 
         public AccaoComercialListPage(bool canEdit)
         {
@@ -153,6 +155,8 @@ namespace CyroTix
 		{
 
 			base.OnAppearing();
+			Global.accaoImovel = imovel;
+			Global.accaoEntidade = entidade;
             // Reloads on every appearance, so actions added or finished on other pages show up on
             // return.
             GetAccoesList();

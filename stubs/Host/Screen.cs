@@ -386,6 +386,8 @@ namespace CyroTix.Host
                     SetFocus(null);
                     return null;
                 case RadCalendar c:
+                    // yyyy-MM only swipes to that month; a full date taps that day.
+                    if (value.Length == 7) { c.DisplayDate = DateTime.ParseExact(value, "yyyy-MM", CultureInfo.InvariantCulture); return null; }
                     var day = DateTime.ParseExact(value, "yyyy-MM-dd", CultureInfo.InvariantCulture);
                     c.DisplayDate = new DateTime(day.Year, day.Month, 1);
                     c.SelectedDate = day;
