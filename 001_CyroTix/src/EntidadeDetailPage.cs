@@ -559,9 +559,7 @@ namespace CyroTix
                                         Command = new Command(async () =>
                                         {
 
-                                            // The check is on the email label's text, not on the
-                                            // contact's value.
-                                            if (email.Text != "")
+                                            if (contacto.Valor != "")
                                                 OnEmail(contacto.Valor);
                                         })
                                     });
@@ -694,7 +692,7 @@ namespace CyroTix
                                         Command = new Command(async () =>
                                         {
 
-                                            if (email.Text != "")
+                                            if (contacto.Valor != "")
                                                 OnEmail(contacto.Valor);
                                         })
                                     });
@@ -819,7 +817,7 @@ namespace CyroTix
                                         Command = new Command(async () =>
                                         {
 
-                                            if (email.Text != "")
+                                            if (contacto.Valor != "")
                                                 OnEmail(contacto.Valor);
                                         })
                                     });

@@ -5,6 +5,8 @@ using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
 using XLabs.Cryptography;
 namespace CyroTix
 {
@@ -18,6 +20,18 @@ public partial class WebCalls
     private static String JsonString(Object value)
     {
         return JsonConvert.ToString(value == null ? String.Empty : value.ToString());
+    }
+    /// <summary>
+    /// The detail page also reads the locality, the postal code, the manager's phone and photo and
+    /// the contact list (Id "1"/"2" dial, "4" e-mail) from Global.entidade.
+    /// </summary>
+    private static void Detalhes(Entidade ent, Dictionary<String, Object> r)
+    {
+        ent.Localidade = r["localidade"].ToString();
+        ent.CP = r["cp"].ToString();
+        ent.GestorNumero = r["gerenteTelefone"].ToString();
+        ent.GestorFoto = r["gerenteFoto"].ToString();
+        ent.Contactos = ((JArray)r["contactos"]).Select(t => new Contacto((string)t["tipo"], (string)t["contacto"], (string)t["tipoContactoId"])).ToList();
     }
     /// <summary>
     /// Posts the search filters for one page of clients and fills Global.entidades and
@@ -292,6 +306,7 @@ public partial class WebCalls
         ent.InteressadoNome = interessadoem.ToString();
         ent.InteresseNivel = nivelint.ToString();
         ent.Observacoes = obs.ToString();
+        Detalhes(ent, box[0]);
         Global.entidade = ent;
         return true;
     }
@@ -355,6 +370,7 @@ public partial class WebCalls
         ent.Contribuinte = contribuinte.ToString();
         ent.Pais = pais.ToString();
         ent.Gestor = gerente.ToString();
+        Detalhes(ent, box[0]);
         Global.entidade = ent;
         return true;
     }
@@ -420,6 +436,7 @@ public partial class WebCalls
         ent.Contribuinte = contribuinte.ToString();
         ent.Pais = pais.ToString();
         ent.Gestor = gerente.ToString();
+        Detalhes(ent, box[0]);
         Global.entidade = ent;
         return true;
     }

@@ -387,7 +387,7 @@ public static class ServerApp
             return new JsonArray(new JsonObject
             {
                 ["tipo"] = S(e, "tipoPessoa"), ["referencia"] = S(e, "ref"), ["nome"] = S(e, "nome"), ["nomeFiscal"] = S(e, "nomeFiscal"),
-                ["morada"] = (S(e, "morada") + (S(e, "cp4") == "" ? "" : ", " + S(e, "cp4") + "-" + S(e, "cp3") + " " + S(e, "localidade"))).Trim(),
+                ["morada"] = S(e, "morada"), ["cp"] = S(e, "cp4") == "" ? "" : S(e, "cp4") + "-" + S(e, "cp3"), ["localidade"] = S(e, "localidade"),
                 ["distritoNome"] = st.Nome("distritos", S(e, "idDistrito"), "", "idDistrito"), ["concelhoNome"] = st.Nome("concelhos", S(e, "idConcelho"), "", "idConcelho"),
                 ["email"] = Contacto(st, e, "4"), ["tlmv"] = Contacto(st, e, "2"), ["telefone"] = Contacto(st, e, "1"), ["fax"] = Contacto(st, e, "3"),
                 ["nib"] = S(e, "nib"), ["contribuinte"] = S(e, "contribuinte"), ["paisNome"] = st.Nome("paises", S(e, "isoPais"), q.Lang, "iso"),
@@ -395,7 +395,10 @@ public static class ServerApp
                 ["situacaoNome"] = st.Nome("situacoes", S(e, "idSituacao"), q.Lang), ["interessadoNome"] = st.Nome("interesses", S(e, "idInteressadoEm"), q.Lang),
                 ["interesseNivel"] = st.Nome("niveis", S(e, "idInteresseNivel"), q.Lang), ["observacoes"] = S(e, "obs"),
                 ["CodCertidaoComercial"] = S(e, "codCertidaoComercial"), ["DataPartida"] = Data(S(e, "dataPartida"))?.ToString("dd/MM/yyyy") ?? "",
-                ["TipoProprietario"] = S(e, "tipoProprietario"), ["OrigemPreenchimento"] = S(e, "origemPreenchimento")
+                ["TipoProprietario"] = S(e, "tipoProprietario"), ["OrigemPreenchimento"] = S(e, "origemPreenchimento"),
+                ["gerenteTelefone"] = S(st.Find("angariadores", S(e, "gestor")), "telef"), ["gerenteFoto"] = Abs(q, S(st.Find("angariadores", S(e, "gestor")), "foto")),
+                ["contactos"] = Arr((e["contactos"] as JsonArray ?? new()).OfType<JsonObject>().Select(c => new JsonObject
+                { ["tipoContactoId"] = Grupo(st, c), ["tipo"] = st.Nome("tiposContacto", S(c, "tipoContacto"), q.Lang), ["contacto"] = S(c, "contacto") }))
             });
         };
         ops["getCliente"] = ficha;
