@@ -563,18 +563,17 @@ namespace CyroTix
 			Global.database.GetObjectivos();
 			Global.database.GetEstados();
 			Global.database.GetNegocios();
-			if (distrito.SelectedIndex > 0)
+			if (distrito.SelectedIndex >= 0)
 				foreach (var d in dists)
 					if (d.Nome == distrito.Items[distrito.SelectedIndex])
 						distritoid = d.DD;
-			// Index 0 of the district, council and parish pickers is treated as "nothing chosen",
-			// and that level is sent as an empty id. The static concelhos and freguesias lists are
-			// the ones bound to the pickers, so SelectedIndex is mapped back to a code through
-			// them.
-			if (concelho.SelectedIndex > 0)
-				concelhoid = concelhos[concelho.SelectedIndex - 1].CC;
-			if (freguesia.SelectedIndex > 0)
-				freguesiaid = freguesias[freguesia.SelectedIndex - 1].FF;
+			// A level with nothing chosen (index -1) is sent as an empty id. The static concelhos
+			// and freguesias lists are the ones bound to the pickers, so SelectedIndex is mapped
+			// back to a code through them.
+			if (concelho.SelectedIndex >= 0)
+				concelhoid = concelhos[concelho.SelectedIndex].CC;
+			if (freguesia.SelectedIndex >= 0)
+				freguesiaid = freguesias[freguesia.SelectedIndex].FF;
 			// Each picker's items are the keys of its dictionary, so the selected display text is
 			// turned back into the code the web service expects. If the text is not found, the id
 			// stays null.
