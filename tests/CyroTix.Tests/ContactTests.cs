@@ -183,6 +183,25 @@ namespace CyroTix.Tests
         }
 
         [Fact]
+        public void DialsOnlyNumbersThePhonewordTranslatorAccepts()
+        {
+            var nome = "Tel " + Guid.NewGuid().ToString("N")[..6];
+            var n = (DateTime.Now.Ticks % 1000).ToString("000");
+            Entidades();
+            NovoCliente();
+            Type("entry: [Nome]", nome);
+            Type("entry: [Telefone]", "+351 21 000 " + n);
+            Type("entry: [Telemóvel]", "ver e.mail");
+            Tap("button: Guardar");
+            Search(nome);
+            Tap("row: " + nome);
+            Tap("image (tap): icon_call_blue.png");
+            Assert.Contains($"[device] call +35121000{n}", Screen);
+            Send($"tap {N("label: ver e.mail") + 1}");
+            Assert.DoesNotContain("[device]", Screen);
+        }
+
+        [Fact]
         public void CallsAndMailsFromPropertyLeadRequestAndProspectPages()
         {
             Entidades("Promotor");
