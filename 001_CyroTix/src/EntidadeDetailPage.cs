@@ -503,6 +503,7 @@ namespace CyroTix
                     nome.Text = Global.entidade.Nome;
                     gestor.Text = Global.entidade.Gestor;
                     morada.Text = Global.entidade.Morada;
+                    cp.Text = Global.entidade.CP;
                     localidade.Text = Global.entidade.Localidade;
                     titleNome.Text = Global.entidade.Nome;
                     titleCodigo.Text = Global.entidade.Referencia;
@@ -646,6 +647,7 @@ namespace CyroTix
                     nome.Text = Global.entidade.Nome;
                     gestor.Text = Global.entidade.Gestor;
                     morada.Text = Global.entidade.Morada;
+                    cp.Text = Global.entidade.CP;
                     localidade.Text = Global.entidade.Localidade;
                     situacao.Text = "N\\A";
                     interessado.Text = "N\\A";
@@ -756,7 +758,7 @@ namespace CyroTix
         }
 
         /// <summary>
-        /// Developer variant. Same flow as the owner one, and it also fills the postal code.
+        /// Developer variant. Same flow as the owner one.
         /// </summary>
         public async void GetPromotorDetalhe()
         {
@@ -768,8 +770,6 @@ namespace CyroTix
                     nome.Text = Global.entidade.Nome;
                     gestor.Text = Global.entidade.Gestor;
                     morada.Text = Global.entidade.Morada;
-                    // Only this variant fills the postal code. For clients and owners that label
-                    // stays empty.
                     cp.Text = Global.entidade.CP;
                     localidade.Text = Global.entidade.Localidade;
                     titleNome.Text = Global.entidade.Nome;

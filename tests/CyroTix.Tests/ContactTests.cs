@@ -64,7 +64,7 @@ namespace CyroTix.Tests
             Has(@"label: Gestor\n\[\d+\] label: Ana Martins");
             Has(@"label: Situação\n\[\d+\] label: Com visitas marcadas");
             Has(@"label: Endereço\n\[\d+\] label: Rua Ferreira Borges, 45\n");
-            Has(@"label: Localidade\n\[\d+\] label: Lisboa");
+            Has(@"label: Código postal\n\[\d+\] label: 1350-100\n\[\d+\] label: Localidade\n\[\d+\] label: Lisboa");
 
             Send("back");
             Tap("button: Proprietários");
@@ -77,7 +77,6 @@ namespace CyroTix.Tests
             Send("back");
             Tap("button: Promotor");
             Tap("row: Construções Tejo");
-            Has(@"label: Código postal\n\[\d+\] label: 1990-094");
             Has(@"label: Email do emprego\n\[\d+\] label: comercial@construcoestejo.pt");
         }
 
