@@ -503,6 +503,7 @@ namespace CyroTix
                     nome.Text = Global.entidade.Nome;
                     gestor.Text = Global.entidade.Gestor;
                     morada.Text = Global.entidade.Morada;
+                    cp.Text = Global.entidade.CP;
                     localidade.Text = Global.entidade.Localidade;
                     titleNome.Text = Global.entidade.Nome;
                     titleCodigo.Text = Global.entidade.Referencia;
@@ -559,9 +560,7 @@ namespace CyroTix
                                         Command = new Command(async () =>
                                         {
 
-                                            // The check is on the email label's text, not on the
-                                            // contact's value.
-                                            if (email.Text != "")
+                                            if (contacto.Valor != "")
                                                 OnEmail(contacto.Valor);
                                         })
                                     });
@@ -648,6 +647,7 @@ namespace CyroTix
                     nome.Text = Global.entidade.Nome;
                     gestor.Text = Global.entidade.Gestor;
                     morada.Text = Global.entidade.Morada;
+                    cp.Text = Global.entidade.CP;
                     localidade.Text = Global.entidade.Localidade;
                     situacao.Text = "N\\A";
                     interessado.Text = "N\\A";
@@ -694,7 +694,7 @@ namespace CyroTix
                                         Command = new Command(async () =>
                                         {
 
-                                            if (email.Text != "")
+                                            if (contacto.Valor != "")
                                                 OnEmail(contacto.Valor);
                                         })
                                     });
@@ -758,7 +758,7 @@ namespace CyroTix
         }
 
         /// <summary>
-        /// Developer variant. Same flow as the owner one, and it also fills the postal code.
+        /// Developer variant. Same flow as the owner one.
         /// </summary>
         public async void GetPromotorDetalhe()
         {
@@ -770,8 +770,6 @@ namespace CyroTix
                     nome.Text = Global.entidade.Nome;
                     gestor.Text = Global.entidade.Gestor;
                     morada.Text = Global.entidade.Morada;
-                    // Only this variant fills the postal code. For clients and owners that label
-                    // stays empty.
                     cp.Text = Global.entidade.CP;
                     localidade.Text = Global.entidade.Localidade;
                     titleNome.Text = Global.entidade.Nome;
@@ -819,7 +817,7 @@ namespace CyroTix
                                         Command = new Command(async () =>
                                         {
 
-                                            if (email.Text != "")
+                                            if (contacto.Valor != "")
                                                 OnEmail(contacto.Valor);
                                         })
                                     });
