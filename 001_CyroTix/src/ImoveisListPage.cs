@@ -28,7 +28,7 @@ namespace CyroTix
             // Reset the paging state shared through Global for this new search. The first page is
             // taken from Global.imoveis as already loaded, and the next scroll load increments the
             // page number.
-            Global.page = 0;
+            Global.page = 1;
             Global.isLoadingList = false;
             Global.xPage = this;
             Title = AppResources.TituloImoveis;

@@ -644,6 +644,7 @@ namespace CyroTix
 			estado.SelectedIndex = 0;
 
 			pais.SelectedIndex = -1;
+			Global.CurrentPaisSearch = "";
 			distrito.SelectedIndex = -1;
 			concelho.SelectedIndex = 0;
 			freguesia.SelectedIndex = 0;
