@@ -253,6 +253,10 @@ namespace CyroTix
 					{
 						titulo.Text = Global.combo.Titulo;
 					}
+					if (!string.IsNullOrWhiteSpace(Global.combo.Ref))
+					{
+						referLabel.Text = Global.combo.Ref;
+					}
 					if (!string.IsNullOrWhiteSpace(Global.combo.PrefNomeTipo))
 					{
 						tipoL.Text = Global.combo.PrefNomeTipo;

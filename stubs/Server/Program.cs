@@ -329,7 +329,7 @@ public static class ServerApp
                 ["nomeAngariadorImovel"] = string.Join(", ", L(i, "angariadores").Select(Ang)),
                 ["prefNomeTipos"] = Nomes("tipos", "tipos"), ["prefNomeTipologias"] = Nomes("tipologias", "tipologias"), ["prefNomeObjectivos"] = Nomes("objectivos", "objectivos"),
                 ["prefNomeEstados"] = Nomes("estados", "estados"), ["prefNQuartosMin"] = S(pf, "quartosMin"), ["prefNQuartosMax"] = S(pf, "quartosMax"),
-                ["prefPrecoMin"] = Preco(S(pf, "precoMin")), ["prefPrecoMax"] = Preco(S(pf, "precoMax")), ["prefNomePais"] = Nomes("paises", "iso", "iso"),
+                ["prefPrecoMin"] = S(pf, "precoMin"), ["prefPrecoMax"] = S(pf, "precoMax"), ["prefNomePais"] = Nomes("paises", "iso", "iso"),
                 ["prefNomeDistrito"] = Nomes("distritos", "distrito", "idDistrito"), ["prefNomeConcelho"] = Nomes("concelhos", "concelho", "idConcelho"),
                 ["prefNomeFreguesias"] = Nomes("freguesias", "freguesias", "idFreguesia"),
                 ["editaCliente"] = EditaEnt(q, e), ["editaImovel"] = Edita(q, i), ["difundirImovelEmail"] = S(q.U, "difundirImovelEmail"),
