@@ -23,7 +23,10 @@ namespace CyroTix.Tests
             Assert.Contains("row: Sair", Screen);
 
             Start();
-            Login("rui.costa", "Porto2024");
+            Type("entry: [ID da empresa]", "1001");
+            Type("entry: [Utilizador]", "rui.costa");
+            Type("password: [", "Porto2024");
+            Tap("button: Entrar");
             Send("menu");
             Assert.Contains("label: Rui Costa", Screen);
             Assert.Contains("row: Leads", Screen);
