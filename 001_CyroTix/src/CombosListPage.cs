@@ -174,6 +174,7 @@ namespace CyroTix
             loading.IsRunning = true;
             loadingLayout.IsVisible = true;
             combos = new List<Combinacao>();
+            Global.page = 1;
             GetCombinacoes();
         }
 

@@ -63,7 +63,9 @@ namespace CyroTix.Tests
         public void MatchOpensWithLinksToThePropertyAndTheClientAndIsAddedToTheSelection()
         {
             Login();
-            Combo("Apartamento T2 nas Avenidas Novas");
+            Tap("| Combinações");
+            int linhas = Rows();
+            Tap("row: Apartamento T2 nas Avenidas Novas");
             Assert.Contains("label: AT-1001", Screen);
             Assert.Contains("label: 325.000 €", Screen);
             Assert.Contains("label: Ana Martins, Sofia Almeida", Screen);
@@ -83,6 +85,11 @@ namespace CyroTix.Tests
             Tap("button: Sim");
             Assert.Contains("-- alert: Sucesso", Screen);
             Assert.Equal("1", Store.Find("combinacoes", "1101")["selecionado"].ToString());
+            Tap("button: Ok");
+            // Back on the list, and after a pull to refresh, every page is shown again from the first.
+            Assert.Equal(linhas, Send("back").Split('\n').Count(l => l.Contains("row: ")));
+            Send($"refresh {N("list (refresh)")}");
+            Assert.Equal(linhas, Rows());
         }
 
         [Fact]
