@@ -15,6 +15,7 @@ namespace CyroTix.Tests
         // Lists load when opened; the menu opens a page again only after another one was chosen.
         string Reopen(string item) { Open("Painel"); return Open(item); }
         JsonObject Rec(string table, string key, string value) => Store.R(table).LastOrDefault(r => S(r, key) == value);
+        void Unread(string table, string id) { lock (Store) Store.Find(table, id)["lido"] = "0"; }
         static string Uid() => Guid.NewGuid().ToString("N").Substring(0, 6);
         // The number of the k-th element whose line holds the text.
         int Nth(string text, int k) => int.Parse(Regex.Matches(Screen, @"\[(\d+)\] (.*)").Where(m => m.Groups[2].Value.Contains(text)).ElementAt(k - 1).Groups[1].Value);
@@ -22,6 +23,7 @@ namespace CyroTix.Tests
         [Fact]
         public void RequestOpensMarkedReadAndCallsOrMails()
         {
+            Unread("pedidos", "905");
             Login();
             Open("Pedidos");
             Assert.Contains("row: Luísa Teixeira | Pedido de informação - AT-1001", Screen);
@@ -38,6 +40,7 @@ namespace CyroTix.Tests
         [Fact]
         public void LeadOpensMarkedRead()
         {
+            Unread("leads", "955");
             Login();
             Open("Leads");
             Assert.Contains("row: Patrícia Rocha | Portal imobiliário - AT-1003", Screen); // on the second page
@@ -157,6 +160,7 @@ namespace CyroTix.Tests
         [Fact]
         public void MessageOpensMarkedReadAndLinksContactAndProperty()
         {
+            Unread("mensagens", "1002");
             Login();
             Open("Mensagens");
             Assert.Contains("row: Imobiliária Atlântico | Novos objectivos", Screen); // on the second page
@@ -197,7 +201,8 @@ namespace CyroTix.Tests
             Tap("button: Enviar");
             Assert.Contains("(MensagensListPage)", Screen);
             var m = Store.R("mensagens").Where(x => S(x, "assunto") == assunto).ToList();
-            Assert.Equal(("2", "1", "Texto J12", "102"), (S(m.Single(), "idDestinatario"), S(m[0], "idEnviado"), S(m[0], "texto"), S(m[0], "idEntidade")));
+            Assert.Equal(("2", "1", "Texto J12", "102", "Apartamento T2 em Campo de Ourique"), (S(m.Single(), "idDestinatario"), S(m[0], "idEnviado"),
+                S(m[0], "texto"), S(m[0], "idEntidade"), S(Store.Find("imoveis", S(m[0], "idImovel")), "titulo")));
             App.Stop();
             Start();
             Login("rui.costa", "Porto2024");
