@@ -58,7 +58,7 @@ namespace CyroTix.Tests
             lock (Store)
             {
                 Store.T("entidades").Add(new JsonObject { ["id"] = "e" + u, ["tipo"] = "0", ["ref"] = "J12-" + u, ["nome"] = nome, ["gestor"] = "1" });
-                Store.T("leads").Add(new JsonObject { ["id"] = "l" + u, ["idOrigem"] = "1", ["idAngariador"] = "1", ["nome"] = nome, ["idEntidade"] = "e" + u, ["data"] = "2099-01-01", ["hora"] = "10:00", ["lido"] = "0" });
+                Store.T("leads").Add(new JsonObject { ["id"] = "l" + u, ["idOrigem"] = "1", ["idAngariador"] = "1", ["nome"] = nome, ["idEntidade"] = "e" + u, ["data"] = DateTime.Today.ToString("yyyy-MM-dd"), ["hora"] = "23:59", ["lido"] = "0" });
             }
             Login();
             Open("Leads");
@@ -203,8 +203,7 @@ namespace CyroTix.Tests
             var m = Store.R("mensagens").Where(x => S(x, "assunto") == assunto).ToList();
             Assert.Equal(("2", "1", "Texto J12", "102", "Apartamento T2 em Campo de Ourique"), (S(m.Single(), "idDestinatario"), S(m[0], "idEnviado"),
                 S(m[0], "texto"), S(m[0], "idEntidade"), S(Store.Find("imoveis", S(m[0], "idImovel")), "titulo")));
-            App.Stop();
-            Start();
+            Open("Sair");
             Login("rui.costa", "Porto2024");
             Open("Mensagens");
             Assert.Contains($"row: Ana Martins | {assunto}", Screen);
