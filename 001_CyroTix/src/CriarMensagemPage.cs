@@ -237,7 +237,7 @@ namespace CyroTix
             loading.IsRunning = false;
 
             // The picker pages store whole objects; only their Id is kept in Global.accaoEntidade
-            // and Global.accaoImovel, which CriarMensagem sends.
+            // and Global.accaoImovel, which setMensagem sends.
             if (Global.proprietId != null)
             {
                 proprietario.Text = Global.proprietId.Nome;

@@ -563,7 +563,7 @@ using Plugin.MediaManager.Forms;
             // the values from the last visit, or stay empty on the first.
             if (await WebCalls.getDashboardContadores())
             {
-                // The static fields are read only after GetDashBoardContadores has completed.
+                // The static fields are read only after getDashboardContadores has completed.
                 // Reading them earlier would show whatever an earlier call left in them. "Act"
                 // goes to clients and "Pot" to owners; keep this pairing in step with the tile
                 // captions.

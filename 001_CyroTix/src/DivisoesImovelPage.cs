@@ -169,7 +169,7 @@ namespace CyroTix
 		{
 			if (await Global.CheckLogged())
 			{
-				// The "2" argument selects deletion in SetDivisoes; the empty strings fill the
+				// The "2" argument selects deletion in setDivisaoDetails; the empty strings fill the
 				// name, area and other fields that a delete does not use.
 				if (await webcalls.setDivisaoDetails(imo, divisao, "", "", "", "", "", "2"))
 				{

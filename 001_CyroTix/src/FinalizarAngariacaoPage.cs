@@ -246,7 +246,7 @@ namespace CyroTix
 
         /// <summary>
         /// async void: the click handler returns before the server replies. A false result from
-        /// SetImovelAngariacao is reported as a connection error.
+        /// setAngariacao is reported as a connection error.
         /// </summary>
         public async void FinalizarAngariacao()
         {

@@ -312,7 +312,7 @@ namespace CyroTix
 
 		/// <summary>
 		/// async void, so callers cannot await it or catch its exceptions. An exception thrown by
-		/// CheckLogged or AtribuirLead skips the lines that hide the overlay and leaves it covering
+		/// CheckLogged or reatribuirLead skips the lines that hide the overlay and leaves it covering
 		/// the page.
 		/// </summary>
 		async public void TransferLead()

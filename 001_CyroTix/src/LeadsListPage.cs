@@ -165,7 +165,7 @@ namespace CyroTix
 
 
             {
-                // Starts from an empty shared list. webcalls.GetLeads is expected to fill
+                // Starts from an empty shared list. WebCalls.getLeadsLista2Vs is expected to fill
                 // Global.leads, since that list is bound directly as the ItemsSource.
                 Global.leads = new List<Lead>();
                 loadingLayout.IsVisible = true;
