@@ -56,8 +56,8 @@ namespace CyroTix
                 // Values are read from Global.thisImovel, not from the constructor strings checked
                 // above. Invariant culture expects '.' as the decimal separator, which matches
                 // what the Ok command stores. On a failed parse TryParse leaves 0.
-                double.TryParse(Global.thisImovel.Latitude, NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.InvariantCulture, out lati);
-                double.TryParse(Global.thisImovel.Longitude, NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.InvariantCulture, out longit);
+                double.TryParse(Global.thisImovel.Latitude, NumberStyles.Float, CultureInfo.InvariantCulture, out lati);
+                double.TryParse(Global.thisImovel.Longitude, NumberStyles.Float, CultureInfo.InvariantCulture, out longit);
                 GoToLocation(lati, longit);
                 AddPinToMap(map, lati, longit, nome, morada, "", "");
             }

@@ -150,6 +150,7 @@ namespace CyroTix
                 // The index becomes the status code sent to the server, so the order of the
                 // Items.Add calls above defines the codes (0 to 3).
                 Global.CurrentEstadoProspSearch = tipoPicker.SelectedIndex.ToString();
+                Global.page = 1;
                 Global.imoveis = new List<Imovel>();
                 GetImoveis();
             };
@@ -246,8 +247,9 @@ namespace CyroTix
             loading.IsRunning = true;
             loadingLayout.IsVisible = true;
             Global.imoveis = new List<Imovel>();
-            // Each time the page appears, the list is emptied and the current page is fetched
-            // again with the current filters.
+            // Each time the page appears, the list is emptied and fetched again from page 1 with
+            // the current filters.
+            Global.page = 1;
             GetImoveis();
 
         }

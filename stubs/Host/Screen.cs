@@ -157,6 +157,8 @@ namespace CyroTix.Host
                     ShowList(lv, indent);
                     return;
                 case Image i:
+                    // A shown image is loaded as the renderer loads it: a stream source's stream is read once.
+                    if (i.Source is StreamImageSource st && !seen.TryGetValue(st, out _)) { seen.Add(st, null); st.Stream?.Invoke(default).Result?.Dispose(); }
                     if (tap) Add("image (tap)", FileOf(i.Source), i, indent);
                     return;
                 case CachedImage ci:
