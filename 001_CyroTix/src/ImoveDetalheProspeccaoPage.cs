@@ -746,7 +746,7 @@ namespace CyroTix
                     if (distritoP.SelectedItem == null || concelhoP.SelectedItem == null || freguesiaP.SelectedItem == null)
                     {
                         passed = false;
-                        txt = txt + " - " + AppResources.Area;
+                        txt = txt + " - " + AppResources.Localizacao;
                     }
                 }
                 // The owner is checked by proprietId.Id, not by the text in the owner field, so
