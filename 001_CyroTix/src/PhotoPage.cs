@@ -319,8 +319,8 @@ Constraint.RelativeToParent((parent) => { return parent.Height; })
                 if (await webcalls.setImg(imgBytes, thisid))
                 {
                     // Refreshes the property details before the page closes, so the previous
-                    // screen reflects the new photo.
-                    await webcalls.GetImovelProspeccaoDetalhe(thisid,"0");
+                    // screen reflects the new photo; the property keeps its edit access.
+                    await webcalls.GetImovelProspeccaoDetalhe(thisid,Global.thisImovel.AcedeFicha);
                     Navigation.PopAsync(true);
                 }
                 else

@@ -141,6 +141,8 @@ namespace CyroTix.Tests
             Send("back");
             Assert.Contains("carousel: 2 items", Screen);
             Assert.Equal(2, Casa(loc)["imagens"]!.AsArray().Count);
+            Tap("tap: Angariadores");
+            Assert.Contains("toolbar: Adicionar", Screen);
         }
 
         [Fact]
