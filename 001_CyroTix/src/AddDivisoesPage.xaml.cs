@@ -133,7 +133,7 @@ namespace CyroTix
 
             if (await Global.CheckLogged())
             {
-                // Adds the room with empty measures and notes; the seventh argument is "1" here
+                // Adds the room with empty measures and notes; the last argument is "1" here
                 // and "0" when an edit is saved.
                 if (await webcalls.setDivisaoDetails(idimovel, divi, "", "", "", "", "", "1"))
                 {

@@ -446,10 +446,11 @@ namespace CyroTix
             if (await Global.CheckLogged())
             {
                 // Runs the postal code lookup on the two code parts; on success the result is read
-                // back from Global.tempMorada rather than from a return value.
+                // back through Global.tempMorada, set to the first address found.
                 bool task = await webcalls.getMorada(cp1.Text, cp2.Text);
                 if (task)
                 {
+                    Global.tempMorada = Global.tempMoradas.FirstOrDefault();
                     // Same top-down cascade as SetCampos: each SelectedIndex assignment fires the
                     // handler that loads the next picker's list, so the order country, district,
                     // municipality, parish must stay.

@@ -374,7 +374,6 @@ namespace CyroTix
                     model.Localidade = localidade.ToString();
 
                     Global.tempMoradas.Add(model);
-                    Global.tempMorada = model;
                 }
 
                 return true;

@@ -181,8 +181,6 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
 {
     public class MasterDetailPageRenderer
     {
-        readonly List<global::Android.Views.View> children = new List<global::Android.Views.View>();
-
-        public virtual void AddView(global::Android.Views.View child) => children.Add(child);
+        public virtual void AddView(global::Android.Views.View child) { }
     }
 }

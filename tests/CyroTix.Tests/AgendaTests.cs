@@ -11,7 +11,6 @@ namespace CyroTix.Tests
 
         static string Dia(int d, string f = "yyyy-MM-dd") => DateTime.Today.AddDays(d).ToString(f);
         static string Unico(string s) => s + " " + Guid.NewGuid().ToString("N").Substring(0, 6);
-        string Menu(string row) { Send("menu"); return Tap("row: " + row); }
         string Calendario(string dia) => Send($"date {N("calendar:")} {dia}");
         string Apos(string label, string cmd, string value) => Send($"{cmd} {N(label) + 1} {value}");
         string Procurar(string texto) { Send($"type {N("search")} {texto}"); return Send($"done {N("search")}"); }

@@ -72,6 +72,7 @@ namespace CyroTix.Tests
         protected string Tap(string text) => Send("tap " + N(text));
         protected string Type(string text, string value) => Send($"type {N(text)} {value}");
         protected string Pick(string text, string choice) => Send($"pick {N(text)} {choice}");
+        protected string Menu(string row) { Send("menu"); return Tap("row: " + row); }
 
         protected string Login(string user = "ana.martins", string pass = "Lisboa2024", string empresa = "1001")
         {

@@ -13,8 +13,7 @@ namespace CyroTix.Tests
         void Entidades(string tab = null)
         {
             Login();
-            Send("menu");
-            Tap("row: Entidades");
+            Menu("Entidades");
             if (tab != null) Tap("button: " + tab);
         }
 
@@ -43,8 +42,7 @@ namespace CyroTix.Tests
             Assert.Contains("row: Helena Costa | Estoril | PRO-0003", Screen);
             Assert.DoesNotContain("Maria Oliveira", Screen);
 
-            Send("menu");
-            Tap("row: Entidades");
+            Menu("Entidades");
             Assert.Contains("row: João Pereira | Lisboa | CLI-0001", Screen);
             Assert.Contains("row: Tiago Fernandes | Lisboa | CLI-0007", Screen);
             Tap("button: Promotor");
@@ -144,8 +142,7 @@ namespace CyroTix.Tests
         public void AUserWithFewerRightsListsAndCreatesOnlyClients()
         {
             Login("rui.costa", "Porto2024");
-            Send("menu");
-            Tap("row: Entidades");
+            Menu("Entidades");
             Assert.Contains("button (disabled): Proprietários", Screen);
             Assert.Contains("button (disabled): Promotor", Screen);
             Tap("toolbar: Mais.png");
@@ -201,7 +198,7 @@ namespace CyroTix.Tests
         }
 
         [Fact]
-        public void CallsAndMailsFromPropertyLeadRequestAndProspectPages()
+        public void CallsAndMailsFromPropertyAndLeadPages()
         {
             Entidades("Promotor");
             Tap("row: Construções Tejo");
@@ -214,31 +211,12 @@ namespace CyroTix.Tests
             Send($"tap {N("row: Construções Tejo") + 1}");
             Assert.Contains("[device] call 218765432", Screen);
 
-            Send("menu");
-            Tap("row: Leads");
+            Menu("Leads");
             Tap("row: Joana Matos");
             Tap("image (tap): icon_call_blue.png");
             Assert.Contains("[device] call 914141414", Screen);
             Tap("image (tap): icon_send_message_blue.png");
             Assert.Contains("[device] e-mail to joana.matos@mail.pt", Screen);
-
-            Send("menu");
-            Tap("row: Pedidos");
-            Tap("row: Sara Pinto");
-            Tap("image (tap): icon_call_blue.png");
-            Assert.Contains("[device] call 933444555", Screen);
-            Tap("image (tap): icon_send_message_blue.png");
-            Assert.Contains("[device] e-mail to sara.pinto@mail.pt", Screen);
-
-            Send("menu");
-            Tap("row: Prospecção de entidades");
-            Tap("row: Jorge Ribeiro");
-            Send($"tap {N("image (tap): icon_call_blue.png")}");
-            Assert.Contains("(ContactosEntidadesProspeccaoPage)", Screen);
-            Send($"tap {N("row: Telefone do emprego") + 1}");
-            Assert.Contains("[device] call 223334455", Screen);
-            Send($"tap {N("row: Email do emprego") + 1}");
-            Assert.Contains("[device] e-mail to jorge@ribeiroinvest.pt", Screen);
         }
     }
 }

@@ -11,9 +11,8 @@ namespace CyroTix.Tests
     {
         public InboxTests(ServerFixture fixture) : base(fixture) { }
 
-        string Open(string item) { Send("menu"); return Tap("row: " + item); }
         // The menu opens a page again only after another one was chosen.
-        string Reopen(string item) { Open("Painel"); return Open(item); }
+        string Reopen(string item) { Menu("Painel"); return Menu(item); }
         JsonObject Rec(string table, string key, string value) => Store.R(table).LastOrDefault(r => S(r, key) == value);
         void Unread(string table, string id) { lock (Store) Store.Find(table, id)["lido"] = "0"; }
         static string Uid() => Guid.NewGuid().ToString("N").Substring(0, 6);
@@ -25,7 +24,7 @@ namespace CyroTix.Tests
         {
             Unread("pedidos", "905");
             Login();
-            Open("Pedidos");
+            Menu("Pedidos");
             Assert.Contains("row: Luísa Teixeira | Pedido de informação - AT-1001", Screen);
             Assert.Contains("row: Nuno Cardoso", Screen); // on the second page
             Assert.DoesNotContain("Vera Lima", Screen); // another agent's property
@@ -41,7 +40,7 @@ namespace CyroTix.Tests
         {
             Unread("leads", "955");
             Login();
-            Open("Leads");
+            Menu("Leads");
             Assert.Contains("row: Patrícia Rocha | Portal imobiliário - AT-1003", Screen); // on the second page
             Tap("row: Sónia Batista");
             Assert.Contains("== Montra da loja (LeadsDetalhePage)", Screen);
@@ -59,7 +58,7 @@ namespace CyroTix.Tests
                 Store.T("leads").Add(new JsonObject { ["id"] = "l" + u, ["idOrigem"] = "1", ["idAngariador"] = "1", ["nome"] = nome, ["idEntidade"] = "e" + u, ["data"] = DateTime.Today.ToString("yyyy-MM-dd"), ["hora"] = "23:59", ["lido"] = "0" });
             }
             Login();
-            Open("Leads");
+            Menu("Leads");
             Tap("row: " + nome);
             Tap("button: Transferir lead");
             Pick("picker: [Atribuir a]", "Miguel Ferreira");
@@ -76,7 +75,7 @@ namespace CyroTix.Tests
 
         void NewLead()
         {
-            Open("Leads");
+            Menu("Leads");
             Tap("toolbar: Criar Lead");
         }
 
@@ -160,7 +159,7 @@ namespace CyroTix.Tests
         {
             Unread("mensagens", "1002");
             Login();
-            Open("Mensagens");
+            Menu("Mensagens");
             Assert.Contains("row: Imobiliária Atlântico | Novos objectivos", Screen); // on the second page
             Tap("row: Rui Costa | Cliente interessado");
             Assert.Contains("label: A Marta Sousa pode ter interesse na loja de Lagos.", Screen);
@@ -178,7 +177,7 @@ namespace CyroTix.Tests
         {
             string assunto = "Assunto J12 " + Uid();
             Login();
-            Open("Mensagens");
+            Menu("Mensagens");
             Tap("toolbar: Criar Mensagem");
             Tap("tap: Destinatários");
             Assert.Contains("[success] Destinatário adicionado", Tap("row: Rui Costa"));
@@ -201,9 +200,9 @@ namespace CyroTix.Tests
             var m = Store.R("mensagens").Where(x => S(x, "assunto") == assunto).ToList();
             Assert.Equal(("2", "1", "Texto J12", "102", "Apartamento T2 em Campo de Ourique"), (S(m.Single(), "idDestinatario"), S(m[0], "idEnviado"),
                 S(m[0], "texto"), S(m[0], "idEntidade"), S(Store.Find("imoveis", S(m[0], "idImovel")), "titulo")));
-            Open("Sair");
+            Menu("Sair");
             Login("rui.costa", "Porto2024");
-            Open("Mensagens");
+            Menu("Mensagens");
             Assert.Contains($"row: Ana Martins | {assunto}", Screen);
         }
 
@@ -212,7 +211,7 @@ namespace CyroTix.Tests
         {
             string assunto = "Resposta J12 " + Uid();
             Login();
-            Open("Mensagens");
+            Menu("Mensagens");
             Tap("row: Imobiliária Atlântico | Reunião geral");
             Assert.DoesNotContain("toolbar: Responder", Screen); // sent by the company
             Send("back");

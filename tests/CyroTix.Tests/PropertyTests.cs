@@ -16,8 +16,7 @@ namespace CyroTix.Tests
         string Search(params string[] filtros)
         {
             Login();
-            Send("menu");
-            Tap("row: Imóveis");
+            Menu("Imóveis");
             // Each filter is "command|element text|value".
             foreach (var p in filtros.Select(f => f.Split('|'))) Send($"{p[0]} {N(p[1])} {p[2]}".TrimEnd());
             return Tap("button: Pesquisar");
@@ -42,8 +41,7 @@ namespace CyroTix.Tests
         string Caracteristicas(string titulo)
         {
             Login();
-            Send("menu");
-            Tap("row: Prospecção de imóveis");
+            Menu("Prospecção de imóveis");
             Tap("row: " + titulo);
             return Tap("button: Características");
         }

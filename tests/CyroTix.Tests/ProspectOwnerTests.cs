@@ -29,8 +29,7 @@ namespace CyroTix.Tests
         void Lista()
         {
             Login();
-            Send("menu");
-            Tap("row: Prospecção de entidades");
+            Menu("Prospecção de entidades");
         }
 
         void Abre(string nome)

@@ -18,8 +18,7 @@ namespace CyroTix.Tests
         void AbrirLista()
         {
             Login();
-            Send("menu");
-            Tap("row: Prospecção de imóveis");
+            Menu("Prospecção de imóveis");
         }
 
         // Creates a house in the given locality from the list's "+" and opens its detail.

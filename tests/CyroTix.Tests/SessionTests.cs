@@ -78,8 +78,7 @@ namespace CyroTix.Tests
             Tap("row: Apartamento T2 nas Avenidas Novas");
             Assert.Contains("label: Sale", Screen);
 
-            Send("menu");
-            Tap("row: Log out");
+            Menu("Log out");
             Pick("picker: [Language]", "Português");
             Assert.Contains("entry: [ID da empresa]", Screen);
         }
@@ -126,8 +125,7 @@ namespace CyroTix.Tests
         public void SairDropsTheTablesAndReturnsToLogin()
         {
             Login();
-            Send("menu");
-            Tap("row: Sair");
+            Menu("Sair");
             Assert.Contains("(LoginPage)", Screen);
             Assert.Contains("entry: [ID da empresa] 1001", Screen);
             Assert.False(Global.database.CheckLogged());
