@@ -234,8 +234,7 @@ namespace CyroTix
                 {
                     Id = id, Referencia = s("ref"), Nome = s("nome"), Pais = s("isoPais"), Distrito = s("idDistrito"), Concelho = s("idConcelho"), Freguesia = s("idFreguesia"),
                     CP1 = s("cp4"), CP2 = s("cp3"), Morada = s("morada"), Localidade = s("localidade"), Observacoes = s("obs"),
-                    // The contact row shows Tipo and acts on Id: "1"/"2" dial, "4" e-mail.
-                    Contactos = o["contactos"].Select(t => new Contacto((string)t["tipo"], (string)t["contacto"], (string)t["tipoContactoId"])).ToList()
+                    Contactos = Contactos(o["contactos"])
                 };
                 return true;
             }

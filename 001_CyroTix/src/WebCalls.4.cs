@@ -31,7 +31,12 @@ public partial class WebCalls
         ent.CP = r["cp"].ToString();
         ent.GestorNumero = r["gerenteTelefone"].ToString();
         ent.GestorFoto = r["gerenteFoto"].ToString();
-        ent.Contactos = ((JArray)r["contactos"]).Select(t => new Contacto((string)t["tipo"], (string)t["contacto"], (string)t["tipoContactoId"])).ToList();
+        ent.Contactos = Contactos((JArray)r["contactos"]);
+    }
+    // The contact row shows Tipo and acts on Id: "1"/"2" dial, "4" e-mail.
+    private static List<Contacto> Contactos(JToken contactos)
+    {
+        return contactos.Select(t => new Contacto((string)t["tipo"], (string)t["contacto"], (string)t["tipoContactoId"])).ToList();
     }
     /// <summary>
     /// Posts the search filters for one page of clients and fills Global.entidades and
