@@ -42,6 +42,8 @@ namespace CyroTix {
             // runs on a selection, after the constructor has finished.
             paisP.SelectedIndexChanged += (sender, e) => {
                 PaisCache pais = paisP.SelectedItem as PaisCache;
+                if (pais == null)
+                    return;
 
                 // Choosing a country refills the district picker with only that country's
                 // districts, looked up by its PD code.
@@ -53,6 +55,8 @@ namespace CyroTix {
             distritoP.ItemDisplayBinding = new Binding("Nome" + Global.language);
             distritoP.SelectedIndexChanged += (sender, e) => {
                 DistritoCache dd = distritoP.SelectedItem as DistritoCache;
+                if (dd == null)
+                    return;
 
                 // Choosing a district limits the municipalities to those with its DD code.
                 List<ConcelhoCache> conc = Global.database.GetConcelhos(dd.DD).ToList();
@@ -63,6 +67,8 @@ namespace CyroTix {
             concelhoP.ItemDisplayBinding = new Binding("Nome" + Global.language);
             concelhoP.SelectedIndexChanged += (sender, e) => {
                 ConcelhoCache cc = concelhoP.SelectedItem as ConcelhoCache;
+                if (cc == null)
+                    return;
 
                 // The parish lookup takes both the municipality code and the district code, so
                 // both come from the selected municipality.
@@ -207,45 +213,21 @@ namespace CyroTix {
             // country only is still submitted.
             string pd = "", dd = "", cc = "", ff = "";
 
-            // These are the full unfiltered lists, not the ones shown in the pickers, so each code
-            // is found by name across all rows.
-            List<PaisCache> paises = (List<PaisCache>)Global.database.GetPaises();
-            List<DistritoCache> distritos = (List<DistritoCache>)Global.database.GetDistritos();
-            List<ConcelhoCache> concelhos = (List<ConcelhoCache>)Global.database.GetConcelhos();
-            List<FreguesiaCache> fregs = (List<FreguesiaCache>)Global.database.GetFreguesias();
-
+            // Each code is taken from the item selected in its picker.
             if (paisP.SelectedIndex >= 0) {
-                foreach (var x in paises) {
-                    // If several rows share the shown name, the last match wins, because the loop
-                    // does not stop at the first one.
-                    if (x.Nome == paisP.Items[paisP.SelectedIndex]) {
-                        pd = x.PD;
-                    }
-                }
+                pd = ((PaisCache)paisP.SelectedItem).PD;
             }
 
             if (distritoP.SelectedIndex >= 0) {
-                foreach (var x in distritos) {
-                    if (x.Nome == distritoP.Items[distritoP.SelectedIndex]) {
-                        dd = x.DD;
-                    }
-                }
+                dd = ((DistritoCache)distritoP.SelectedItem).DD;
             }
 
             if (concelhoP.SelectedIndex >= 0) {
-                foreach (var x in concelhos) {
-                    if (x.Nome == concelhoP.Items[concelhoP.SelectedIndex]) {
-                        cc = x.CC;
-                    }
-                }
+                cc = ((ConcelhoCache)concelhoP.SelectedItem).CC;
             }
 
             if (freguesiaP.SelectedIndex >= 0) {
-                foreach (var x in fregs) {
-                    if (x.Nome == freguesiaP.Items[freguesiaP.SelectedIndex]) {
-                        ff = x.FF;
-                    }
-                }
+                ff = ((FreguesiaCache)freguesiaP.SelectedItem).FF;
             }
 
             // Text fields that were never edited pass their Text value as it is.

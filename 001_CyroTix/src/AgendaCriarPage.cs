@@ -475,7 +475,7 @@ namespace CyroTix
             {
 
                 // The name column is chosen by the current language: an empty language uses Nome,
-                // "PT" uses NomePT and "EN" uses NomeEN.
+                // "PT" uses NomePT, "EN" uses NomeEN, "FR" uses NomeFR and "ES" uses NomeES.
                 if (Global.language == "")
                 {
                     picker.Items.Add(accoes[i].Nome);
@@ -487,6 +487,14 @@ namespace CyroTix
                 else if (Global.language == "EN")
                 {
                     picker.Items.Add(accoes[i].NomeEN);
+                }
+                else if (Global.language == "FR")
+                {
+                    picker.Items.Add(accoes[i].NomeFR);
+                }
+                else if (Global.language == "ES")
+                {
+                    picker.Items.Add(accoes[i].NomeES);
                 }
 
 

@@ -296,7 +296,7 @@ namespace CyroTix
         /// <summary>
         /// Inserts the placeholder first so that picker indices are offset by one from the cache
         /// list. The language setting picks which name column is shown: blank uses Nome, "PT" uses
-        /// NomePT, "EN" uses NomeEN.
+        /// NomePT, "EN" uses NomeEN, "FR" uses NomeFR, "ES" uses NomeES.
         /// </summary>
         public void AddAccoes(Picker picker)
 		{
@@ -312,6 +312,10 @@ namespace CyroTix
 				{ picker.Items.Add(accoes[i].NomePT); }
 				else if (Global.language == "EN")
 				{ picker.Items.Add(accoes[i].NomeEN); }
+				else if (Global.language == "FR")
+				{ picker.Items.Add(accoes[i].NomeFR); }
+				else if (Global.language == "ES")
+				{ picker.Items.Add(accoes[i].NomeES); }
 			}
 
 			// Starts on the placeholder, so the create check fails until a real type is chosen.

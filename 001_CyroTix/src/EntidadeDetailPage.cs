@@ -394,6 +394,8 @@ namespace CyroTix
                 if(editOrNot == "1"){
                     editing = true;
                 }
+                Global.accaoEntidade = idCliente;
+                Global.accaoImovel = "";
                 Navigation.PushAsync(new AccaoComercialListPage(editing));
 
             };

@@ -463,66 +463,29 @@ namespace CyroTix
 			loading.IsRunning = true;
 			loadingLayout.IsVisible = true;
 
-			// An empty string is sent for any level left unselected (SelectedIndex -1) or whose
-			// shown text matched no cached row.
+			// An empty string is sent for any level left unselected (SelectedIndex -1).
 			string pais = "";
 			string distrito = "";
 			string concelho = "";
 			string freguesia = "";
 
-			// These calls take no parent filter, so the name lookups below search every cached row
-			// at each level.
-			var paisList = Global.database.GetPaises();
-
-			var distritoList = Global.database.GetDistritos();
-
-			var concelhoList = Global.database.GetConcelhos();
-
-			var freguesiaList = Global.database.GetFreguesias();
-
-			// Codes are recovered by comparing each cached row's Nome with the text shown in the
-			// picker, not by using the selected object. If several rows share a name, the last
-			// match wins, because the loop does not stop at the first one.
+			// Each code is taken from the item selected in its picker.
 			if (paisP.SelectedIndex >= 0)
 			{
-				foreach (PaisCache p in paisList)
-				{
-					if (p.Nome == paisP.Items[paisP.SelectedIndex])
-					{
-						pais = p.PD;
-					}
-				}
+				pais = ((PaisCache)paisP.SelectedItem).PD;
 			}
 			if (distritoP.SelectedIndex >= 0)
 			{
-				foreach (DistritoCache d in distritoList)
-				{
-					if (d.Nome == distritoP.Items[distritoP.SelectedIndex])
-					{
-						distrito = d.DD;
-					}
-				}
+				distrito = ((DistritoCache)distritoP.SelectedItem).DD;
 			}
 
 			if(concelhoP.SelectedIndex >= 0)
 			{ 
-			foreach (ConcelhoCache c in concelhoList)
-			{
-				if (c.Nome == concelhoP.Items[concelhoP.SelectedIndex])
-				{
-					concelho = c.CC;
-				}
-			}
+				concelho = ((ConcelhoCache)concelhoP.SelectedItem).CC;
 			}
 			if(freguesiaP.SelectedIndex >= 0)
 			{ 
-			foreach (FreguesiaCache c in freguesiaList)
-			{
-				if (c.Nome == freguesiaP.Items[freguesiaP.SelectedIndex])
-				{
-					freguesia = c.FF;
-				}
-			}
+				freguesia = ((FreguesiaCache)freguesiaP.SelectedItem).FF;
 			}
 			// On success only the header title is refreshed from the name field. The other fields
 			// already show what was sent.

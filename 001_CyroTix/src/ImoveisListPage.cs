@@ -240,8 +240,8 @@ namespace CyroTix
             };
 
             Content = layout;
-            // Pins are added once, from the results available when the page is built. Pages loaded
-            // later while scrolling or after a refresh do not add pins.
+            // Pins are added from the results available when the page is built, and again by
+            // LoadItems for each page loaded later while scrolling or after a refresh.
             AddPinsToMap();
             PermissionsLocation();
             // Start in gallery mode. This repeats the state that the gallery button's Clicked
@@ -318,6 +318,7 @@ namespace CyroTix
                 // Reassign ItemsSource on every load. A List<T> raises no change notifications, so
                 // the view only sees the new items through this assignment.
                 listView.ItemsSource = Global.imoveis;
+                AddPinsToMap();
 
                 // The item template is chosen from the small-list button image, since that image
                 // is the only record of which view mode is selected. The image names here must
@@ -473,6 +474,7 @@ namespace CyroTix
         public async void AddPinsToMap()
         {
             map.CustomPins = new List<CustomPin>();
+            map.Pins.Clear();
 
             foreach (Imovel im in Global.imoveis)
             {

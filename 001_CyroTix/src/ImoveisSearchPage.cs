@@ -627,7 +627,7 @@ namespace CyroTix
 		{
 			tipoId = "";
 			ClearGrid();
-			objectivo.SelectedItem = 0;
+			objectivo.SelectedIndex = 0;
 			referencia.Text = "";
 			minpreco.Text = "";
 			maxpreco.Text = "";

@@ -38,6 +38,9 @@ namespace CyroTix
             longitude = longi;
             nome = nom;
             morada = mor;
+            // Ok stores the given position unless a point is tapped on the map.
+            latitudeEdit = lat ?? "";
+            longitudeEdit = longi ?? "";
 
             map = new ExtMap(canEdit) { };
 
@@ -71,8 +74,8 @@ namespace CyroTix
                     {
                         if (Global.thisImovel!= null) {                           
                             // Commas are turned into '.' so the stored strings parse under
-                            // invariant culture later. If no point was picked, the empty static
-                            // defaults are stored.
+                            // invariant culture later. If no point was picked, the position the
+                            // page was given is stored.
                             Global.thisImovel.Latitude = latitudeEdit.Replace(',', '.');
                             Global.thisImovel.Longitude = longitudeEdit.Replace(',', '.');
                         }                                                   

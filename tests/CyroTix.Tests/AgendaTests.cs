@@ -226,6 +226,14 @@ namespace CyroTix.Tests
             Assert.Contains("(AccaoComercialListPage)", Screen);
             Assert.Contains("Avaliação da moradia de Cascais", Screen);
             Assert.Contains("Avaliação do imóvel", Screen);
+            Send("back");
+            Tap("icon_acesso_imoveis");
+            Tap("row: Moradia T4 com piscina no Estoril");
+            Send("back");
+            Send("back");
+            Tap("icon_acoes_comerciai");
+            Assert.Contains("Avaliação da moradia de Cascais", Screen);
+            Assert.Contains("Avaliação do imóvel", Screen);
         }
     }
 }

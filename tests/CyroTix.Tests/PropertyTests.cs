@@ -78,6 +78,7 @@ namespace CyroTix.Tests
             Assert.Contains("map: 41.15,-8.61", s);
             Assert.Contains("pin: Apartamento T2 nas Avenidas Novas | Avenidas Novas, Lisboa", s);
             Assert.Contains("pin: Apartamento T1 para arrendar na Foz", s);
+            Assert.Contains("pin: Moradia T4 com piscina no Estoril", s);
             Assert.Contains("AT-1001", Tap("button: Galeria"));
         }
 

@@ -123,6 +123,15 @@ namespace CyroTix.Tests
             Assert.Contains("entry: 250000", Screen);
             Tap("icon_location.png");
             Assert.Contains("map: 38.7001,-9.4002", Screen);
+            // Ok with no point tapped keeps the property's own position.
+            Send("back");
+            Send("back");
+            Tap("row: Moradia T4 em Sintra");
+            Tap("icon_location.png");
+            Tap("toolbar: Ok");
+            Tap("button: Guardar");
+            var sintra = Store.R("imoveis").Single(x => S(x, "titulo") == "Moradia T4 em Sintra");
+            Assert.Equal(("38.7990", "-9.4420"), (S(sintra, "latitude"), S(sintra, "longitude")));
         }
 
         [Fact]
