@@ -125,7 +125,6 @@ namespace CyroTix
                         App.UserEmresa = empresa;
                         App.UserId = user;
                         App.UserPass = pass;
-                        await App.Current.SavePropertiesAsync();
                         return true;
                     }
                     return false;

@@ -121,16 +121,22 @@ namespace CyroTix.Host
             return i + 1;
         }
 
+        /// <summary>Quits the app: it goes to sleep as Android sends it when it leaves the screen, and Forms saves Application.Properties.</summary>
         public void Stop()
         {
             if (stopped) return;
             stopped = true;
+            int open = 0;
             loop.Invoke(() =>
             {
                 MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
                 MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
                 MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
+                open = loop.Operations;
+                Application.Current?.SendSleep();
             });
+            // Forms saves in an async void method, an operation of the main loop until the properties file is written.
+            for (var t = Stopwatch.StartNew(); loop.Operations > open && t.ElapsedMilliseconds < 5000;) Thread.Sleep(10);
             loop.Stop();
         }
 
@@ -139,18 +145,19 @@ namespace CyroTix.Host
             lock (log) log.AppendLine(line);
         }
 
-        // Idle: nothing queued on the main thread, no HTTP request in flight, and quiet for a moment;
-        // work the main thread still awaits (timers, async handlers) is waited for a little longer unless a dialog waits for the user.
+        // Idle: nothing queued on the main thread, no HTTP request in flight and no operation open, on two polls in a row.
+        // Work the main thread still awaits (an operation open: timers, async handlers) is waited for until quiet for 2 s, unless a dialog waits for the user.
         void WaitIdle()
         {
             var total = Stopwatch.StartNew();
             var quiet = Stopwatch.StartNew();
+            int idle = 0;
             while (total.ElapsedMilliseconds < 15000)
             {
                 Thread.Sleep(10);
-                if (loop.Pending > 0 || HttpWatch.InFlight > 0) { quiet.Restart(); continue; }
-                long q = quiet.ElapsedMilliseconds;
-                if (q >= 300 && (loop.Operations <= 0 || dialogs.Count > 0 || q >= 2000)) return;
+                if (loop.Pending > 0 || HttpWatch.InFlight > 0) { quiet.Restart(); idle = 0; continue; }
+                if (loop.Operations > 0 && dialogs.Count == 0 && quiet.ElapsedMilliseconds < 2000) { idle = 0; continue; }
+                if (++idle >= 2) return;
             }
         }
 

@@ -1,8 +1,7 @@
 // Stand-in for the Android main thread: one looper thread with its SynchronizationContext, and a watch on HTTP requests in flight.
 using System;
 using System.Collections.Concurrent;
-using System.Collections.Generic;
-using System.Diagnostics;
+using System.Diagnostics.Tracing;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 
@@ -73,30 +72,29 @@ namespace CyroTix.Host
         }
     }
 
-    sealed class HttpWatch : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+    // A request is in flight from HttpClient's RequestStart to its RequestStop telemetry event: that comes once the response
+    // is read, just before the awaiting code is posted back (the handler's diagnostic Stop comes earlier, at the response headers).
+    sealed class HttpWatch : EventListener
     {
         static int inFlight;
-        static IDisposable subscription;
+        static HttpWatch listener;
 
         public static int InFlight => Volatile.Read(ref inFlight);
 
         public static void Begin()
         {
-            if (subscription == null) subscription = DiagnosticListener.AllListeners.Subscribe(new HttpWatch());
+            if (listener == null) listener = new HttpWatch();
         }
 
-        public void OnNext(DiagnosticListener listener)
+        protected override void OnEventSourceCreated(EventSource source)
         {
-            if (listener.Name == "HttpHandlerDiagnosticListener") listener.Subscribe(this);
+            if (source.Name == "System.Net.Http") EnableEvents(source, EventLevel.Informational);
         }
 
-        public void OnNext(KeyValuePair<string, object> e)
+        protected override void OnEventWritten(EventWrittenEventArgs e)
         {
-            if (e.Key == "System.Net.Http.HttpRequestOut.Start") Interlocked.Increment(ref inFlight);
-            else if (e.Key == "System.Net.Http.HttpRequestOut.Stop") Interlocked.Decrement(ref inFlight);
+            if (e.EventName == "RequestStart") Interlocked.Increment(ref inFlight);
+            else if (e.EventName == "RequestStop") Interlocked.Decrement(ref inFlight);
         }
-
-        public void OnCompleted() { }
-        public void OnError(Exception error) { }
     }
 }

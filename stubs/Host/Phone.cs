@@ -25,6 +25,7 @@ namespace CyroTix.Host
         readonly SynchronizationContext main;
         readonly string picture;
         readonly double latitude, longitude;
+        int shots;
 
         public Phone(string filesDir, string picture, double latitude, double longitude, SynchronizationContext main, Action<string> show)
         {
@@ -72,10 +73,15 @@ namespace CyroTix.Host
             return Task.FromResult(new MediaFile(picture, () => File.OpenRead(picture)));
         }
 
+        // Each capture gets its own file, as a camera numbers its pictures: test.jpg becomes test_1.jpg, test_2.jpg...
         public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options)
         {
-            var path = Path.Combine(FilesDir, "Pictures", options?.Directory ?? "", options?.Name ?? "IMG.jpg");
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            var name = options?.Name ?? "IMG.jpg";
+            var dir = Path.Combine(FilesDir, "Pictures", options?.Directory ?? "");
+            Directory.CreateDirectory(dir);
+            string path;
+            do path = Path.Combine(dir, Path.GetFileNameWithoutExtension(name) + "_" + ++shots + Path.GetExtension(name));
+            while (File.Exists(path));
             File.Copy(picture, path, true);
             show("[device] camera: " + Path.GetFileName(path));
             return Task.FromResult(new MediaFile(path, () => File.OpenRead(path)));

@@ -263,7 +263,7 @@ public static class ServerApp
             var a = st.Find("angariadores", S(u, "idAngariador"));
             var r = new JsonObject
             {
-                ["login"] = "1", ["hash"] = st.NovaSessao(u), ["nome"] = S(a, "nome"), ["nomeAgencia"] = S(a, "agencia"),
+                ["login"] = "1", ["hash"] = Hash(u), ["nome"] = S(a, "nome"), ["nomeAgencia"] = S(a, "agencia"),
                 ["urlFoto"] = Abs(q, S(a, "foto")), ["versaoJALVIRO"] = S(st.Find("empresas", q["IdEmpresa"]), "versaoJALVIRO"),
                 ["nImoveis"] = st.R("imoveis").Count(i => S(i, "angariado") == "1" && L(i, "angariadores").Contains(S(u, "idAngariador"))).ToString()
             };

@@ -10,7 +10,6 @@ namespace CyroTix.Server;
 public class Store
 {
     public readonly JsonObject Db;
-    readonly Dictionary<string, string> sessoes = new(); // hash -> user id
     int proximo = 2000;
     public readonly Dictionary<string, byte[]> Ficheiros = new();
 
@@ -49,17 +48,12 @@ public class Store
         R("utilizadores").FirstOrDefault(u => S(u, "empresa") == empresa && string.Equals(S(u, "utilizador"), user, StringComparison.OrdinalIgnoreCase)
             && S(u, "activo") == "1" && string.Equals(Md5(S(u, "password")), md5, StringComparison.OrdinalIgnoreCase));
 
-    // A login hands out a new random hash; the user's previous one stops working.
-    public string NovaSessao(JsonObject u)
-    {
-        foreach (var k in sessoes.Where(p => p.Value == S(u, "id")).Select(p => p.Key).ToList()) sessoes.Remove(k);
-        var h = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
-        sessoes[h] = S(u, "id");
-        return h;
-    }
+    // A user's session hash comes from what the store holds for that user (company, id, login, password):
+    // each login hands out the same one, it holds across server restarts, and a change of password ends it.
+    public static string Hash(JsonObject u) => Md5(S(u, "empresa") + "|" + S(u, "id") + "|" + S(u, "utilizador") + "|" + S(u, "password"));
 
     public JsonObject? Sessao(string empresa, string hash) =>
-        hash != "" && sessoes.TryGetValue(hash, out var id) && Find("utilizadores", id) is JsonObject u && S(u, "empresa") == empresa ? u : null;
+        hash == "" ? null : R("utilizadores").FirstOrDefault(u => S(u, "empresa") == empresa && Hash(u) == hash);
 
     public static string Norm(string s)
     {

@@ -221,8 +221,8 @@ namespace CyroTix.Tests
             Tap("button: Divisões");
             Tap("row: Cozinha");
             Type("entry: [Área]", "11");
-            // Another login of the same user ends this session: the server refuses the app's hash.
-            lock (Store) Store.NovaSessao(Store.Find("utilizadores", "1"));
+            // The app's session hash goes stale: the server refuses it.
+            WebCalls.Hash = "0";
             var s = Tap("button: Guardar");
             Assert.Contains("(EditDivisaoPage)", s);
             Assert.Contains("-- alert: Erro", s);
