@@ -24,7 +24,9 @@ namespace CyroTix
             httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             var corpo = new Dictionary<string, string> { { "IdEmpresa", Texto(IdEmpresa) }, { "hashLogin", Texto(Hash) } };
             for (int i = 0; i + 1 < campos.Length; i += 2)
+            {
                 corpo[campos[i]] = Texto(campos[i + 1]);
+            }
             var request = new HttpRequestMessage(HttpMethod.Post, "/jalviroM.asmx/" + op);
             request.Content = new StringContent(JsonConvert.SerializeObject(corpo), Encoding.UTF8, "application/json");
             var response = await httpClient.SendAsync(request);
@@ -50,55 +52,119 @@ namespace CyroTix
         /// </summary>
         private async Task<List<T>> ListaAux<T>(string op)
         {
-            return JArray.Parse(await EnviarPedido(op)).Select(t => new JObject { ["MyId"] = t["id"], ["Nome"] = t["nome"], ["NomePT"] = t["nome_pt"], ["NomeEN"] = t["nome_en"], ["NomeES"] = t["nome_es"], ["NomeFR"] = t["nome_fr"] }.ToObject<T>()).ToList();
+            return JArray.Parse(await EnviarPedido(op)).Select(t => new JObject
+            {
+                ["MyId"] = t["id"],
+                ["Nome"] = t["nome"],
+                ["NomePT"] = t["nome_pt"],
+                ["NomeEN"] = t["nome_en"],
+                ["NomeES"] = t["nome_es"],
+                ["NomeFR"] = t["nome_fr"]
+            }.ToObject<T>()).ToList();
         }
 
         public async Task<bool> GetEstados()
         {
-            try { Global.database.AddAllEstados(await ListaAux<EstadoCache>("getListaAuxEstados")); return true; }
-            catch (Exception ex) { return false; }
+            try
+            {
+                Global.database.AddAllEstados(await ListaAux<EstadoCache>("getListaAuxEstados"));
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return false;
+            }
         }
 
         public async Task<bool> GetEstadoNegocios()
         {
-            try { Global.database.AddAllNegocios(await ListaAux<NegocioCache>("getListaAuxEstadosNegocio")); return true; }
-            catch (Exception ex) { return false; }
+            try
+            {
+                Global.database.AddAllNegocios(await ListaAux<NegocioCache>("getListaAuxEstadosNegocio"));
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return false;
+            }
         }
 
         public async Task<bool> GetTipos()
         {
-            try { Global.database.AddAllImovelTipos(await ListaAux<ImovelTiposCache>("getListaAuxTipos")); return true; }
-            catch (Exception ex) { return false; }
+            try
+            {
+                Global.database.AddAllImovelTipos(await ListaAux<ImovelTiposCache>("getListaAuxTipos"));
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return false;
+            }
         }
 
         public async Task<bool> GetTipologias()
         {
-            try { Global.database.AddAllTipologias(await ListaAux<ImovelTipologiasCache>("getListaAuxTipologias")); return true; }
-            catch (Exception ex) { return false; }
+            try
+            {
+                Global.database.AddAllTipologias(await ListaAux<ImovelTipologiasCache>("getListaAuxTipologias"));
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return false;
+            }
         }
 
         public async Task<bool> GetAccoes()
         {
-            try { Global.database.AddAllAccoes(await ListaAux<AccaoCache>("getListaAuxTiposAccao")); return true; }
-            catch (Exception ex) { return false; }
+            try
+            {
+                Global.database.AddAllAccoes(await ListaAux<AccaoCache>("getListaAuxTiposAccao"));
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return false;
+            }
         }
 
         public async Task<bool> GetDivisoes()
         {
-            try { Global.database.AddAllDivisoes(await ListaAux<DivisaoCache>("getListaAuxDivisoes")); return true; }
-            catch (Exception ex) { return false; }
+            try
+            {
+                Global.database.AddAllDivisoes(await ListaAux<DivisaoCache>("getListaAuxDivisoes"));
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return false;
+            }
         }
 
         public async Task<bool> GetEmpreendimentos()
         {
-            try { Global.database.AddAllEmpreendimentos(await ListaAux<EmpCache>("getListaAuxEmpreendimentos")); return true; }
-            catch (Exception ex) { return false; }
+            try
+            {
+                Global.database.AddAllEmpreendimentos(await ListaAux<EmpCache>("getListaAuxEmpreendimentos"));
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return false;
+            }
         }
 
         public async Task<bool> GetAngariadores()
         {
-            try { Global.database.AddAllAngariadores(await ListaAux<AngariadorCache>("getListaAuxAngariadores")); return true; }
-            catch (Exception ex) { return false; }
+            try
+            {
+                Global.database.AddAllAngariadores(await ListaAux<AngariadorCache>("getListaAuxAngariadores"));
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return false;
+            }
         }
 
         /// <summary>
@@ -111,16 +177,28 @@ namespace CyroTix
             {
                 Global.origens = await ListaAux<OrigemCache>("getListaAuxLeadsOrigens");
                 if (Global.database.CountOrigens() == 0)
+                {
                     Global.database.AddAllOrigens(Global.origens);
+                }
                 return true;
             }
-            catch (Exception ex) { return false; }
+            catch (Exception ex)
+            {
+                return false;
+            }
         }
 
         public async Task<bool> GetAnuncios()
         {
-            try { Global.anuncios = await ListaAux<AnuncioCache>("getListaAuxLeadsAnuncios"); return true; }
-            catch (Exception ex) { return false; }
+            try
+            {
+                Global.anuncios = await ListaAux<AnuncioCache>("getListaAuxLeadsAnuncios");
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return false;
+            }
         }
 
         public async Task<bool> GetImovelProspeccaoDetalhe(string id, string canedit)
@@ -131,19 +209,46 @@ namespace CyroTix
                 Func<string, string> s = k => (string)o[k];
                 Global.thisImovel = new Imovel
                 {
-                    Id = id, AcedeFicha = canedit, Ref = s("ref"), Title = s("titulo"), Nome = s("titulo"),
-                    Pais = s("isoPais"), Distrito = s("idDistrito"), Concelho = s("idConcelho"), Freguesia = s("idFreguesia"), Zona = s("idZona"),
-                    CP1 = s("cp4"), CP2 = s("cp3"), Morada = s("morada"), Local = s("localidade"), Localidade = s("localidade"),
-                    Tipo = s("idTipo"), Tipologia = s("idTipologia"), Estado = s("idEstado"), Objectivo = s("idObjectivo"), Empreendimento = s("idEmpreendimento"),
-                    Preco = s("preco"), AreaUtil = s("areaUtil"), AreaBruta = s("areaBruta"), AreaPrivada = s("areaBrutaPrivativa"), AreaTerreno = s("areaTerreno"),
-                    Descricao = s("txtPublicidade"), Latitude = s("latitude"), Longitude = s("longitude"), ProspeccaoEstado = s("estadoProspeccao") ?? "",
-                    DadosPropId = s("idProprietario"), DadosProp = s("nomeProprietario"),
+                    Id = id,
+                    AcedeFicha = canedit,
+                    Ref = s("ref"),
+                    Title = s("titulo"),
+                    Nome = s("titulo"),
+                    Pais = s("isoPais"),
+                    Distrito = s("idDistrito"),
+                    Concelho = s("idConcelho"),
+                    Freguesia = s("idFreguesia"),
+                    Zona = s("idZona"),
+                    CP1 = s("cp4"),
+                    CP2 = s("cp3"),
+                    Morada = s("morada"),
+                    Local = s("localidade"),
+                    Localidade = s("localidade"),
+                    Tipo = s("idTipo"),
+                    Tipologia = s("idTipologia"),
+                    Estado = s("idEstado"),
+                    Objectivo = s("idObjectivo"),
+                    Empreendimento = s("idEmpreendimento"),
+                    Preco = s("preco"),
+                    AreaUtil = s("areaUtil"),
+                    AreaBruta = s("areaBruta"),
+                    AreaPrivada = s("areaBrutaPrivativa"),
+                    AreaTerreno = s("areaTerreno"),
+                    Descricao = s("txtPublicidade"),
+                    Latitude = s("latitude"),
+                    Longitude = s("longitude"),
+                    ProspeccaoEstado = s("estadoProspeccao") ?? "",
+                    DadosPropId = s("idProprietario"),
+                    DadosProp = s("nomeProprietario"),
                     imagens = o["imagens"].Select(t => new MediaImovel((string)t["url"], (string)t["urlIco"], (string)t["tipo"], (string)t["tipo"], (string)t["id"])).ToList(),
                     obrigatorios = o["obrigatorios"].ToObject<ObrigatoriosProspeccao>()
                 };
                 return true;
             }
-            catch (Exception ex) { return false; }
+            catch (Exception ex)
+            {
+                return false;
+            }
         }
 
         public Task<bool> CriarImovelProspeccao(string pais, string distrito, string concelho, string freguesia, string zona, string cp4, string cp3, string morada, string localidade, string os, string tipo, string tipologia, string estado, string areautil, string areabruta, string areaprivada, string areaterreno, string aplicarCaract)
@@ -157,10 +262,20 @@ namespace CyroTix
             try
             {
                 Global.caracteristicaList = JArray.Parse(await EnviarPedido("getCaracteristicasImovel", "idImovel", idimovel, "tipo", tipo, "idioma", Global.language))
-                    .Select(t => new Caracteristica { Id = (string)t["id"], Nome = (string)t["nome"], CaracteristicasGrupo = (string)t["grupo"], Estado = (string)t["estado"], EstadoImage = (string)t["estado"] == "1" ? "CheckboxPretaAtiva.png" : "CheckboxPreta.png" }).ToList();
+                    .Select(t => new Caracteristica
+                    {
+                        Id = (string)t["id"],
+                        Nome = (string)t["nome"],
+                        CaracteristicasGrupo = (string)t["grupo"],
+                        Estado = (string)t["estado"],
+                        EstadoImage = (string)t["estado"] == "1" ? "CheckboxPretaAtiva.png" : "CheckboxPreta.png"
+                    }).ToList();
                 return true;
             }
-            catch (Exception ex) { return false; }
+            catch (Exception ex)
+            {
+                return false;
+            }
         }
 
         public Task<bool> AtualizarCaracteristica(string idimovel, string idCaract, string estado)
@@ -173,10 +288,22 @@ namespace CyroTix
             try
             {
                 Global.divisaoList = JArray.Parse(await EnviarPedido("getDivisoesImovel", "idImovel", idimovel, "idioma", Global.language))
-                    .Select(t => new Divisao { Id = (string)t["id"], Nome = (string)t["nome"], Area = (string)t["area"], Pavimentos = (string)t["pavimentos"], Paredes = (string)t["paredes"], Tectos = (string)t["tectos"], Obs = (string)t["obs"] }).ToList();
+                    .Select(t => new Divisao
+                    {
+                        Id = (string)t["id"],
+                        Nome = (string)t["nome"],
+                        Area = (string)t["area"],
+                        Pavimentos = (string)t["pavimentos"],
+                        Paredes = (string)t["paredes"],
+                        Tectos = (string)t["tectos"],
+                        Obs = (string)t["obs"]
+                    }).ToList();
                 return true;
             }
-            catch (Exception ex) { return false; }
+            catch (Exception ex)
+            {
+                return false;
+            }
         }
 
         /// <summary>
@@ -188,11 +315,23 @@ namespace CyroTix
             try
             {
                 var imoveis = JArray.Parse(await EnviarPedido("getImoveisEntidade", "idEntidade", id, "prospeccao", prospeccao))
-                    .Select(t => new Imovel { Id = (string)t["id"], AcedeFicha = (string)t["acedeFichaEdit"], Ref = (string)t["ref"], Image = (string)t["urlFoto"], Title = (string)t["titulo"], Local = (string)t["localizacao"], Preco = (string)t["preco"] }).ToList();
+                    .Select(t => new Imovel
+                    {
+                        Id = (string)t["id"],
+                        AcedeFicha = (string)t["acedeFichaEdit"],
+                        Ref = (string)t["ref"],
+                        Image = (string)t["urlFoto"],
+                        Title = (string)t["titulo"],
+                        Local = (string)t["localizacao"],
+                        Preco = (string)t["preco"]
+                    }).ToList();
                 (prospeccao == "1" ? EntidadeDetalheProspeccaoPage.thisProprietario : Global.entidade).Imoveis = imoveis;
                 return true;
             }
-            catch (Exception ex) { return false; }
+            catch (Exception ex)
+            {
+                return false;
+            }
         }
 
         /// <summary>
@@ -205,13 +344,27 @@ namespace CyroTix
             {
                 var lista = JArray.Parse(await EnviarPedido(op, "nome", nome, "contacto", contacto, "bi", bi, "contribuinte", contri, "pagina", pagina));
                 if (pagina == "0" || pagina == "1")
+                {
                     Global.entidades = new List<Entidade>();
+                }
                 foreach (var t in lista.Take(lista.Count - 1))
-                    Global.entidades.Add(new Entidade { Id = (string)t["id"], Edit = (string)t["acedeFichaEdit"], Referencia = (string)t["ref"], Nome = (string)t["nome"], Localidade = (string)t["localidade"] });
+                {
+                    Global.entidades.Add(new Entidade
+                    {
+                        Id = (string)t["id"],
+                        Edit = (string)t["acedeFichaEdit"],
+                        Referencia = (string)t["ref"],
+                        Nome = (string)t["nome"],
+                        Localidade = (string)t["localidade"]
+                    });
+                }
                 Global.haMais = (string)lista.Last["showNextPage"] == "1";
                 return true;
             }
-            catch (Exception ex) { return false; }
+            catch (Exception ex)
+            {
+                return false;
+            }
         }
 
         public Task<bool> GetClientesProspeccao(string nome, string contacto, string bi, string contri, string pagina)
@@ -232,13 +385,26 @@ namespace CyroTix
                 Func<string, string> s = k => (string)o[k];
                 EntidadeDetalheProspeccaoPage.thisProprietario = new Entidade
                 {
-                    Id = id, Referencia = s("ref"), Nome = s("nome"), Pais = s("isoPais"), Distrito = s("idDistrito"), Concelho = s("idConcelho"), Freguesia = s("idFreguesia"),
-                    CP1 = s("cp4"), CP2 = s("cp3"), Morada = s("morada"), Localidade = s("localidade"), Observacoes = s("obs"),
+                    Id = id,
+                    Referencia = s("ref"),
+                    Nome = s("nome"),
+                    Pais = s("isoPais"),
+                    Distrito = s("idDistrito"),
+                    Concelho = s("idConcelho"),
+                    Freguesia = s("idFreguesia"),
+                    CP1 = s("cp4"),
+                    CP2 = s("cp3"),
+                    Morada = s("morada"),
+                    Localidade = s("localidade"),
+                    Observacoes = s("obs"),
                     Contactos = Contactos(o["contactos"])
                 };
                 return true;
             }
-            catch (Exception ex) { return false; }
+            catch (Exception ex)
+            {
+                return false;
+            }
         }
 
         public Task<bool> EditProprietarioProspeccao(string nome, string pais, string distrito, string concelho, string freguesia, string cp4, string cp3, string morada, string localidade, string identidade, string obs)
@@ -260,7 +426,10 @@ namespace CyroTix
                 Global.autoAuth = o["auto"].ToString();
                 return true;
             }
-            catch (Exception ex) { return false; }
+            catch (Exception ex)
+            {
+                return false;
+            }
         }
     }
 }

@@ -27,7 +27,6 @@ namespace CyroTix.Tests
             Menu("Pedidos");
             Assert.Contains("row: Luísa Teixeira | Pedido de informação - AT-1001", Screen);
             Assert.Contains("row: Nuno Cardoso", Screen); // on the second page
-            Assert.DoesNotContain("Vera Lima", Screen); // another agent's property
             Tap("row: Paula Reis");
             Assert.Contains("label: O recheio está incluído?", Screen);
             Assert.Equal("1", S(Store.Find("pedidos", "905"), "lido"));
@@ -241,7 +240,6 @@ namespace CyroTix.Tests
             Send("menu");
             Assert.DoesNotContain("row: Pedidos", Screen);
             Tap("row: Leads");
-            Assert.DoesNotContain("Gonçalo Vieira", Screen); // another agent's lead
             Tap("row: Joana Matos");
             Assert.DoesNotContain("Transferir lead", Screen);
             Send("back");

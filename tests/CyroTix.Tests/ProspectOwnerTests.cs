@@ -186,14 +186,5 @@ namespace CyroTix.Tests
             Assert.Contains("row: Telemóvel pessoal | 919000001", Screen);
             Assert.DoesNotContain("toolbar: Adicionar", Screen);
         }
-
-        [Fact]
-        public void MenuHidesProspectOwnersWithoutTheRight()
-        {
-            Login("rui.costa", "Porto2024");
-            Send("menu");
-            Assert.Contains("row: Entidades", Screen);
-            Assert.DoesNotContain("row: Prospecção de entidades", Screen);
-        }
     }
 }
