@@ -118,6 +118,14 @@ public static class ServerApp
 
     static JsonArray Arr(IEnumerable<JsonObject> rows) => new(rows.Select(r => (JsonNode)r).ToArray());
 
+    // Puts the id in the row's id list when tem, takes it out otherwise.
+    static void Marca(JsonObject r, string lista, string id, bool tem)
+    {
+        var l = L(r, lista).Where(x => x != id).ToList();
+        if (tem) l.Add(id);
+        r[lista] = new JsonArray(l.Select(x => (JsonNode)x).ToArray());
+    }
+
     // Paged list: one page of records, then the {"showNextPage":"0|1"} marker.
     static JsonArray Pagina(IEnumerable<JsonObject> rows, string pagina, int tamanho = Tamanho)
     {
@@ -672,9 +680,7 @@ public static class ServerApp
         ops["setCaracteristicaImovel"] = q =>
         {
             if (st.Find("imoveis", q["idImovel"]) is not JsonObject i || st.Find("caracteristicas", q["idCaracteristica"]) == null) return "false";
-            var l = L(i, "caracteristicas").Where(c => c != q["idCaracteristica"]).ToList();
-            if (q["estado"] == "1") l.Add(q["idCaracteristica"]);
-            i["caracteristicas"] = new JsonArray(l.Select(c => (JsonNode)c).ToArray());
+            Marca(i, "caracteristicas", q["idCaracteristica"], q["estado"] == "1");
             return "true";
         };
         ops["getDivisoesImovel"] = q => Arr((st.Find("imoveis", q["idImovel"])?["divisoes"] as JsonArray ?? new()).OfType<JsonObject>().Select(d => new JsonObject
@@ -704,9 +710,7 @@ public static class ServerApp
         ops["setEditAngariadoresImovel"] = q =>
         {
             if (st.Find("imoveis", q["idImovel"]) is not JsonObject i || st.Find("angariadores", q["idAngariador"]) == null) return "false";
-            var l = L(i, "angariadores").Where(a => a != q["idAngariador"]).ToList();
-            if (q["flgAcao"] == "1") l.Add(q["idAngariador"]);
-            i["angariadores"] = new JsonArray(l.Select(a => (JsonNode)a).ToArray());
+            Marca(i, "angariadores", q["idAngariador"], q["flgAcao"] == "1");
             return "true";
         };
         ops["setEditImagem"] = q =>
