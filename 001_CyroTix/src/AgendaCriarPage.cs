@@ -69,9 +69,10 @@ namespace CyroTix
             horaini.Unfocused += (object sender, FocusEventArgs e) => {
                 // If the start time is moved past the end time, the end is pushed to one minute
                 // after the start. For example, a start of 09:30 with an end of 08:00 becomes an
-                // end of 09:31.
+                // end of 09:31. From 23:59 on there is no later minute in the day, so the end
+                // takes the start time.
                 if(horaini.Time > horafim.Time){
-                    horafim.Time = horaini.Time.Add(new TimeSpan(0, 1, 0));
+                    horafim.Time = horaini.Time < new TimeSpan(23, 59, 0) ? horaini.Time.Add(new TimeSpan(0, 1, 0)) : horaini.Time;
                 }
             };
             horafim = new TimePicker
@@ -86,8 +87,8 @@ namespace CyroTix
                 {
                     // The mirror rule for the end picker: an end earlier than the start pulls the
                     // start to one minute before it. For example, an end of 07:00 gives a start of
-                    // 06:59.
-                    horaini.Time = horafim.Time.Subtract(new TimeSpan(0, 1, 0));
+                    // 06:59. An end before 00:01 has no earlier minute, so the start takes the end time.
+                    horaini.Time = horafim.Time >= new TimeSpan(0, 1, 0) ? horafim.Time.Subtract(new TimeSpan(0, 1, 0)) : horafim.Time;
                 }
             };
 
@@ -213,6 +214,8 @@ namespace CyroTix
 
             button.Clicked += (object sender, EventArgs e) =>
             {
+                loadingLayout.IsVisible = true;
+                loading.IsRunning = true;
                 CriarEvento();
             };
 

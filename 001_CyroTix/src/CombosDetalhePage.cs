@@ -201,11 +201,9 @@ namespace CyroTix
 			loadingLayout.IsVisible = true;
 			loading.IsRunning = true;
 			Content = relativeContent;
-			loading.IsRunning = false;
-			loadingLayout.IsVisible = false;
 
 			// Started without await. The fields below are filled in whenever the web call
-			// completes.
+			// completes; the overlay stays up until then.
 			GetCombosDetalhe(id);
 
 		}

@@ -51,21 +51,23 @@ namespace CyroTix
 			horaini = new TimePicker { HorizontalOptions = LayoutOptions.FillAndExpand, HeightRequest = 50, Time = DateTime.Now.TimeOfDay };
 			// Keeps the start time before the end time. If the start moves past the end, the end
 			// is pushed to one minute after it. For example, start 10:00 and end 09:30 become
-			// 10:00 to 10:01, and the time field shows "1". horafim is assigned further down, but
+			// 10:00 to 10:01, and the time field shows "1". From 23:59 on there is no later minute
+			// in the day, so the end takes the start time. horafim is assigned further down, but
 			// it exists before this handler can run.
 			horaini.Unfocused += (object sender, FocusEventArgs e) => {
 				{
 					if (horaini.Time > horafim.Time)
-					{ horafim.Time = horaini.Time.Add(new TimeSpan(0,1,0)); }
+					{ horafim.Time = horaini.Time < new TimeSpan(23, 59, 0) ? horaini.Time.Add(new TimeSpan(0, 1, 0)) : horaini.Time; }
 					// Duration in whole minutes. Convert.ToInt32 rounds the TotalMinutes value.
 					tempo.Text = Convert.ToInt32(horafim.Time.Subtract(horaini.Time).TotalMinutes).ToString();
 				}
 			};
 
-			horafim = new TimePicker { HorizontalOptions = LayoutOptions.FillAndExpand, HeightRequest = 50, Time = DateTime.Now.TimeOfDay.Add(new TimeSpan(0, 1, 0)) };
+			horafim = new TimePicker { HorizontalOptions = LayoutOptions.FillAndExpand, HeightRequest = 50, Time = horaini.Time < new TimeSpan(23, 59, 0) ? horaini.Time.Add(new TimeSpan(0, 1, 0)) : horaini.Time };
 			// Mirror of the start-time rule: an end before the start pulls the start back to one
-			// minute earlier, then the duration is recomputed.
-			horafim.Unfocused += (object sender, FocusEventArgs e) => { if (horaini.Time > horafim.Time) { horaini.Time = horafim.Time.Subtract(new TimeSpan(0, 1, 0)); }; tempo.Text = Convert.ToInt32(horafim.Time.Subtract(horaini.Time).TotalMinutes).ToString(); };
+			// minute earlier (or to the end time itself before 00:01), then the duration is
+			// recomputed.
+			horafim.Unfocused += (object sender, FocusEventArgs e) => { if (horaini.Time > horafim.Time) { horaini.Time = horafim.Time >= new TimeSpan(0, 1, 0) ? horafim.Time.Subtract(new TimeSpan(0, 1, 0)) : horafim.Time; }; tempo.Text = Convert.ToInt32(horafim.Time.Subtract(horaini.Time).TotalMinutes).ToString(); };
 
 			descricao = new Editor { HorizontalOptions = LayoutOptions.FillAndExpand, HeightRequest = 150 };
 
@@ -115,7 +117,7 @@ namespace CyroTix
 				// Index 0 is the placeholder, so an action type and a non-blank subject are both
 				// required before sending.
 				if (tipoAccaoPicker.SelectedIndex > 0 && !string.IsNullOrWhiteSpace(assunto.Text))
-				{ CriarAccao(); }
+				{ loadingLayout.IsVisible = true; loading.IsRunning = true; CriarAccao(); }
 				else { DisplayAlert(AppResources.TituloErroAlerta, AppResources.CorpoFaltaCamposObrigatoriosAlerta, "Ok"); };
 			};
 

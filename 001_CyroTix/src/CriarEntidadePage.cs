@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 
 namespace CyroTix
@@ -547,7 +548,7 @@ namespace CyroTix
 			loading.IsRunning = false;
 		}
 
-		public async void CriarEntidade()
+		public async Task CriarEntidade()
 		{
 			await Global.CheckLogged();
 
@@ -654,12 +655,12 @@ namespace CyroTix
 			if (await webcalls.getEntidadeExiste(tipocriar, nome.Text, telefone.Text, telem.Text, email.Text))
 			{
 				if (Global.jaExisteEnt == "0")
-					CriarEntidade();
+					await CriarEntidade();
 				else
 				{
 					if (await DisplayAlert(AppResources.TituloAvisoAlerta, AppResources.CorpoClienteExistenteAlerta, AppResources.RespostaPositiva, AppResources.RespostaNegativa))
 					{
-						CriarEntidade();
+						await CriarEntidade();
 					}
 				}
 			}

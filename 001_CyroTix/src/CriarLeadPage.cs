@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using XFShapeView;
 using Xamarin.Forms;
 
@@ -422,6 +423,7 @@ namespace CyroTix
                 searchButton.BackgroundColor = Color.FromRgb(250, 250, 250);
                 proprietario.Text = AppResources.PesquisarCliente;
                 Global.accaoEntidade = "";
+                Global.proprietId = null;
             };
 
             var addSearchBlock = new StackLayout
@@ -516,8 +518,10 @@ namespace CyroTix
                     else
                     {
                         // An existing contact is linked, so no new-contact id applies. The overlay
-                        // is not shown on this path, but CriarLead hides it at its end anyway.
-                        CriarLead("");
+                        // is shown here too, and CriarLead hides it at its end.
+                        this.loadingLayout.IsVisible = true;
+                        this.loading.IsRunning = true;
+                        await CriarLead("");
                     }
                 }
 
@@ -762,13 +766,13 @@ namespace CyroTix
                 if (Global.jaExisteEnt == "0")
                 {
 
-                    CriarLead("");
+                    await CriarLead("");
                 }
                 else
                 {
                     if (await DisplayAlert(AppResources.TituloAvisoAlerta, AppResources.CorpoClienteExistenteAlerta, AppResources.RespostaPositiva, AppResources.RespostaNegativa) == true)
                     {
-                        CriarLead(Global.jaExisteEnt);
+                        await CriarLead(Global.jaExisteEnt);
                     }
 
 
@@ -785,7 +789,7 @@ namespace CyroTix
         }
 
         //CRIAR LEAD
-        public async void CriarLead(string existeid)
+        public async Task CriarLead(string existeid)
         {
 
             await Global.CheckLogged();

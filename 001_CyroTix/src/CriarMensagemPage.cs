@@ -136,6 +136,8 @@ namespace CyroTix
             };
             enviar_mensagem.Clicked += (sender, e) =>
             {
+                loadingLayout.IsVisible = true;
+                loading.IsRunning = true;
                 CriarMensagem();
             };
 

@@ -148,6 +148,8 @@ namespace CyroTix
                 // automatic reference also blocks submission.
                 if (!string.IsNullOrWhiteSpace(referEntry.Text))
                 {
+                    loadingLayout.IsVisible = true;
+                    loading.IsRunning = true;
                     FinalizarAngariacao();
                 }
                 else
@@ -245,8 +247,9 @@ namespace CyroTix
         }
 
         /// <summary>
-        /// async void: the click handler returns before the server replies. A false result from
-        /// setAngariacao is reported as a connection error.
+        /// async void: the click handler returns before the server replies, with the overlay
+        /// shown until this ends. A false result from setAngariacao is reported as a connection
+        /// error.
         /// </summary>
         public async void FinalizarAngariacao()
         {
@@ -302,6 +305,8 @@ namespace CyroTix
             {
                 DisplayAlert(AppResources.TituloErroAlerta, AppResources.CorpoErroLigacaoServidorAlerta, "Ok");
             }
+            loadingLayout.IsVisible = false;
+            loading.IsRunning = false;
         }
 
         public async void GetNewRef()

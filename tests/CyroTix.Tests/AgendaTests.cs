@@ -184,6 +184,20 @@ namespace CyroTix.Tests
         }
 
         [Fact]
+        public void AppointmentTimesStayWithinTheDay()
+        {
+            Login();
+            Menu("Agenda");
+            Tap("toolbar: Adicionar");
+            Apos("label: Hora de início", "time", "23:59");
+            Assert.DoesNotContain("[error]", Screen);
+            Assert.DoesNotContain("time: 08:00", Screen); // the end follows the start
+            Apos("label: Hora de fim", "time", "0:00");
+            Assert.DoesNotContain("[error]", Screen);
+            Assert.DoesNotContain("time: 23:59", Screen); // the start follows the end
+        }
+
+        [Fact]
         public void RecordingAnActionNeedsItsTypeAndSubject()
         {
             var assunto = Unico("Sem tipo");

@@ -154,6 +154,30 @@ namespace CyroTix.Tests
         }
 
         [Fact]
+        public void LeadAddModeDropsAPickedContact()
+        {
+            Login();
+            NewLead();
+            Tap("tap: Pesquisar cliente");
+            Type("search", "Marta");
+            Send("done " + N("search"));
+            Tap("row: Marta Sousa");
+            Tap("AdicionarCliente");
+            Tap("tap: Pesquisar imóvel");
+            Type("search", "Campo de Ourique");
+            Send("done " + N("search"));
+            Tap("row: Apartamento T2 em Campo de Ourique");
+            Type("[Nome*]", "Joao P");
+            Type("[Telefone]", "912 345 678");
+            Send("toggle " + Nth("switch: off", 2));
+            Type("editor", "Obs modo novo");
+            int antes = Store.R("leads").Count();
+            Assert.Contains("Já existe um cliente com estes dados.", Tap("button: Enviar"));
+            Tap("Não");
+            Assert.Equal(antes, Store.R("leads").Count());
+        }
+
+        [Fact]
         public void MessageOpensMarkedReadAndLinksContactAndProperty()
         {
             Unread("mensagens", "1002");
