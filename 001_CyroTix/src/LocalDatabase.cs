@@ -535,23 +535,28 @@ namespace CyroTix
 			string permtot, string permlead, string menuimo, string menucli, string menuprop, string menuprom, string menuprosp, 
 			string menuagend, string menupedido, string menuleads, string menuCombos, string language, string versaoximo)
         {
-            // The clear must come before the insert. Without it, Last in GetVendorCache could
-            // return an older session's row.
-            DeleteAllVendorCaches();
-            // Removes a row whose primary key is 0, if any. When no such row exists this does
-            // nothing.
-            DeleteVendorCache();
-            var d = new VendorCache()
-            { 
-                Nome=nome, NomeAgencia=nomeAgencia, Hash=hash, IdVendor=id, Foto=foto, NImoveis=nImoveis, 
-                PermissaoCliente=permcli, PermissaoProprietario=permprop, PermissaoPromotor=permprom,
-                PermissaoProspeccao=permprosp, PermissaoImovel=permimo, PermissaoGrafico=permgraf,
-				PermissaoTotalizador=permtot,
-                MenuImo=menuimo, MenuCli=menucli, MenuProp=menuprop, MenuProm=menuprom, MenuProsp=menuprosp, 
-                MenuAgenda=menuagend, MenuPedido=menupedido, MenuLeads=menuleads,
-                MenuCombos=menuCombos, Language=language, VersaoJALVIRO=versaoximo, PermissaoLead=permlead
-            };
-			_connection.Insert(d);
+            // One lock over the clear and the insert, so no reader sees the table empty or with
+            // two rows in between.
+            lock (locker)
+            {
+                // The clear must come before the insert. Without it, Last in GetVendorCache could
+                // return an older session's row.
+                DeleteAllVendorCaches();
+                // Removes a row whose primary key is 0, if any. When no such row exists this does
+                // nothing.
+                DeleteVendorCache();
+                var d = new VendorCache()
+                { 
+                    Nome=nome, NomeAgencia=nomeAgencia, Hash=hash, IdVendor=id, Foto=foto, NImoveis=nImoveis, 
+                    PermissaoCliente=permcli, PermissaoProprietario=permprop, PermissaoPromotor=permprom,
+                    PermissaoProspeccao=permprosp, PermissaoImovel=permimo, PermissaoGrafico=permgraf,
+					PermissaoTotalizador=permtot,
+                    MenuImo=menuimo, MenuCli=menucli, MenuProp=menuprop, MenuProm=menuprom, MenuProsp=menuprosp, 
+                    MenuAgenda=menuagend, MenuPedido=menupedido, MenuLeads=menuleads,
+                    MenuCombos=menuCombos, Language=language, VersaoJALVIRO=versaoximo, PermissaoLead=permlead
+                };
+				_connection.Insert(d);
+            }
         }
 
         /// <summary>
@@ -686,11 +691,11 @@ namespace CyroTix
         /// </summary>
         public void AddAllPaises(List<PaisCache> f)
         {
-            // This clear happens before the lock is taken, so another locked writer can interleave
-            // between the delete and the insert.
-            _connection.DeleteAll<PaisCache>();
+            // The clear and the insert run under the same lock, so another writer cannot
+            // interleave between them.
             lock (locker)
             {
+                _connection.DeleteAll<PaisCache>();
                 var prod = f;
                 // The second argument runs the whole insert in one transaction. If one row fails,
                 // none of the list is kept.
@@ -729,9 +734,9 @@ namespace CyroTix
 
         public void AddAllDistritos(List<DistritoCache> f)
         {
-            _connection.DeleteAll<DistritoCache>();
             lock (locker)
             {
+                _connection.DeleteAll<DistritoCache>();
                 var prod = f;
                 _connection.InsertAll(prod,true);
             }

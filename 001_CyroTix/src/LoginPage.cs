@@ -21,7 +21,7 @@ namespace CyroTix
         Button login, esqueceu;
         WebCalls webcalls;
         /// <summary>
-        /// Starts false. GetStuff only ever sets it to false, and it is read nowhere in this class.
+        /// Set true when GetStuff starts and false by any list that fails to load; GetStuff returns it.
         /// </summary>
         bool isItReady;
         Picker languagePicker;
@@ -462,9 +462,14 @@ namespace CyroTix
             if (resultcalls)
             {
                 // GetStuff runs before the session is saved. On an app version change it drops and
-                // recreates all tables, which would wipe a vendor row written earlier. Its result
-                // is always true and is not checked.
+                // recreates all tables, which would wipe a vendor row written earlier. When a list
+                // fails to load, the session is not saved and the user can sign in again.
                 bool stuff = await GetStuff();
+                if (!stuff)
+                {
+                    DisplayAlert(AppResources.TituloErroAlerta, AppResources.CorpoErroLigacaoServidorAlerta, "Ok");
+                    return;
+                }
                 Global.database.AddEmpresa(new EmpresaCache { Valor = empresa.Text });
                 // Persists the session and permissions that OnAppearing later restores. The
                 // argument order must match AddVendorCache's parameter list, and several of these
@@ -489,6 +494,7 @@ namespace CyroTix
         /// </summary>
         public async Task<bool> GetStuff()
         {
+            isItReady = true;
             try
             {
                 VersionCache versioncache;
@@ -667,7 +673,7 @@ namespace CyroTix
             }
             catch (Exception)
             {
-
+                isItReady = false;
             }
             // This text is set just before the overlay is hidden, so it is only visible for a
             // moment.
@@ -675,8 +681,8 @@ namespace CyroTix
 
             loadingLayout.IsVisible = false;
             loading.IsRunning = false;
-            // Always true, whether or not the downloads succeeded.
-            return true;
+            // False when a download or the database reset failed.
+            return isItReady;
             
         }
     

@@ -31,7 +31,7 @@ namespace CyroTix
         {
             try
             {
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
                 httpClient.Timeout = TimeSpan.FromSeconds(30);
                 httpClient.BaseAddress = new Uri(genericurl);
 
@@ -39,7 +39,7 @@ namespace CyroTix
                     new MediaTypeWithQualityHeaderValue("application/json"));
     
 
-                HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, "/jalviroM.asmx/setEditDivisoes");
+                using HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, "/jalviroM.asmx/setEditDivisoes");
                 // Every key is always sent. Texto turns null arguments into empty strings instead
                 // of dropping the key.
                 request.Content = new StringContent(JsonConvert.SerializeObject(new Dictionary<string, string>
@@ -58,7 +58,7 @@ namespace CyroTix
 
                 httpClient.DefaultRequestHeaders.Add(@"Accept", "application/json");
 
-                var response = await httpClient.SendAsync(request);
+                using var response = await httpClient.SendAsync(request);
 
                 string x = await response.Content.ReadAsStringAsync();
 
@@ -97,14 +97,14 @@ namespace CyroTix
         {
             try
             {
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
                 httpClient.Timeout = TimeSpan.FromSeconds(30);
                 httpClient.BaseAddress = new Uri(genericurl);
 
                 httpClient.DefaultRequestHeaders.Accept.Add(
                     new MediaTypeWithQualityHeaderValue("application/json"));
 
-                HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, "/jalviroM.asmx/getEditAngariadoresImovel");
+                using HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, "/jalviroM.asmx/getEditAngariadoresImovel");
                 request.Content = new StringContent(JsonConvert.SerializeObject(new Dictionary<string, string>
                 {
                     { "IdEmpresa", Texto(WebCalls.IdEmpresa) },
@@ -114,7 +114,7 @@ namespace CyroTix
 
                 httpClient.DefaultRequestHeaders.Add(@"Accept", "application/json");
 
-                var response = await httpClient.SendAsync(request);
+                using var response = await httpClient.SendAsync(request);
 
                 string x = await response.Content.ReadAsStringAsync();
 
@@ -185,14 +185,14 @@ namespace CyroTix
         {
             try
             {
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
                 httpClient.Timeout = TimeSpan.FromSeconds(30);
                 httpClient.BaseAddress = new Uri(genericurl);
 
                 httpClient.DefaultRequestHeaders.Accept.Add(
                     new MediaTypeWithQualityHeaderValue("application/json"));
 
-                HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, "/jalviroM.asmx/setEditAngariadoresImovel");
+                using HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, "/jalviroM.asmx/setEditAngariadoresImovel");
                 request.Content = new StringContent(JsonConvert.SerializeObject(new Dictionary<string, string>
                 {
                     { "IdEmpresa", Texto(WebCalls.IdEmpresa) },
@@ -204,7 +204,7 @@ namespace CyroTix
 
                 httpClient.DefaultRequestHeaders.Add(@"Accept", "application/json");
 
-                var response = await httpClient.SendAsync(request);
+                using var response = await httpClient.SendAsync(request);
 
                 string x = await response.Content.ReadAsStringAsync();
 
@@ -231,14 +231,14 @@ namespace CyroTix
 
 
         /// <summary>
-        /// Uploads one photo as Base64 inside the JSON body. The result rule differs from the
-        /// methods above: the catch branch returns true.
+        /// Uploads one photo as Base64 inside the JSON body. As in the methods above, only a "true"
+        /// answer is success; a timeout, network error or missing result gives false.
         /// </summary>
         public async Task<bool> setImg(byte[] img, string idimovel)
         {
             try
             {
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
                 httpClient.Timeout = TimeSpan.FromSeconds(30);
                 httpClient.BaseAddress = new Uri(genericurl);
 
@@ -247,7 +247,7 @@ namespace CyroTix
                 // the 30-second timeout.
                 var base64img = System.Convert.ToBase64String(img);
 
-                HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, "/jalviroM.asmx/setEditImagem");
+                using HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, "/jalviroM.asmx/setEditImagem");
                 request.Content = new StringContent(JsonConvert.SerializeObject(new Dictionary<string, string>
                 {
                     { "IdEmpresa", Texto(WebCalls.IdEmpresa) },
@@ -258,7 +258,7 @@ namespace CyroTix
 
                 httpClient.DefaultRequestHeaders.Add(@"Accept", "application/json");
 
-                var response = await httpClient.SendAsync(request);
+                using var response = await httpClient.SendAsync(request);
 
                 string x = await response.Content.ReadAsStringAsync();
 
@@ -279,7 +279,7 @@ namespace CyroTix
             }
             catch (Exception ex)
             {
-                return true;
+                return false;
             }
         }
 

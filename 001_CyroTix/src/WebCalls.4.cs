@@ -390,9 +390,8 @@ public partial class WebCalls
         client.Timeout = TimeSpan.FromSeconds(30);
         client.BaseAddress = new Uri(genericurl);
         client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-        // The request goes to the getPromotor endpoint with the same body that the promoter detail
-        // sends.
-        HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, "/jalviroM.asmx/getPromotor");
+        // The owner's own endpoint, with the same body that the client and promoter details send.
+        HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, "/jalviroM.asmx/getProprietario");
         request.Content = new StringContent("{\"IdEmpresa\":" + JsonString(IdEmpresa) + ",\"hashLogin\":" + JsonString(Hash) + ",\"idEntidade\":" + JsonString(id) + ",\"acedeFichaEdit\":" + JsonString(edit) + ",\"idioma\":" + JsonString(Global.language) + "}", Encoding.UTF8, "application/json");
         client.DefaultRequestHeaders.Add("Accept", "application/json");
         HttpResponseMessage response = await client.SendAsync(request);

@@ -375,10 +375,9 @@ namespace CyroTix
                 resposta = resposta.Replace("\\n", "\n");
                 resposta = resposta.Replace("\\", "");
 
-                // This returns true whenever the HTTP exchange and the parse of "d" succeed. The
-                // content of the reply is never checked, so a refusal reported inside "d" still
-                // counts as success.
-                return true;
+                // The service answers "true" when it stored the appointment; a refusal comes back
+                // inside "d" as any other text and gives false.
+                return resposta == "true";
             }
             catch (Exception e)
             {
@@ -416,9 +415,8 @@ namespace CyroTix
                 resposta = resposta.Replace("\\n", "\n");
                 resposta = resposta.Replace("\\", "");
 
-                // As in setAgenda, success means only that a reply with a "d" member came back.
-                // Whether the appointment was actually closed is not checked.
-                return true;
+                // As in setAgenda, only a "true" answer means the appointment was closed.
+                return resposta == "true";
             }
             catch (Exception e)
             {

@@ -563,10 +563,14 @@ namespace CyroTix
 
                 var response = await client.SendAsync(request);
 
-                // Success here only means the request completed. The status code and the body are
-                // never inspected, so a server-side rejection still returns true; only a network
-                // failure or timeout returns false.
-                return true;
+                var stringData = await response.Content.ReadAsStringAsync();
+                Dictionary<string, string> JSONdata = JsonConvert.DeserializeObject<Dictionary<string,string>>(stringData);
+                string ResponseText1;
+                JSONdata.TryGetValue("d", out ResponseText1);
+
+                // Only a "true" answer means the message was sent. A refusal, or an error status
+                // whose body has no "d", gives false, as does a network failure or timeout.
+                return ResponseText1 == "true";
             }
             catch (Exception)
             {

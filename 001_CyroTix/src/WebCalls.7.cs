@@ -25,9 +25,8 @@ namespace CyroTix
         }
 
         /// <summary>
-        /// Posts a message to the web service. The result is true whenever a response arrives that
-        /// holds a JSON object with a "d" entry. The content of "d" and the HTTP status are never
-        /// inspected.
+        /// Posts a message to the web service. The result is true only when the "d" entry of the
+        /// response holds "true"; a refusal or a response without "d" gives false.
         /// </summary>
         public async Task<Boolean> setMensagem(string destinatarios, string imovel, string entidade, string assunto,
                                   string texto, string messageId)
@@ -63,7 +62,7 @@ namespace CyroTix
                 // first, those pairs would be left as plain "r" and "n".
                 content2 = content2.Replace("\\", "");
 
-                return true;
+                return content2 == "true";
             }
             catch (Exception ex)
             {
@@ -179,7 +178,7 @@ namespace CyroTix
         /// <summary>
         /// Records a commercial action. Every argument is sent as a JSON string, including the
         /// minutes and the flags, so the caller must pass them already in the form the service
-        /// expects. Success means only that a "d" entry came back.
+        /// expects. Success means that the "d" entry came back as "true".
         /// </summary>
         public async Task<Boolean> setAccaoComercial(string idAccao, string idimovel, string identidade, string date, string horaini, string horafim, string tempo, string assunto, string texto, string addagend, string final)
         {
@@ -205,7 +204,7 @@ namespace CyroTix
                 content2 = content2.Replace("\\n", "\n");
                 content2 = content2.Replace("\\", "");
 
-                return true;
+                return content2 == "true";
             }
             catch (Exception ex)
             {
@@ -384,8 +383,8 @@ namespace CyroTix
         }
 
         /// <summary>
-        /// Marks one commercial action as finished. As with the other set calls, true means only
-        /// that a response with a "d" entry was parsed.
+        /// Marks one commercial action as finished. As with the other set calls, true means that
+        /// the "d" entry came back as "true".
         /// </summary>
         public async Task<Boolean> finalizarAccaoComercial(string idAccao)
         {
@@ -411,7 +410,7 @@ namespace CyroTix
                 content2 = content2.Replace("\\n", "\n");
                 content2 = content2.Replace("\\", "");
 
-                return true;
+                return content2 == "true";
             }
             catch (Exception ex)
             {

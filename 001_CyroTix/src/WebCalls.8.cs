@@ -18,7 +18,7 @@ namespace CyroTix
         {
             try
             {
-                var httpclient = new HttpClient();
+                using var httpclient = new HttpClient();
                 // Each call waits at most 30 seconds. After that SendAsync throws and the method
                 // returns false.
                 httpclient.Timeout = TimeSpan.FromSeconds(30);
@@ -34,7 +34,7 @@ namespace CyroTix
                                                     "application/json");
                 httpclient.DefaultRequestHeaders.Add("Accept", "application/json");
 
-                HttpResponseMessage response = await httpclient.SendAsync(request);
+                using HttpResponseMessage response = await httpclient.SendAsync(request);
 
                 string jsonString = await response.Content.ReadAsStringAsync();
                 string result;
@@ -74,7 +74,7 @@ namespace CyroTix
 
             try
             {
-                var httpclient = new HttpClient();
+                using var httpclient = new HttpClient();
                 httpclient.Timeout = TimeSpan.FromSeconds(30);
                 httpclient.BaseAddress = new Uri(genericurl);
                 httpclient.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
@@ -85,7 +85,7 @@ namespace CyroTix
                                                     "application/json");
                 httpclient.DefaultRequestHeaders.Add("Accept", "application/json");
 
-                HttpResponseMessage response = await httpclient.SendAsync(request);
+                using HttpResponseMessage response = await httpclient.SendAsync(request);
 
                 string jsonString = await response.Content.ReadAsStringAsync();
                 string result;
@@ -144,7 +144,7 @@ namespace CyroTix
 
             try
             {
-                var httpclient = new HttpClient();
+                using var httpclient = new HttpClient();
                 httpclient.Timeout = TimeSpan.FromSeconds(30);
                 httpclient.BaseAddress = new Uri(genericurl);
                 httpclient.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
@@ -157,7 +157,7 @@ namespace CyroTix
                                                     "application/json");
                 httpclient.DefaultRequestHeaders.Add("Accept", "application/json");
 
-                HttpResponseMessage response = await httpclient.SendAsync(request);
+                using HttpResponseMessage response = await httpclient.SendAsync(request);
 
                 string jsonString = await response.Content.ReadAsStringAsync();
                 string result;
@@ -221,7 +221,7 @@ namespace CyroTix
 
             try
             {
-                var httpclient = new HttpClient();
+                using var httpclient = new HttpClient();
                 httpclient.Timeout = TimeSpan.FromSeconds(30);
                 httpclient.BaseAddress = new Uri(genericurl);
                 httpclient.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
@@ -233,7 +233,7 @@ namespace CyroTix
                                                     "application/json");
                 httpclient.DefaultRequestHeaders.Add("Accept", "application/json");
 
-                HttpResponseMessage response = await httpclient.SendAsync(request);
+                using HttpResponseMessage response = await httpclient.SendAsync(request);
 
                 string jsonString = await response.Content.ReadAsStringAsync();
                 string result;
@@ -297,7 +297,7 @@ namespace CyroTix
 
             try
             {
-                var httpclient = new HttpClient();
+                using var httpclient = new HttpClient();
                 httpclient.Timeout = TimeSpan.FromSeconds(30);
                 httpclient.BaseAddress = new Uri(genericurl);
                 httpclient.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
@@ -310,7 +310,7 @@ namespace CyroTix
                                                     "application/json");
                 httpclient.DefaultRequestHeaders.Add("Accept", "application/json");
 
-                HttpResponseMessage response = await httpclient.SendAsync(request);
+                using HttpResponseMessage response = await httpclient.SendAsync(request);
 
                 string jsonString = await response.Content.ReadAsStringAsync();
                 string result;
@@ -374,7 +374,7 @@ namespace CyroTix
 
             try
             {
-                var httpclient = new HttpClient();
+                using var httpclient = new HttpClient();
                 httpclient.Timeout = TimeSpan.FromSeconds(30);
                 httpclient.BaseAddress = new Uri(genericurl);
                 httpclient.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
@@ -388,7 +388,7 @@ namespace CyroTix
                                                     "application/json");
                 httpclient.DefaultRequestHeaders.Add("Accept", "application/json");
 
-                HttpResponseMessage response = await httpclient.SendAsync(request);
+                using HttpResponseMessage response = await httpclient.SendAsync(request);
 
                 string jsonString = await response.Content.ReadAsStringAsync();
                 string result;

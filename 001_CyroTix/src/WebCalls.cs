@@ -70,12 +70,12 @@ namespace CyroTix
                     client.BaseAddress = new Uri(url);
                     Database.WebException(OcultarPassword(url));
                     HttpResponseMessage httpResponNo = await client.GetAsync("");
-                    httpResponNo.EnsureSuccessStatusCode();
                     string statusCode = httpResponNo.StatusCode.ToString();
 
                     Database.WebException(statusCode);
 
-                    if (statusCode == "OK" || statusCode == "OK")
+                    // A refusal, whether by status or by an empty answer, falls through to clearing the credentials.
+                    if (statusCode == "OK" && await httpResponNo.Content.ReadAsStringAsync() != "")
                     {
                         success = true;
                         return success;
@@ -166,13 +166,13 @@ namespace CyroTix
                 + "&idimovel=" + idimovel 
                 + "&entidemail=" + idcliente
                 + "&idcontacto=" + idcontacto
-                + "&novoemail=" + novoEmail
-                + "&remetente=" + remetente
-                + "&cc=" + cc
+                + "&novoemail=" + Uri.EscapeDataString(novoEmail ?? "")
+                + "&remetente=" + Uri.EscapeDataString(remetente ?? "")
+                + "&cc=" + Uri.EscapeDataString(cc ?? "")
                 + "&idioma=" + idioma
                 + "&check=" + usaAssinatura
-                + "&texto=" + texto
-                + "&assunto=" + assunto;
+                + "&texto=" + Uri.EscapeDataString(texto ?? "")
+                + "&assunto=" + Uri.EscapeDataString(assunto ?? "");
             client.BaseAddress = new Uri(url);
 
             Database.WebException(OcultarPassword(url));
@@ -482,8 +482,8 @@ namespace CyroTix
             string val = "";
             HttpClient client = new HttpClient();
             string url = genericurl + "/VerifyExists?User=" + App.UserEmresa + "PxP" + App.UserId + "PxP" + App.UserPass + "&Tipo=" + tipo + "&Nome=" +
-                nom.Replace(" ", "").Replace("&", "")
-                + "&telefone=" + tlf + "&Telemovel=" + tlm + "&Email=" + ema;
+                Uri.EscapeDataString(nom.Replace(" ", "").Replace("&", ""))
+                + "&telefone=" + Uri.EscapeDataString(tlf ?? "") + "&Telemovel=" + Uri.EscapeDataString(tlm ?? "") + "&Email=" + Uri.EscapeDataString(ema ?? "");
             client.BaseAddress = new Uri(url);
             Database.WebException(OcultarPassword(url));
             HttpResponseMessage httpResponNo = await client.GetAsync("");

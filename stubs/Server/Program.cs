@@ -410,7 +410,9 @@ public static class ServerApp
             });
         };
         ops["getCliente"] = ficha;
-        ops["getPromotor"] = ficha;
+        // A promoter's and an owner's record each come only from their own op.
+        ops["getPromotor"] = q => S(st.Find("entidades", q["idEntidade"]), "tipo") == "2" ? ficha(q) : "[]";
+        ops["getProprietario"] = q => S(st.Find("entidades", q["idEntidade"]), "tipo") == "1" ? ficha(q) : "[]";
         ops["getEntidadeRefAutomatica"] = q => Prefixo.TryGetValue(TipoDe(q["tipoCliente"]), out var p)
             ? new JsonObject { ["ref"] = st.NovaRef("entidades", p), ["auto"] = S(st.Find("empresas", q["IdEmpresa"]), "refAutomatica") } : "null";
         ops["setCliente"] = q => NovaEntidade(st, q, "0");
@@ -451,7 +453,8 @@ public static class ServerApp
         string Hora(string h) => TimeSpan.TryParse(h, System.Globalization.CultureInfo.InvariantCulture, out var t) ? t.ToString(@"hh\:mm") : h;
         ops["setAgenda"] = q =>
         {
-            if (Data(q["data"]) is not DateTime dia) return "false";
+            // An appointment needs a date and an action type.
+            if (Data(q["data"]) is not DateTime dia || st.Find("tiposAccao", q["idTipoAccao"]) == null) return "false";
             st.T("agenda").Add(new JsonObject
             {
                 ["id"] = st.NextId(), ["idAngariador"] = q["idAngariador"] != "" ? q["idAngariador"] : q.Ang, ["idTipoAccao"] = q["idTipoAccao"],

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.Json.Nodes;
 using Xunit;
 using static CyroTix.Server.Store;
 
@@ -143,6 +144,40 @@ namespace CyroTix.Tests
             Tap("Avaliação em Cascais");
             Assert.Contains("label: Finalizado", Screen);
             Assert.DoesNotContain("button: Finalizar", Screen);
+        }
+
+        [Fact]
+        public void RefusedCloseAndCreateShowAnError()
+        {
+            var assunto = Unico("Já apagado");
+            string id;
+            lock (Store)
+            {
+                id = Store.NextId();
+                Store.T("agenda").Add(new JsonObject { ["id"] = id, ["idAngariador"] = "1", ["idTipoAccao"] = "1", ["data"] = Dia(6), ["horaIni"] = "09:00",
+                    ["horaFim"] = "10:00", ["assunto"] = assunto, ["texto"] = "", ["idEstado"] = "1", ["idEntidade"] = "101", ["idImovel"] = "1" });
+            }
+            Login();
+            Menu("Agenda");
+            Calendario(Dia(6));
+            Tap(assunto);
+            // Deleted on the server meanwhile: the close is refused.
+            lock (Store) Store.T("agenda").Remove(Store.Find("agenda", id));
+            Tap("button: Finalizar");
+            Assert.Contains("-- alert: Erro", Screen);
+            Assert.DoesNotContain("[success]", Screen);
+            Tap("button: Ok");
+            Assert.Contains("(AgendaDetalhePage)", Screen);
+
+            // An appointment with no action type is refused: the form stays.
+            Send("back");
+            Send("back");
+            Tap("toolbar: Adicionar");
+            Apos("label: Assunto", "type", assunto);
+            Tap("button: Criar");
+            Assert.Contains("-- alert: Erro", Screen);
+            Assert.Contains("(AgendaCriarPage)", Screen);
+            Assert.DoesNotContain(Store.R("agenda"), r => S(r, "assunto") == assunto);
         }
 
         [Fact]

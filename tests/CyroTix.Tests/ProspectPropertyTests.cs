@@ -154,6 +154,20 @@ namespace CyroTix.Tests
         }
 
         [Fact]
+        public void RefusedPhotoUploadShowsAnError()
+        {
+            var loc = Novo();
+            CriarEAbrir(loc);
+            Tap("image (tap): camera.png");
+            Tap("image (tap): camera.png");
+            // The session goes stale: the server refuses the upload.
+            WebCalls.Hash = "0";
+            Tap("save.png");
+            Assert.Contains("-- alert: Erro", Screen);
+            Assert.Empty(Casa(loc)["imagens"]?.AsArray() ?? new JsonArray());
+        }
+
+        [Fact]
         public void AddAnAcquiringAgent()
         {
             var loc = Novo();
