@@ -122,16 +122,9 @@ namespace CyroTix
 
                 var dict = JsonConvert.DeserializeObject<Dictionary<string, string>>(x);
 
-                // Here "d" holds a JSON array encoded as a string, so it must be unescaped and
-                // parsed a second time below.
+                // Here "d" holds a JSON array encoded as a string, so it is parsed a second time
+                // below.
                 dict.TryGetValue("d", out isOkay);
-
-                isOkay = isOkay.Replace(@"\r", "\r");
-                isOkay = isOkay.Replace(@"\n", "\n");
-                // This removes each backslash-quote pair before lone backslashes are stripped.
-                // Reversing the two lines would leave bare quotes where these pairs were.
-                isOkay = isOkay.Replace(@"\""", "");
-                isOkay = isOkay.Replace(@"\", "");
 
                 // A "d" of "null" yields a null list, and list.Count then throws, so the call
                 // reports false.

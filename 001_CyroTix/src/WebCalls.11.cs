@@ -14,7 +14,7 @@ namespace CyroTix
     {
         /// <summary>
         /// Posts op with the credentials and the given name/value pairs and returns the "d" text,
-        /// unescaped as in the other files. Throws on any failure; the callers turn that into false.
+        /// which reading the reply has already unescaped. Throws on any failure; the callers turn that into false.
         /// </summary>
         private async Task<string> EnviarPedido(string op, params string[] campos)
         {
@@ -32,7 +32,7 @@ namespace CyroTix
             var response = await httpClient.SendAsync(request);
             string d;
             JsonConvert.DeserializeObject<Dictionary<string, string>>(await response.Content.ReadAsStringAsync()).TryGetValue("d", out d);
-            return d.Replace("\\r", "\r").Replace("\\n", "\n").Replace("\\", "");
+            return d;
         }
 
         private async Task<bool> EnviarAlteracao(string op, params string[] campos)

@@ -34,11 +34,11 @@ namespace CyroTix
                     httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
                     var postrequest = new HttpRequestMessage(HttpMethod.Post, "/jalviroM.asmx/Login2VS");
-                    postrequest.Content = new StringContent("{\"IdEmpresa\":\"" + empresa +
-                        "\",\"Utilizador\":\"" + user +
-                        "\",\"Password\":\"" + pass +
-                        "\",\"SmartphoneID\":\"" + Global.registToken +
-                    "\",\"plataforma\":\"" + Global.tokenType + "\"}", Encoding.UTF8, "application/json");
+                    postrequest.Content = new StringContent("{\"IdEmpresa\":\"" + JsonEscape(empresa) +
+                        "\",\"Utilizador\":\"" + JsonEscape(user) +
+                        "\",\"Password\":\"" + JsonEscape(pass) +
+                        "\",\"SmartphoneID\":\"" + JsonEscape(Global.registToken) +
+                    "\",\"plataforma\":\"" + JsonEscape(Global.tokenType) + "\"}", Encoding.UTF8, "application/json");
 
                     httpClient.DefaultRequestHeaders.Add("Accept", "application/json");
 
@@ -47,7 +47,6 @@ namespace CyroTix
                     string datajson;
                     Dictionary<string, string> jsontransformed = JsonConvert.DeserializeObject<Dictionary<string, string>>(contents);
                     jsontransformed.TryGetValue("d", out datajson);
-                    datajson = datajson.Replace(@"\", "");
                     Dictionary<string, string> responseFromServer = JsonConvert.DeserializeObject<Dictionary<string,string>>(datajson);
                     string login, hash, nome, nomeAgencia, urlFoto, nImoveis, adicionarCliente, adicionarProprietario, adicionarPromotor, adicionarProspeccao, adicionarImoveis, dashboardGraficosVendas, dashboardGraficosTotalizadores, LeadsReatribuir, menuimo, menucli, menuprop, menuprom, menuprosp, menuagenda, menuped, menulead, menucombo, versaoJALVIRO;
                     responseFromServer.TryGetValue("adicionarCliente", out adicionarCliente);
@@ -148,8 +147,8 @@ namespace CyroTix
                     httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
                     var postrequest = new HttpRequestMessage(HttpMethod.Post, "/jalviroM.asmx/recuperacaoPassword");
-                    postrequest.Content = new StringContent("{\"IdEmpresa\":\"" + empresa +
-                        "\",\"email\":\"" + user + "\"}", Encoding.UTF8, "application/json");
+                    postrequest.Content = new StringContent("{\"IdEmpresa\":\"" + JsonEscape(empresa) +
+                        "\",\"email\":\"" + JsonEscape(user) + "\"}", Encoding.UTF8, "application/json");
 
                     httpClient.DefaultRequestHeaders.Add("Accept", "application/json");
 
@@ -197,7 +196,6 @@ namespace CyroTix
                     string datajson;
                     Dictionary<string, string> jsontransformed = JsonConvert.DeserializeObject<Dictionary<string, string>>(contents);
                     jsontransformed.TryGetValue("d", out datajson);
-                    datajson = datajson.Replace(@"\", "");
                     Dictionary<string, string> responseFromServer = JsonConvert.DeserializeObject<Dictionary<string, string>>(datajson);
 
                     string nImoveisActivos, nImoveisProspeccao, nClientes, nProprietarios, nLeads, nMensagensPorLer, nPedidosInfo, nTarefasHj, nCombinacoes;
@@ -255,7 +253,6 @@ namespace CyroTix
                 string datajson;
                 Dictionary<string, string> jsontransformed = JsonConvert.DeserializeObject<Dictionary<string, string>>(contents);
                 jsontransformed.TryGetValue("d", out datajson);
-                datajson = datajson.Replace(@"\", "");
                 List<Dictionary<string, string>> agenda = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(datajson);
                 Global.eventos = new List<AgendaEvento>();
                 for (int i = 0; i < agenda.Count; i++)
@@ -275,17 +272,17 @@ namespace CyroTix
                     momo.TryGetValue("nomeEntidade", out cliente);
                     momo.TryGetValue("refImovel", out imovel);
 
-                    eve.Id = id.ToString();
-                    eve.Data = data.ToString();
-                    eve.HoraIni = horaIni.ToString();
-                    eve.HoraFim = horaFim.ToString();
-                    eve.Assunto = assunto.ToString();
-                    eve.NomeEstado = nomeEstado.ToString();
-                    eve.Descricao = descricao.ToString();
-                    eve.Tipo = tipo.ToString();
-                    eve.Destinatario = destinatario.ToString();
-                    eve.Cliente = cliente.ToString();
-                    eve.Imovel = imovel.ToString();
+                    eve.Id = id;
+                    eve.Data = data;
+                    eve.HoraIni = horaIni;
+                    eve.HoraFim = horaFim;
+                    eve.Assunto = assunto;
+                    eve.NomeEstado = nomeEstado;
+                    eve.Descricao = descricao;
+                    eve.Tipo = tipo;
+                    eve.Destinatario = destinatario;
+                    eve.Cliente = cliente;
+                    eve.Imovel = imovel;
 
                     Global.eventos.Add(eve);
 
@@ -326,9 +323,6 @@ namespace CyroTix
                     string datajson;
                     Dictionary<string, string> jsontransformed = JsonConvert.DeserializeObject<Dictionary<string, string>>(contents);
                     jsontransformed.TryGetValue("d", out datajson);
-                    datajson = datajson.Replace(@"\r", "\r");
-                    datajson = datajson.Replace(@"\n", "\n");
-                    datajson = datajson.Replace(@"\", "");
                     List<Dictionary<string, string>> combos = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(datajson);
                     for (int i = 0; i < combos.Count-1; i++)
                     {

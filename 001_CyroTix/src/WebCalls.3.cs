@@ -53,15 +53,9 @@ namespace CyroTix
                     string auxiliar;
                     // The web service wraps its result in a "d" property whose value is itself a
                     // JSON text, so the payload is parsed twice. If "d" is absent, auxiliar stays
-                    // null and the Replace call throws, which returns false.
+                    // null and the second parse throws, which returns false.
                     Dictionary<string, string> jsonValues = JsonConvert.DeserializeObject<Dictionary<string, string>>(result);
                     jsonValues.TryGetValue("d", out auxiliar);
-                    // The \r and \n sequences must be turned into real characters before the next
-                    // step strips every backslash; in the other order they would survive only as
-                    // the letters "r" and "n".
-                    auxiliar = auxiliar.Replace("\\r", "\r");
-                    auxiliar = auxiliar.Replace("\\n", "\n");
-                    auxiliar = auxiliar.Replace("\\", "");
 
                     Dictionary<string, object> test = JsonConvert.DeserializeObject<Dictionary<string, object>>(auxiliar);
 
@@ -213,9 +207,6 @@ namespace CyroTix
                     string auxiliar;
                     Dictionary<string, string> jsonValues = JsonConvert.DeserializeObject<Dictionary<string, string>>(result);
                     jsonValues.TryGetValue("d", out auxiliar);
-                    auxiliar = auxiliar.Replace("\\r", "\r");
-                    auxiliar = auxiliar.Replace("\\n", "\n");
-                    auxiliar = auxiliar.Replace("\\", "");
 
                     // The payload is a JSON array of flat string maps, and the last element
                     // carries the showNextPage paging flag.
@@ -379,10 +370,6 @@ namespace CyroTix
                     Dictionary<string, string> jsonValues = JsonConvert.DeserializeObject<Dictionary<string, string>>(result);
                     jsonValues.TryGetValue("d", out auxiliar);
 
-                    // Only backslashes are stripped here; \r and \n sequences are not converted
-                    // first as in the other calls.
-                    auxiliar = auxiliar.Replace("\\", "");
-
                     List<Dictionary<string, string>> jsonValuesNew = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(auxiliar);
 
                     // The loop stops before the last element because that element is the paging
@@ -483,16 +470,11 @@ namespace CyroTix
                                                         Encoding.UTF8,
                                                         "application/json");
                     client.DefaultRequestHeaders.Add("Accept", "application/json");
-                    // Unlike the other calls, this one waits on SendAsync through .Result instead
-                    // of awaiting it.
-                    string result = await client.SendAsync(request).Result.Content.ReadAsStringAsync();
+                    string result = await (await client.SendAsync(request)).Content.ReadAsStringAsync();
 
                     string auxiliar;
                     Dictionary<string, string> jsonValues = JsonConvert.DeserializeObject<Dictionary<string, string>>(result);
                     jsonValues.TryGetValue("d", out auxiliar);
-                    auxiliar = auxiliar.Replace("\\r", "\r");
-                    auxiliar = auxiliar.Replace("\\n", "\n");
-                    auxiliar = auxiliar.Replace("\\", "");
 
                     List<Dictionary<string, string>> jsonValuesNew = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(auxiliar);
 

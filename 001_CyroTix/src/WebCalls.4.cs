@@ -63,16 +63,8 @@ public partial class WebCalls
             String box;
             Dictionary<String, String> mystr = JsonConvert.DeserializeObject<Dictionary<String, String>>(content);
             mystr.TryGetValue("d", out box);
-            // The service returns its payload as a JSON string inside the "d" property; escaped
-            // line breaks are turned into real ones before every remaining backslash is stripped,
-            // because doing the strip first would leave a bare "r" or "n" in place of each line
-            // break.
-            box = box.Replace("\\r", "\r");
-            box = box.Replace("\\n", "\n");
-            // Removing every backslash also removes escapes inside values, so a field whose text
-            // holds a quote or a backslash can make the payload unparseable, which then lands in
-            // the catch and the call returns false.
-            box = box.Replace("\\", "");
+            // The service returns its payload as a JSON string inside the "d" property, already
+            // unescaped by the parse above, so it is parsed as it stands.
             List<Dictionary<String, Object>> _json = JsonConvert.DeserializeObject<List<Dictionary<String, Object>>>(box);
             // Page "0" or "1" starts a new result list; any other page number appends to the list
             // left by the previous call, so pages must be requested in order after a first page.
@@ -147,9 +139,6 @@ public partial class WebCalls
             String box;
             Dictionary<String, String> mystr = JsonConvert.DeserializeObject<Dictionary<String, String>>(content);
             mystr.TryGetValue("d", out box);
-            box = box.Replace("\\r", "\r");
-            box = box.Replace("\\n", "\n");
-            box = box.Replace("\\", "");
             List<Dictionary<String, Object>> _json = JsonConvert.DeserializeObject<List<Dictionary<String, Object>>>(box);
             if (pagina == "0" || pagina == "1")
                 Global.entidades = new List<Entidade>();
@@ -206,9 +195,6 @@ public partial class WebCalls
             String box;
             Dictionary<String, String> mystr = JsonConvert.DeserializeObject<Dictionary<String, String>>(content);
             mystr.TryGetValue("d", out box);
-            box = box.Replace("\\r", "\r");
-            box = box.Replace("\\n", "\n");
-            box = box.Replace("\\", "");
             List<Dictionary<String, Object>> _json = JsonConvert.DeserializeObject<List<Dictionary<String, Object>>>(box);
             if (pagina == "0" || pagina == "1")
                 Global.entidades = new List<Entidade>();
@@ -263,9 +249,6 @@ public partial class WebCalls
         String _json;
         Dictionary<String, String> mystr = JsonConvert.DeserializeObject<Dictionary<String, String>>(content);
         mystr.TryGetValue("d", out _json);
-        _json = _json.Replace("\\r", "\r");
-        _json = _json.Replace("\\n", "\n");
-        _json = _json.Replace("\\", "");
         // Only the first element of the returned array is read; an empty array throws when that
         // element is accessed.
         List<Dictionary<String, Object>> box = JsonConvert.DeserializeObject<List<Dictionary<String, Object>>>(_json);
@@ -333,9 +316,6 @@ public partial class WebCalls
         String _json;
         Dictionary<String, String> mystr = JsonConvert.DeserializeObject<Dictionary<String, String>>(content);
         mystr.TryGetValue("d", out _json);
-        _json = _json.Replace("\\r", "\r");
-        _json = _json.Replace("\\n", "\n");
-        _json = _json.Replace("\\", "");
         List<Dictionary<String, Object>> box = JsonConvert.DeserializeObject<List<Dictionary<String, Object>>>(_json);
         Entidade ent = new Entidade();
         Object tipoCLi, refer, nome, nomefiscal, morada, dist, conc, email, tel, tlm, fax, nib, contribuinte, pais, gerente, certidao, datapartida;
@@ -400,9 +380,6 @@ public partial class WebCalls
         String _json;
         Dictionary<String, String> mystr = JsonConvert.DeserializeObject<Dictionary<String, String>>(content);
         mystr.TryGetValue("d", out _json);
-        _json = _json.Replace("\\r", "\r");
-        _json = _json.Replace("\\n", "\n");
-        _json = _json.Replace("\\", "");
         List<Dictionary<String, Object>> box = JsonConvert.DeserializeObject<List<Dictionary<String, Object>>>(_json);
         Entidade ent = new Entidade();
         Object tipoCLi, refer, nome, nomefiscal, morada, dist, conc, email, tel, tlm, fax, nib, contribuinte, pais, gerente, tipoProp, estadoPreenc, obs;
@@ -448,7 +425,7 @@ public partial class WebCalls
     /// <summary>
     /// Asks for the next automatic reference for the given client type and stores the reference and
     /// the "auto" flag in Global.refAuto and Global.autoAuth. The payload here is a single object,
-    /// not an array, so only backslashes are stripped.
+    /// not an array.
     /// </summary>
     public async Task<Boolean> getEntidadeRefAutomaticaDataService(String id)
     {
@@ -466,7 +443,6 @@ public partial class WebCalls
             String box;
             Dictionary<String, String> mystr = JsonConvert.DeserializeObject<Dictionary<String, String>>(content);
             mystr.TryGetValue("d", out box);
-            box = box.Replace("\\", "");
             Dictionary<String, Object> _json = JsonConvert.DeserializeObject<Dictionary<String, Object>>(box);
             Object refer, auto;
             _json.TryGetValue("ref", out refer);

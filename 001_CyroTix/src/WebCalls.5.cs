@@ -186,10 +186,7 @@ namespace CyroTix
         string resposta;
                 Dictionary<string, string> valores = JsonConvert.DeserializeObject<Dictionary<string, string>>(await response.Content.ReadAsStringAsync());
                 valores.TryGetValue("d", out resposta);
-                // Every backslash is removed before "d" is parsed a second time, as a JSON object.
-                // A backslash the service meant as real data, such as an escaped quote inside a
-                // name, is lost, and the parse may fail and return false.
-                resposta = resposta.Replace("\\", "");
+                // "d" is parsed a second time, as a JSON object.
                 object Resposta ; 
                 Dictionary<string, object> valoresid = JsonConvert.DeserializeObject<Dictionary<string, object>>(resposta);
                 valoresid.TryGetValue("id", out Resposta);
@@ -237,10 +234,6 @@ namespace CyroTix
                 string resposta;
                 Dictionary<string, string> valores = JsonConvert.DeserializeObject<Dictionary<string, string>>(await response.Content.ReadAsStringAsync());
                 valores.TryGetValue("d", out resposta);
-                // Unlike the other calls, "\r" is not unescaped here. A "\r" in the data therefore
-                // loses its backslash and becomes a plain "r" in the text.
-                resposta = resposta.Replace("\\n", "\n");
-                resposta = resposta.Replace("\\", "");
 
                 List<Dictionary<string, String>> carData = JsonConvert.DeserializeObject<List<Dictionary<string, String>>>(resposta);
 
@@ -304,25 +297,23 @@ namespace CyroTix
                     String editImovel;
                     item.TryGetValue("editImovel", out editImovel);
 
-                    // Every key read above must be present with a non-null value. A single missing
-                    // field makes ToString throw, and the whole load fails. The ToString calls
-                    // themselves change nothing, since the values are already strings.
-                    novoEvento.Id = id.ToString();
-                    novoEvento.Data = data.ToString();
-                    novoEvento.HoraIni = hrIni.ToString();
-                    novoEvento.HoraFim = hrFim.ToString();
-                    novoEvento.Assunto = assunto.ToString();
-                    novoEvento.NomeEstado = nomeEstado.ToString();
-                    novoEvento.Descricao = descricao.ToString();
-                    novoEvento.Tipo = tipoAccao.ToString();
-                    novoEvento.Destinatario = nomeDestinatario.ToString();
-                    novoEvento.Cliente = nomeEntidade.ToString();
-                    novoEvento.Imovel = refImovel.ToString();
-                    novoEvento.IdCliente = idEntidade.ToString();
-                    novoEvento.IdImovel = idImovel.ToString();
-                    novoEvento.EditCliente = editEntidade.ToString();
-                    novoEvento.EditImovel = editImovel.ToString();
-                    novoEvento.TipoCliente = tipoEntidade.ToString();
+                    // A missing or null field leaves that property null.
+                    novoEvento.Id = id;
+                    novoEvento.Data = data;
+                    novoEvento.HoraIni = hrIni;
+                    novoEvento.HoraFim = hrFim;
+                    novoEvento.Assunto = assunto;
+                    novoEvento.NomeEstado = nomeEstado;
+                    novoEvento.Descricao = descricao;
+                    novoEvento.Tipo = tipoAccao;
+                    novoEvento.Destinatario = nomeDestinatario;
+                    novoEvento.Cliente = nomeEntidade;
+                    novoEvento.Imovel = refImovel;
+                    novoEvento.IdCliente = idEntidade;
+                    novoEvento.IdImovel = idImovel;
+                    novoEvento.EditCliente = editEntidade;
+                    novoEvento.EditImovel = editImovel;
+                    novoEvento.TipoCliente = tipoEntidade;
 
                     Global.eventos.Add(novoEvento);
                 }
@@ -455,9 +446,6 @@ namespace CyroTix
                 string resposta;
                 Dictionary<string, string> valores = JsonConvert.DeserializeObject<Dictionary<string, string>>(await response.Content.ReadAsStringAsync());
                 valores.TryGetValue("d", out resposta);
-                resposta = resposta.Replace("\\r", "\r");
-                resposta = resposta.Replace("\\n", "\n");
-                resposta = resposta.Replace("\\", "");
 
                 List<Dictionary<string, String>> carData = JsonConvert.DeserializeObject<List<Dictionary<string, String>>>(resposta);
 

@@ -37,21 +37,12 @@ namespace CyroTix
                 var response = await client.SendAsync(request);
 
                 var stringCalls = await response.Content.ReadAsStringAsync();
-                // A missing "d" leaves ResponseText1 null, and the following Replace throws into
+                // A missing "d" leaves ResponseText1 null, and the following parse throws into
                 // the catch below, so the method returns false.
                 Dictionary<string, string> JSONdata = JsonConvert.DeserializeObject<Dictionary<string,string>>(stringCalls);
                 string ResponseText1;
                 JSONdata.TryGetValue("d", out ResponseText1);
-                // The "d" member is a JSON string that itself holds the JSON array. Escaped line
-                // breaks are turned into real ones first, and only then are the remaining
-                // backslashes removed; swapping the order would strip the backslashes of "\r" and
-                // "\n" and leave stray "r" and "n" letters in the text.
-                ResponseText1 = ResponseText1.Replace("\\r", "\r");
-                ResponseText1 = ResponseText1.Replace("\\n", "\n");
-                // This strips every backslash, including those that escape quotes inside values,
-                // so the inner text parses only when no value contains a quote or a literal
-                // backslash.
-                ResponseText1 = ResponseText1.Replace("\\", "");
+                // The "d" member is a JSON string that itself holds the JSON array.
 
                 var root = JsonConvert.DeserializeObject<List<Dictionary<string,string>>>(ResponseText1);
                     // The last element of the returned array is not a record; it only carries
@@ -195,9 +186,6 @@ namespace CyroTix
                 Dictionary<string, string> JSONdata = JsonConvert.DeserializeObject<Dictionary<string,string>>(stringCalls);
                 string ResponseText1;
                 JSONdata.TryGetValue("d", out ResponseText1);
-                ResponseText1 = ResponseText1.Replace("\\r", "\r");
-                ResponseText1 = ResponseText1.Replace("\\n", "\n");
-                ResponseText1 = ResponseText1.Replace("\\", "");
 
                 var root = JsonConvert.DeserializeObject<List<Dictionary<string,string>>>(ResponseText1);
 
@@ -422,12 +410,6 @@ namespace CyroTix
                 Dictionary<string, string> JSONdata = JsonConvert.DeserializeObject<Dictionary<string,string>>(stringMessages);
                 string ResponseText1;
                 JSONdata.TryGetValue("d", out ResponseText1);
-                ResponseText1 = ResponseText1.Replace("\\r", "\r");
-                ResponseText1 = ResponseText1.Replace("\\n", "\n");
-                // Escaped quotes are removed completely, before the plain backslashes, so a quote
-                // inside message text disappears instead of ending the JSON string early.
-                ResponseText1 = ResponseText1.Replace("\\\"", "");
-                ResponseText1 = ResponseText1.Replace("\\", "");
 
 				var root = JsonConvert.DeserializeObject<List<Dictionary<string,string>>>(ResponseText1);
                 // The message list ends with the same trailing paging element as the other lists.

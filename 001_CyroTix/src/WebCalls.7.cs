@@ -98,11 +98,8 @@ namespace CyroTix
                 Dictionary<string, string> jsons = JsonConvert.DeserializeObject<Dictionary<string, string>>(content);
                 jsons.TryGetValue("d", out content2);
 
-                content2 = content2.Replace("\\r", "\r");
-                content2 = content2.Replace("\\n", "\n");
-                content2 = content2.Replace("\\", "");
 
-                // After unescaping, "d" must hold a JSON array of flat objects whose values are
+                // "d" must hold a JSON array of flat objects whose values are
                 // all strings.
                 List<Dictionary<string, string>> jsons2 = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(content2);
                 // The list is replaced before the loop runs. If a later item throws, Global keeps
@@ -236,9 +233,6 @@ namespace CyroTix
                 Dictionary<string, string> jsons = JsonConvert.DeserializeObject<Dictionary<string, string>>(content);
                 jsons.TryGetValue("d", out content2);
 
-                content2 = content2.Replace("\\r", "\r");
-                content2 = content2.Replace("\\n", "\n");
-                content2 = content2.Replace("\\", "");
 
                 List<Dictionary<string, string>> jsons2 = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(content2);
                 // Replaced before parsing the items, with the same partial-list outcome on failure
@@ -325,9 +319,6 @@ namespace CyroTix
                 Dictionary<string, string> jsons = JsonConvert.DeserializeObject<Dictionary<string, string>>(content);
                 jsons.TryGetValue("d", out content2);
 
-                content2 = content2.Replace("\\r", "\r");
-                content2 = content2.Replace("\\n", "\n");
-                content2 = content2.Replace("\\", "");
 
                 // Values are read as object here, so non-string JSON values such as numbers or
                 // nested objects parse without error. ToString then gives their .NET text form.

@@ -92,8 +92,6 @@ namespace CyroTix
                 var dict = JsonConvert.DeserializeObject<Dictionary<string, string>>(jsonString);
                 dict.TryGetValue("d", out result);
 
-                result = result.Replace("\\r", "\r").Replace("\\n", "\n").Replace("\\", "");
-
                 // If the inner text is "null", results is null and results.Count throws, which
                 // gives false. An empty array "[]" gives an empty list, which is still passed on
                 // and reported as true.
@@ -163,7 +161,6 @@ namespace CyroTix
                 string result;
                 var dict = JsonConvert.DeserializeObject<Dictionary<string, string>>(jsonString);
                 dict.TryGetValue("d", out result);
-                result = result.Replace("\\r", "\r").Replace("\\n", "\n").Replace("\\", "");
 
                 var results = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(result);
                 List<DistritoCache> list_distritos = new List<DistritoCache>();
@@ -239,7 +236,6 @@ namespace CyroTix
                 string result;
                 var dict = JsonConvert.DeserializeObject<Dictionary<string, string>>(jsonString);
                 dict.TryGetValue("d", out result);
-                result = result.Replace("\\r", "\r").Replace("\\n", "\n").Replace("\\", "");
 
                 var results = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(result);
                 List<ConcelhoCache> list_concelho = new List<ConcelhoCache>();
@@ -316,7 +312,6 @@ namespace CyroTix
                 string result;
                 var dict = JsonConvert.DeserializeObject<Dictionary<string, string>>(jsonString);
                 dict.TryGetValue("d", out result);
-                result = result.Replace("\\r", "\r").Replace("\\n", "\n").Replace("\\", "");
 
                 var results = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(result);
                 List<FreguesiaCache> list_freguesia = new List<FreguesiaCache>();
@@ -394,7 +389,6 @@ namespace CyroTix
                 string result;
                 var dict = JsonConvert.DeserializeObject<Dictionary<string, string>>(jsonString);
                 dict.TryGetValue("d", out result);
-                result = result.Replace("\\r", "\r").Replace("\\n", "\n").Replace("\\", "");
 
                 var results = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(result);
                 List<ZonaCache> list_zona = new List<ZonaCache>();

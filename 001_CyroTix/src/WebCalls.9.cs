@@ -42,10 +42,6 @@ namespace CyroTix
 
                 content.TryGetValue("d", out d);
 
-                d = d.Replace("\\r", "\r");
-                d = d.Replace("\\n", "\n");
-                d = d.Replace("\\", "");
-
                 var arrData = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(d);
 
                 List<InteresseCache> lista = new List<InteresseCache>();
@@ -117,9 +113,9 @@ namespace CyroTix
 
                 var request = new HttpRequestMessage(HttpMethod.Post, "/jalviroM.asmx/getImoveisProspeccaoLista3Vs");
 
-                request.Content = new StringContent("{\"IdEmpresa\":\"" + IdEmpresa + "\",\"hashLogin\":\"" + Hash + "\",\"estadoProspeccao\":\"" + estadoP + "\",\"isoPais\":\"" + pais + "\",\"distrito\":\"" + dist + "\",\"concelho\":\"" + conc 
-                                                    + "\",\"freguesia\":\"" + freg + "\",\"objectivo\":\"" + objec + "\",\"tipo\":\"" + tip + "\",\"tipologia\":\"" + tipologia + 
-                                                    "\",\"estado\":\"" + estad + "\",\"precoMin\":\"" + precMin + "\",\"precoMax\":\"" + precMax + "\",\"ordenacao\":\"" + order + "\",\"fotos\":\"" + foto + "\",\"idioma\":\"" + Global.language + "\",\"pagina\":\"" + page + "\"}",
+                request.Content = new StringContent("{\"IdEmpresa\":\"" + JsonEscape(IdEmpresa) + "\",\"hashLogin\":\"" + JsonEscape(Hash) + "\",\"estadoProspeccao\":\"" + JsonEscape(estadoP) + "\",\"isoPais\":\"" + JsonEscape(pais) + "\",\"distrito\":\"" + JsonEscape(dist) + "\",\"concelho\":\"" + JsonEscape(conc) 
+                                                    + "\",\"freguesia\":\"" + JsonEscape(freg) + "\",\"objectivo\":\"" + JsonEscape(objec) + "\",\"tipo\":\"" + JsonEscape(tip) + "\",\"tipologia\":\"" + JsonEscape(tipologia) + 
+                                                    "\",\"estado\":\"" + JsonEscape(estad) + "\",\"precoMin\":\"" + JsonEscape(precMin) + "\",\"precoMax\":\"" + JsonEscape(precMax) + "\",\"ordenacao\":\"" + JsonEscape(order) + "\",\"fotos\":\"" + JsonEscape(foto) + "\",\"idioma\":\"" + JsonEscape(Global.language) + "\",\"pagina\":\"" + JsonEscape(page) + "\"}",
                     Encoding.UTF8,
                 "application/json"); //CONTENT-TYPE header
 
@@ -136,10 +132,6 @@ namespace CyroTix
                 Dictionary<string, string> content = JsonConvert.DeserializeObject<Dictionary<string, string>>(result);
 
                 content.TryGetValue("d", out d);
-
-                d = d.Replace("\\r", "\r");
-                d = d.Replace("\\n", "\n");
-                d = d.Replace("\\", "");
 
                 var arrData = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(d);
 
@@ -252,10 +244,6 @@ namespace CyroTix
 
                 content.TryGetValue("d", out d);
 
-                d = d.Replace("\\r", "\r");
-                d = d.Replace("\\n", "\n");
-                d = d.Replace("\\", "");
-
                 var arrData = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(d);
 
                 for (int i = 0; i < arrData.Count; i++)
@@ -321,7 +309,7 @@ namespace CyroTix
 
                 var request = new HttpRequestMessage(HttpMethod.Post, "/jalviroM.asmx/getListaAuxCodigoPostal");
 
-                request.Content = new StringContent("{\"IdEmpresa\":\"" + IdEmpresa + "\",\"hashLogin\":\"" + Hash + "\",\"CP4\":\"" + codigo1 + "\",\"CP3\":\"" + codigo2 + "\"}",
+                request.Content = new StringContent("{\"IdEmpresa\":\"" + JsonEscape(IdEmpresa) + "\",\"hashLogin\":\"" + JsonEscape(Hash) + "\",\"CP4\":\"" + JsonEscape(codigo1) + "\",\"CP3\":\"" + JsonEscape(codigo2) + "\"}",
                     Encoding.UTF8,
                 "application/json"); //CONTENT-TYPE header
 
@@ -336,10 +324,6 @@ namespace CyroTix
                 Dictionary<string, string> content = JsonConvert.DeserializeObject<Dictionary<string, string>>(result);
 
                 content.TryGetValue("d", out d);
-
-                d = d.Replace("\\r", "\r");
-                d = d.Replace("\\n", "\n");
-                d = d.Replace("\\", "");
 
                 var arrData = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(d);
 
@@ -404,10 +388,10 @@ namespace CyroTix
 
 
 
-                request.Content = new StringContent("{\"IdEmpresa\":\"" + IdEmpresa + "\",\"hashLogin\":\"" + Hash + "\",\"idImovel\":\"" + idimovel + "\",\"estadoProspeccao\":\"" + estadoProsp + "\",\"idTipo\":\"" + tipo + "\",\"idTipologia\":\"" + tipologia + "\",\"idEstado\":\"" + estado + "\",\"idObjectivo\":\"" + objectivo + "\",\"preco\":\"" + preco + "\"" +
-                    ",\"idEmpreendimento\":\"" + empreendimento + "\",\"idProprietario\":\"" + propId + "\",\"areaUtil\":\"" + areautil + "\",\"areaBruta\":\"" + areabruta + "\",\"areaBrutaPrivativa\":\"" + areaprivada
-                    + "\",\"areaTerreno\":\"" + areaterreno + "\",\"cp4\":\"" + cp4 + "\",\"cp3\":\"" + cp3 + "\",\"morada\":\"" + morada + "\",\"localidade\":\"" + localidade + "\",\"isoPais\":\"" + pais + "\",\"idDistrito\":\"" + distrito + "\",\"idConcelho\":\"" + concelho + "\""
-                    + ",\"idFreguesia\":\"" + freguesia + "\",\"idZona\":\"" + zona + "\",\"txtPublicidade\":\"" + textopub + "\",\"latitude\":\"" + latitude + "\",\"longitude\":\"" + longitude + "\"}",
+                request.Content = new StringContent("{\"IdEmpresa\":\"" + JsonEscape(IdEmpresa) + "\",\"hashLogin\":\"" + JsonEscape(Hash) + "\",\"idImovel\":\"" + JsonEscape(idimovel) + "\",\"estadoProspeccao\":\"" + JsonEscape(estadoProsp) + "\",\"idTipo\":\"" + JsonEscape(tipo) + "\",\"idTipologia\":\"" + JsonEscape(tipologia) + "\",\"idEstado\":\"" + JsonEscape(estado) + "\",\"idObjectivo\":\"" + JsonEscape(objectivo) + "\",\"preco\":\"" + JsonEscape(preco) + "\"" +
+                    ",\"idEmpreendimento\":\"" + JsonEscape(empreendimento) + "\",\"idProprietario\":\"" + JsonEscape(propId) + "\",\"areaUtil\":\"" + JsonEscape(areautil) + "\",\"areaBruta\":\"" + JsonEscape(areabruta) + "\",\"areaBrutaPrivativa\":\"" + JsonEscape(areaprivada)
+                    + "\",\"areaTerreno\":\"" + JsonEscape(areaterreno) + "\",\"cp4\":\"" + JsonEscape(cp4) + "\",\"cp3\":\"" + JsonEscape(cp3) + "\",\"morada\":\"" + JsonEscape(morada) + "\",\"localidade\":\"" + JsonEscape(localidade) + "\",\"isoPais\":\"" + JsonEscape(pais) + "\",\"idDistrito\":\"" + JsonEscape(distrito) + "\",\"idConcelho\":\"" + JsonEscape(concelho) + "\""
+                    + ",\"idFreguesia\":\"" + JsonEscape(freguesia) + "\",\"idZona\":\"" + JsonEscape(zona) + "\",\"txtPublicidade\":\"" + JsonEscape(textopub) + "\",\"latitude\":\"" + JsonEscape(latitude) + "\",\"longitude\":\"" + JsonEscape(longitude) + "\"}",
                     Encoding.UTF8,
                 "application/json"); //CONTENT-TYPE header
 
@@ -465,7 +449,7 @@ namespace CyroTix
                 var request = new HttpRequestMessage(HttpMethod.Post, "/jalviroM.asmx/setImovelAngariacao");
 
 
-                request.Content = new StringContent("{\"IdEmpresa\":\"" + IdEmpresa + "\",\"hashLogin\":\"" + Hash + "\",\"idImovel\":\"" + idimovel + "\",\"autoRef\":\"" + autoref + "\",\"referencia\":\"" + refer + "\"}",
+                request.Content = new StringContent("{\"IdEmpresa\":\"" + JsonEscape(IdEmpresa) + "\",\"hashLogin\":\"" + JsonEscape(Hash) + "\",\"idImovel\":\"" + JsonEscape(idimovel) + "\",\"autoRef\":\"" + JsonEscape(autoref) + "\",\"referencia\":\"" + JsonEscape(refer) + "\"}",
                     Encoding.UTF8,
                 "application/json"); //CONTENT-TYPE header
 

@@ -39,6 +39,7 @@ public static class ServerApp
         {
             var q = new Q { Base = $"{ctx.Request.Scheme}://{ctx.Request.Host}" };
             var body = await new StreamReader(ctx.Request.Body).ReadToEndAsync();
+            // A body that is not valid JSON is refused.
             try
             {
                 if (JsonNode.Parse(body) is JsonObject o)
@@ -46,13 +47,8 @@ public static class ServerApp
             }
             catch (JsonException)
             {
-                // Some bodies are pasted together without escaping: take "key":"value" pairs as they stand.
-                foreach (Match m in Regex.Matches(body, "\"(\\w+)\"\\s*:\\s*\"(.*?)\"\\s*(?=,\\s*\"\\w+\"\\s*:|\\s*}\\s*$)", RegexOptions.Singleline))
-                    q.P[m.Groups[1].Value] = m.Groups[2].Value;
+                return Results.BadRequest();
             }
-            // Values go back inside the "d" text, whose backslashes the app strips: keep out quotes and backslashes.
-            foreach (var k in q.P.Keys.ToList())
-                q.P[k] = q.P[k].Replace("\r\n", "\n").Replace('\r', '\n').Replace('"', '\'').Replace('\\', '/');
             if (!ops.TryGetValue(op, out var h)) return Results.NotFound();
             object r;
             lock (st)

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.Json.Nodes;
 using Xunit;
 using static CyroTix.Server.Store;
 
@@ -64,7 +65,7 @@ namespace CyroTix.Tests
         [Fact]
         public void RecordAnActionForAContactAndAddItToTheAgenda()
         {
-            var assunto = Unico("Visita");
+            var assunto = Unico("Visita \"T4\" 1\\B");
             Login();
             Menu("Entidades");
             Tap("row: Tiago Fernandes");
@@ -150,6 +151,13 @@ namespace CyroTix.Tests
         {
             var assunto = Unico("Reunião");
             var dia = DateTime.Today.AddDays(40);
+            var casa = Unico("Casa \"Mar\" 1\\B no Estoril");
+            var carlos = Unico("Carlos \"Zé\" 1\\B");
+            lock (Store)
+            {
+                Store.T("imoveis").Add(new JsonObject { ["id"] = Store.NextId(), ["titulo"] = casa });
+                Store.T("entidades").Add(new JsonObject { ["id"] = Store.NextId(), ["nome"] = carlos });
+            }
             Login();
             Menu("Agenda");
             Tap("toolbar: Adicionar");
@@ -162,9 +170,11 @@ namespace CyroTix.Tests
             Apos("label: Resumo", "type", "Levar a proposta");
             Tap("tap: Pesquisar imóvel");
             Procurar("Estoril");
+            Assert.Contains("row: " + casa, Screen);
             Tap("row: Moradia T4 com piscina no Estoril");
             Tap("tap: Pesquisar cliente");
             Procurar("Carlos");
+            Assert.Contains("row: " + carlos, Screen);
             Tap("row: Carlos Rodrigues");
             Assert.Contains("tap: Carlos Rodrigues", Screen);
             Tap("button: Criar");

@@ -81,7 +81,7 @@ namespace CyroTix.Tests
         [Fact]
         public void CreatesAClientWithTheAutomaticReference()
         {
-            var nome = "Cliente " + Guid.NewGuid().ToString("N")[..6];
+            var nome = "Cliente \"" + Guid.NewGuid().ToString("N")[..6] + "\" 1\\B";
             Entidades();
             NovoCliente();
             Assert.Contains("(CriarEntidadePage)", Screen);

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -20,6 +21,13 @@ namespace CyroTix.Tests
         [Fact]
         public void DashboardShowsTheGreetingTheCountersAndTilesThatOpenTheModules()
         {
+            var cliente = "Cliente \"Combo\" 1\\B " + Guid.NewGuid().ToString("N")[..6];
+            lock (Store)
+            {
+                var id = Store.NextId();
+                Store.T("entidades").Add(new JsonObject { ["id"] = id, ["nome"] = cliente, ["gestor"] = "1" });
+                Store.T("combinacoes").Add(new JsonObject { ["id"] = Store.NextId(), ["idImovel"] = "1", ["idEntidade"] = id, ["data"] = DateTime.Today.AddDays(-400).ToString("yyyy-MM-dd") });
+            }
             Login();
             Assert.Contains("label: Olá, Ana", Screen);
             Assert.Contains("label: O seu painel de bordo", Screen);
@@ -41,6 +49,7 @@ namespace CyroTix.Tests
             Tap("| Combinações");
             Assert.True(Rows() > 1, Screen);
             Assert.Equal(combos, Rows().ToString());
+            Assert.Contains(cliente, Screen);
         }
 
         [Fact]

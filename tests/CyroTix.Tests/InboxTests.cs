@@ -23,10 +23,16 @@ namespace CyroTix.Tests
         public void RequestOpensMarkedReadAndCallsOrMails()
         {
             Unread("pedidos", "905");
+            string nome = "Rita \"Rô\" 1\\B " + Uid();
+            lock (Store) Store.T("pedidos").Add(new JsonObject { ["id"] = Store.NextId(), ["idImovel"] = "1", ["tipo"] = "Pedido de informação", ["nome"] = nome,
+                ["mensagem"] = "Tem \"garagem\"?\r\nC:\\docs", ["data"] = DateTime.Today.AddDays(-400).ToString("yyyy-MM-dd"), ["hora"] = "09:00", ["lido"] = "1" });
             Login();
             Menu("Pedidos");
             Assert.Contains("row: Luísa Teixeira | Pedido de informação - AT-1001", Screen);
             Assert.Contains("row: Nuno Cardoso", Screen); // on the second page
+            Tap("row: " + nome);
+            Assert.Contains("label: Tem \"garagem\"? C:\\docs", Screen);
+            Send("back");
             Tap("row: Paula Reis");
             Assert.Contains("label: O recheio está incluído?", Screen);
             Assert.Equal("1", S(Store.Find("pedidos", "905"), "lido"));

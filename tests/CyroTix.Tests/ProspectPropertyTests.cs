@@ -91,12 +91,13 @@ namespace CyroTix.Tests
         [Fact]
         public void ViewAndEdit()
         {
-            var loc = Novo();
+            var loc = Novo() + " \"Sol\" 1\\B";
             CriarEAbrir(loc);
             Type("[Código postal]", "2765");
             Send($"type {N("[Código postal]") + 2} 310");
             Send($"tap {N("[Código postal]") + 3}");
             Tap("row: Avenida Marginal");
+            Type("[Morada*]", "Avenida \"Marginal\" 1\\B");
             Pick("[Estado da prospecção]", "Prospecção em Curso");
             Pick("[Tipologia*]", "T4");
             Send($"type {N("label: Preço") + 1} 250.000");
@@ -113,13 +114,14 @@ namespace CyroTix.Tests
             Tap("button: Guardar");
             Assert.Contains("Dados actualizados.", Screen);
             var i = Casa(loc);
-            Assert.Equal(("1", "5", "250000", "95", "204", "110501", "Avenida Marginal", "38.7001", "-9.4002"),
+            Assert.Equal(("1", "5", "250000", "95", "204", "110501", "Avenida \"Marginal\" 1\\B", "38.7001", "-9.4002"),
                 (S(i, "estadoProspeccao"), S(i, "idTipologia"), S(i, "preco"), S(i, "areaUtil"), S(i, "idProprietario"), S(i, "idFreguesia"), S(i, "morada"), S(i, "latitude"), S(i, "longitude")));
             Tap("button: Ok");
             Send("back");
             Tap("row: Moradia em " + loc);
             Assert.Contains("[Estado da prospecção] Prospecção em Curso", Screen);
             Assert.Contains("entry: [Proprietário*] Rui Mendes", Screen);
+            Assert.Contains("entry: [Morada*] Avenida \"Marginal\" 1\\B", Screen);
             Assert.Contains("entry: 250000", Screen);
             Tap("icon_location.png");
             Assert.Contains("map: 38.7001,-9.4002", Screen);
