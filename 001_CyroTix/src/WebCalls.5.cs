@@ -297,9 +297,10 @@ namespace CyroTix
                     String editImovel;
                     item.TryGetValue("editImovel", out editImovel);
 
-                    // A missing or null field leaves that property null.
+                    // The date must be present, since the calendar parses it; any other missing or
+                    // null field leaves that property null.
                     novoEvento.Id = id;
-                    novoEvento.Data = data;
+                    novoEvento.Data = data.ToString();
                     novoEvento.HoraIni = hrIni;
                     novoEvento.HoraFim = hrFim;
                     novoEvento.Assunto = assunto;
