@@ -92,9 +92,8 @@ namespace CyroTix
             if (result)
                 eventosList.ItemsSource = Global.eventos;
 
-            // Before any successful load ItemsSource is still null, so this line throws when the
-            // first call fails.
-            if (eventosList.ItemsSource.ToArray(typeof(object)).Length > 0)
+            // Before any successful load ItemsSource is still null, and the list stays hidden.
+            if (eventosList.ItemsSource != null && eventosList.ItemsSource.ToArray(typeof(object)).Length > 0)
                 eventosList.IsVisible = true;
             else
                 eventosList.IsVisible = false;

@@ -26,6 +26,8 @@ namespace CyroTix
         WebCalls webcalls = new WebCalls();
 
         List<Appointment> appointments = new List<Appointment>();
+        // Start of the window asked for last; an older load that ends after it is not shown.
+        string janela;
         public AgendaListPage()
         {
 
@@ -68,14 +70,17 @@ namespace CyroTix
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            // Clearing the selection on return lets the same day be tapped again.
+            calendar.SelectedDate = null;
         }
 
         public async void GetEventos(string ini, string end)
         {
-            // Requests can overlap as the user pages through months, and the one that ends last
-            // fills the calendar.
+            // Requests can overlap as the user pages through months; only the one for the window
+            // asked for last fills the calendar.
+            janela = ini;
             var result = await webcalls.getAgendaLista2Vs(ini, end);
-            if (result)
+            if (result && janela == ini)
             {
 
                 // A new list is built and then assigned as a whole, so the calendar does not keep

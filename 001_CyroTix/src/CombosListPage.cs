@@ -81,9 +81,9 @@ namespace CyroTix
                 loading.IsRunning = true;
                 Global.page = 1;
                 lastPosition = 0;
-                // Clearing the flag lets the refresh fetch start even if a scroll-triggered load
-                // was still marked in progress.
-                Global.isLoadingList = false;
+                // Set while the refresh fetch runs, so old rows appearing in the meantime do not
+                // start a next-page fetch alongside page 1; GetCombinacoes clears it.
+                Global.isLoadingList = true;
                 combos = new List<Combinacao>();
                 GetCombinacoes();
                 // GetCombinacoes is async void and not awaited, so the refresh spinner ends
@@ -175,6 +175,7 @@ namespace CyroTix
             loadingLayout.IsVisible = true;
             combos = new List<Combinacao>();
             Global.page = 1;
+            lastPosition = 0;
             GetCombinacoes();
         }
 
@@ -200,6 +201,11 @@ namespace CyroTix
                     {
                         listView.ScrollTo(combos[lastPosition], ScrollToPosition.End, false);
                     }
+                }
+                else
+                {
+                    // A failed page is asked for again on the next scroll.
+                    Global.page--;
                 }
                 Global.isLoadingList = false;
             }

@@ -54,9 +54,11 @@ namespace CyroTix
 
             // Pull to refresh starts again from page 1 of the current group with an empty list.
             // The fetch methods are async void and return at their first await, so EndRefresh runs
-            // straight away and the overlay is not used here.
+            // straight away and the overlay is not used here. As for a search, isLoadingList is set
+            // so old rows appearing during the reload do not also request a next page.
             listView.Refreshing += (object sender, EventArgs e) =>
             {
+                Global.isLoadingList = true;
                 Global.entidades = new List<Entidade>();
                 Global.page = 1;
                 if (currentTipo == "0")

@@ -12,7 +12,7 @@ namespace CyroTix
 {
     public class ImoveisListPage : ContentPage
     {
-        CrossGeolocator locator;
+        IGeolocator locator;
         List<Imovel> source;
         private ListView listView;
         private CustomMap map;
@@ -81,9 +81,11 @@ namespace CyroTix
             listView.IsPullToRefreshEnabled = true;
             // Refresh starts again from page 1 with an empty Global.imoveis. LoadItems is async
             // void and cannot be awaited, so EndRefresh runs as soon as the request starts, not
-            // when the results arrive.
+            // when the results arrive. The flag stays set until page 1 is in, so old rows
+            // appearing meanwhile do not request a next page.
             listView.Refreshing += (sender, e) =>
             {
+                Global.isLoadingList = true;
                 // Replace the list instead of clearing it, so the old instance bound to the
                 // ListView is left as it is until LoadItems sets ItemsSource again.
                 Global.imoveis = new List<Imovel>();
@@ -106,9 +108,8 @@ namespace CyroTix
                 if (Global.imoveis.Count - 2 <= index && !Global.isLoadingList && Global.haMais)
                 {
                     // Set the flag before calling LoadItems, because LoadItems is async void and
-                    // returns at its first await. LoadItems clears the flag only on success, so
-                    // after a failed call no more pages are requested until a refresh or a new
-                    // page instance.
+                    // returns at its first await. LoadItems clears the flag when done, and after a
+                    // failed call it moves the page back so the next scroll asks for it again.
                     Global.isLoadingList = true;
                     Global.page++;
                     LoadItems();
@@ -290,6 +291,17 @@ namespace CyroTix
             {
                 DisplayAlert("Aviso", "Não há imóveis que correspondam aos seus parametros de pesquisa.", "Ok");
             }
+
+            // Starts again the location listener that OnDisappearing stopped, once location is shown.
+            if (map.IsShowingUser && !CrossGeolocator.Current.IsListening)
+                StartListening();
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            // The location listener runs only while this page is shown.
+            CrossGeolocator.Current.StopListeningAsync();
         }
 
 
@@ -337,12 +349,13 @@ namespace CyroTix
                         return new ImoveisListRow();
                     });
                 }
-                Global.isLoadingList = false;
             }
             else
             {
                 DisplayAlert("Erro", "Aconteceu algo ao tentar carregar os imóveis.", "Ok");
+                Global.page--;
             }
+            Global.isLoadingList = false;
 
             // Hide the list when there are no rows. Note that this also hides it while the map
             // view is selected, and it shows it again even when the map view is selected.

@@ -131,10 +131,10 @@ namespace CyroTix
 			loadingLayout.IsVisible = false;
 
 
-			// With no items the list is hidden, leaving only the white background. This throws if
+			// With no items the list is hidden, leaving only the white background; so is it while
 			// ItemsSource is still null, for example after a failed login or request on the first
 			// load.
-			if(listView.ItemsSource.ToArray(typeof(object)).Length<=0){
+			if(listView.ItemsSource == null || listView.ItemsSource.ToArray(typeof(object)).Length<=0){
 				listView.IsVisible = false;
 			}
 			else

@@ -149,11 +149,13 @@ namespace CyroTix
                     return new MensagemListRow();
                 });
 
-                // Only reset on success; after a failed call isLoadingList stays true and
-                // scrolling will not request more pages.
-                Global.isLoadingList = false;
-
             }
+            else
+            {
+                // A failed page is asked for again on the next scroll.
+                Global.page--;
+            }
+            Global.isLoadingList = false;
             loadingLayout.IsVisible = false;
             loading.IsRunning = false;
 
@@ -175,8 +177,12 @@ namespace CyroTix
             if (!await webcalls.MarkAsRead("2", id, "1"))
                 await DisplayAlert(AppResources.TituloErroAlerta, AppResources.CorpoErroMarcarMensagemAlerta, "Ok");
 
-            loadingLayout.IsVisible = false;
-            loading.IsRunning = false;
+            // The indicator stays while a next page is still loading.
+            if (!Global.isLoadingList)
+            {
+                loadingLayout.IsVisible = false;
+                loading.IsRunning = false;
+            }
         }
 
 

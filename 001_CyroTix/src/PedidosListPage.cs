@@ -70,8 +70,8 @@ namespace CyroTix
                     loadingLayout.IsVisible = true;
                     loading.IsRunning = true;
 
-                    // The page number moves ahead before the request and is not rolled back if the
-                    // call fails.
+                    // The page number moves ahead before the request; GetPedidos moves it back if
+                    // the call fails.
                     Global.page++;
 
 
@@ -161,10 +161,13 @@ namespace CyroTix
 
                 pedidosList.ItemsSource = Global.pedidos;
                 pedidosList.ItemTemplate = new DataTemplate(() => { return new PedidoListRow(); });
-                // The loading flag is reset only on success, so after a failed call no further
-                // pages are requested.
-                Global.isLoadingList = false;
             }
+            else
+            {
+                // A failed page is asked for again on the next scroll.
+                Global.page--;
+            }
+            Global.isLoadingList = false;
 
 
             loadingLayout.IsVisible = false;
@@ -193,8 +196,12 @@ namespace CyroTix
                 await DisplayAlert(AppResources.TituloErroAlerta, AppResources.CorpoErroMarcarPedidoAlerta, "Ok");
             }
 
-            loadingLayout.IsVisible = false;
-            loading.IsRunning = false;
+            // The indicator stays while a next page is still loading.
+            if (!Global.isLoadingList)
+            {
+                loadingLayout.IsVisible = false;
+                loading.IsRunning = false;
+            }
         }
 
         GlobalSideMenuLayout _layout;

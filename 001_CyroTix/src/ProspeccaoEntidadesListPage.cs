@@ -94,10 +94,11 @@ namespace CyroTix
             {
                 loadingLayout.IsVisible = true;
                 loading.IsRunning = true;
-                // Refresh drops the loaded items and restarts at page 1.
+                // Refresh drops the loaded items and restarts at page 1. The flag stays set until
+                // page 1 is in, so old rows appearing meanwhile do not request a next page.
                 Global.entidades = new List<Entidade>();
                 Global.page = 1;
-                Global.isLoadingList = false;
+                Global.isLoadingList = true;
 
                 GetProprietarios();
 
@@ -231,6 +232,11 @@ namespace CyroTix
                     listView.ItemTemplate = new DataTemplate(typeof(ContactListRow));
 
 
+                }
+                else
+                {
+                    // A failed page is asked for again on the next scroll.
+                    Global.page--;
                 }
 
                 Global.isLoadingList = false;

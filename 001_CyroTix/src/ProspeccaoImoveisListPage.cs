@@ -74,9 +74,10 @@ namespace CyroTix
                 Global.imoveis = new List<Imovel>();
                 Global.page = 1;
                 // With position 0 the reload scrolls to the first item instead of the old paging
-                // point.
+                // point. The flag stays set until page 1 is in, so old rows appearing meanwhile do
+                // not request a next page.
                 this.lastPosition = 0;
-                Global.isLoadingList = false;
+                Global.isLoadingList = true;
                 Global.imoveis = new List<Imovel>();
                 GetImoveis();
                 // Runs immediately because GetImoveis is not awaited. The overlay spinner, not the
@@ -151,6 +152,7 @@ namespace CyroTix
                 // Items.Add calls above defines the codes (0 to 3).
                 Global.CurrentEstadoProspSearch = tipoPicker.SelectedIndex.ToString();
                 Global.page = 1;
+                this.lastPosition = 0;
                 Global.imoveis = new List<Imovel>();
                 GetImoveis();
             };
@@ -250,6 +252,7 @@ namespace CyroTix
             // Each time the page appears, the list is emptied and fetched again from page 1 with
             // the current filters.
             Global.page = 1;
+            this.lastPosition = 0;
             GetImoveis();
 
         }
@@ -284,6 +287,11 @@ namespace CyroTix
                     {
                         listView.ScrollTo(Global.imoveis[lastPosition], ScrollToPosition.End, false);
                     }
+                }
+                else
+                {
+                    // A failed page is asked for again on the next scroll.
+                    Global.page--;
                 }
                 Global.isLoadingList = false;
             }

@@ -293,7 +293,9 @@ namespace CyroTix
 					emails = null;
 					emails = Global.combo.Emails;
 					// Index 0 is always the "new address" option, so picker index i maps to
-					// emails[i - 1]. EnviarEmail relies on this offset.
+					// emails[i - 1]. EnviarEmail relies on this offset. The items of an earlier
+					// appearance go first.
+					emailPicker.Items.Clear();
 					emailPicker.Items.Add(AppResources.NovoEmail);
 
 					for (int i = 0; i < Global.combo.Emails.Count; i++)

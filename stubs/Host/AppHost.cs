@@ -75,7 +75,7 @@ namespace CyroTix.Host
             });
         }
 
-        /// <summary>Runs one screen command (tap N, type N text, done N, pick N choice, toggle N, date N value, refresh N, back, menu, screen, quit) and returns the screen once the app is idle.</summary>
+        /// <summary>Runs one screen command (tap N, type N text, done N, pick N choice, toggle N, date N value, refresh N, scroll N, back, menu, screen, quit) and returns the screen once the app is idle.</summary>
         public string Send(string command)
         {
             if (stopped) return "";

@@ -98,6 +98,8 @@ namespace CyroTix.Host
         public Task<bool> StartListeningAsync(TimeSpan minimumTime, double minimumDistance, bool includeHeading = false, ListenerSettings listenerSettings = null) =>
             Task.FromResult(IsListening = true);
 
+        public Task<bool> StopListeningAsync() => Task.FromResult(!(IsListening = false));
+
         // Share and e-mail
         public Task<bool> Share(ShareMessage message)
         {

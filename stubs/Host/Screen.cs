@@ -279,6 +279,11 @@ namespace CyroTix.Host
                     if (!(target is ListView lv) || !lv.IsPullToRefreshEnabled) return "? " + n + " cannot be pulled to refresh";
                     ((IListViewController)lv).SendRefreshing();
                     return null;
+                case "scroll":
+                    if (!(target is ListView sl)) return "? " + n + " is no list";
+                    // Scrolling through the list again shows each of its rows again.
+                    foreach (var cell in ((ITemplatedItemsView<Cell>)sl).TemplatedItems) ((IListViewController)sl).SendCellAppearing(cell);
+                    return null;
                 default: return "? unknown command " + verb;
             }
         }

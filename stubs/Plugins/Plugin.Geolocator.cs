@@ -13,6 +13,7 @@ namespace Plugin.Geolocator.Abstractions
         bool IsGeolocationEnabled { get; }
         Task<Position> GetPositionAsync(TimeSpan? timeout = null, CancellationToken? token = null, bool includeHeading = false);
         Task<bool> StartListeningAsync(TimeSpan minimumTime, double minimumDistance, bool includeHeading = false, ListenerSettings listenerSettings = null);
+        Task<bool> StopListeningAsync();
     }
 
     public class Position
@@ -57,5 +58,7 @@ namespace Plugin.Geolocator
 
         public Task<bool> StartListeningAsync(TimeSpan minimumTime, double minimumDistance, bool includeHeading = false, ListenerSettings listenerSettings = null) =>
             Task.FromResult(IsListening = false);
+
+        public Task<bool> StopListeningAsync() => Task.FromResult(true);
     }
 }

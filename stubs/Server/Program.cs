@@ -57,6 +57,8 @@ public static class ServerApp
             object r;
             lock (st)
             {
+                // A request that the store's Falha picks fails once.
+                if (st.Falha?.Invoke(op, q) == true) { st.Falha = null; return Results.StatusCode(503); }
                 if (!livres.Contains(op))
                 {
                     if (st.Sessao(q["IdEmpresa"], q["hashLogin"]) is not JsonObject u)

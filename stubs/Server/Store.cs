@@ -12,6 +12,8 @@ public class Store
     public readonly JsonObject Db;
     int proximo = 2000;
     public readonly Dictionary<string, byte[]> Ficheiros = new();
+    // Picks a request (operation, parameters) to fail once, as a brief network error would.
+    public Func<string, Q, bool>? Falha;
 
     public Store(string path)
     {

@@ -129,6 +129,22 @@ namespace CyroTix.Tests
         }
 
         [Fact]
+        public void ADayOpensAgainAndShowsNoEventsWhenTheyFailToLoad()
+        {
+            Login();
+            Menu("Agenda");
+            Calendario(Dia(0));
+            Send("back");
+            Assert.Contains("(AgendaDiaPage)", Calendario(Dia(0)));
+            Send("back");
+            // The app's session hash goes stale: the server refuses the day's events.
+            WebCalls.Hash = "0";
+            Assert.Contains("(AgendaDiaPage)", Calendario(Dia(0)));
+            Assert.DoesNotContain("[error]", Screen);
+            Assert.DoesNotContain("row:", Screen);
+        }
+
+        [Fact]
         public void CloseAnAppointment()
         {
             Login();

@@ -86,6 +86,7 @@ namespace CyroTix.Tests
         public void Dispose()
         {
             App?.Stop();
+            lock (Store) Store.Falha = null;
             try { Directory.Delete(dataDir, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
         }
     }

@@ -44,6 +44,18 @@ namespace CyroTix.Tests
         }
 
         [Fact]
+        public void AMatchesPageThatFailsLoadsOnTheNextScroll()
+        {
+            Login();
+            var combos = Regex.Match(Screen, @"tap: (\d+) \| Combinações").Groups[1].Value;
+            lock (Store) Store.Falha = (op, q) => op == "getImoveisCombinacoesLista" && q["pagina"] == "2";
+            Tap("| Combinações");
+            Assert.Equal(5, Rows());
+            Send($"scroll {N("list")}");
+            Assert.Equal(combos, Rows().ToString());
+        }
+
+        [Fact]
         public void TilesFollowTheUsersMenuFlags()
         {
             Login("rui.costa", "Porto2024");

@@ -35,6 +35,20 @@ namespace CyroTix.Tests
         }
 
         [Fact]
+        public void RequestsAndMessagesLoadAFailedPageOnTheNextScroll()
+        {
+            Login();
+            foreach (var (menu, op) in new[] { ("Pedidos", "getPedidosInformacaoLista2Vs"), ("Mensagens", "getMensagensLista") })
+            {
+                lock (Store) Store.Falha = (o, q) => o == op && q["pagina"] == "2";
+                Reopen(menu);
+                Assert.Equal(5, Screen.Split("row: ").Length - 1);
+                Send($"scroll {N("list")}");
+                Assert.True(Screen.Split("row: ").Length - 1 > 5, Screen);
+            }
+        }
+
+        [Fact]
         public void LeadOpensMarkedRead()
         {
             Unread("leads", "955");

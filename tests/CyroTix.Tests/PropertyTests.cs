@@ -91,6 +91,10 @@ namespace CyroTix.Tests
                 "label: AT-1001", "label: Renovado", "label: Disponível", "label: 95", "Avenida da República, 50", "row: Ana Martins", "row: Sofia Almeida", "row: Maria Oliveira" })
                 Assert.Contains(t, s);
             Assert.Contains("button: 360º VR", s);
+            // The results page's location listener stops while the detail is shown and starts again on return.
+            Assert.False(Plugin.Geolocator.CrossGeolocator.Current.IsListening);
+            Send("back");
+            Assert.True(Plugin.Geolocator.CrossGeolocator.Current.IsListening);
         }
 
         [Fact]

@@ -126,6 +126,18 @@ namespace CyroTix.Tests
         }
 
         [Fact]
+        public void OwnersPropertiesPageStaysEmptyWhenItsRequestFails()
+        {
+            Abre(S(Store.Find("entidades", "205"), "nome"));
+            // The app's session hash goes stale: the server refuses the owner's properties.
+            WebCalls.Hash = "0";
+            Tap("icon_acesso_imoveis.png");
+            Assert.Contains("(ImovelListEntidadeProspPage)", Screen);
+            Assert.DoesNotContain("[error]", Screen);
+            Assert.DoesNotContain("row:", Screen);
+        }
+
+        [Fact]
         public void CallsMailsAndAddsOwnerContacts()
         {
             var nome = "Dono Contactos " + Marca();
