@@ -83,6 +83,17 @@ namespace CyroTix.Tests
         }
 
         [Fact]
+        public void AResultsPageThatFailsLoadsOnTheNextScroll()
+        {
+            lock (Store) Store.Falha = (op, q) => op == "getImoveisLista2VS" && q["pagina"] == "2";
+            var s = Search();
+            Assert.Contains("Aconteceu algo ao tentar carregar os imóveis.", s);
+            Assert.DoesNotContain("AT-1002", s);
+            Tap("button: Ok");
+            Assert.Contains("AT-1002", Send("scroll " + N("list (refresh)")));
+        }
+
+        [Fact]
         public void DetailShowsPhotosPriceLocationAgentsAndOwner()
         {
             var s = Detalhe();

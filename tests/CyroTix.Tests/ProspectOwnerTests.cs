@@ -64,6 +64,18 @@ namespace CyroTix.Tests
         }
 
         [Fact]
+        public void AFailedPageOfOwnersLoadsOnTheNextScroll()
+        {
+            lock (Store) Store.Falha = (op, q) => op == "getProprietariosProspeccaoLista" && q["pagina"] == "2";
+            Lista();
+            Assert.Equal(5, Vezes("row: "));
+            Send($"scroll {N("list")}");
+            int linhas = Vezes("row: ");
+            Send($"refresh {N("list")}");
+            Assert.Equal(Vezes("row: "), linhas);
+        }
+
+        [Fact]
         public void AddsOwnerWithContactsAndNotes()
         {
             var nome = "Dono Novo " + Marca();

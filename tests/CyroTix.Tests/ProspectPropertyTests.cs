@@ -46,6 +46,18 @@ namespace CyroTix.Tests
         }
 
         [Fact]
+        public void AFailedPageOfTheListLoadsOnTheNextScroll()
+        {
+            lock (Store) Store.Falha = (op, q) => op == "getImoveisProspeccaoLista3Vs" && q["pagina"] == "2";
+            AbrirLista();
+            Assert.Equal(5, Screen.Split("row: ").Length - 1);
+            Send($"scroll {N("list")}");
+            int linhas = Screen.Split("row: ").Length - 1;
+            Send($"refresh {N("list")}");
+            Assert.Equal(Screen.Split("row: ").Length - 1, linhas);
+        }
+
+        [Fact]
         public void ListFilterAndMap()
         {
             AbrirLista();
