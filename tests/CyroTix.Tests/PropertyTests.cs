@@ -83,6 +83,17 @@ namespace CyroTix.Tests
         }
 
         [Fact]
+        public void AResultsPageThatFailsLoadsOnTheNextScroll()
+        {
+            lock (Store) Store.Falha = (op, q) => op == "getImoveisLista2VS" && q["pagina"] == "2";
+            var s = Search();
+            Assert.Contains("Aconteceu algo ao tentar carregar os imóveis.", s);
+            Assert.DoesNotContain("AT-1002", s);
+            Tap("button: Ok");
+            Assert.Contains("AT-1002", Send("scroll " + N("list (refresh)")));
+        }
+
+        [Fact]
         public void DetailShowsPhotosPriceLocationAgentsAndOwner()
         {
             var s = Detalhe();
@@ -91,6 +102,10 @@ namespace CyroTix.Tests
                 "label: AT-1001", "label: Renovado", "label: Disponível", "label: 95", "Avenida da República, 50", "row: Ana Martins", "row: Sofia Almeida", "row: Maria Oliveira" })
                 Assert.Contains(t, s);
             Assert.Contains("button: 360º VR", s);
+            // The results page's location listener stops while the detail is shown and starts again on return.
+            Assert.False(Plugin.Geolocator.CrossGeolocator.Current.IsListening);
+            Send("back");
+            Assert.True(Plugin.Geolocator.CrossGeolocator.Current.IsListening);
         }
 
         [Fact]

@@ -64,6 +64,18 @@ namespace CyroTix.Tests
         }
 
         [Fact]
+        public void AFailedPageOfOwnersLoadsOnTheNextScroll()
+        {
+            lock (Store) Store.Falha = (op, q) => op == "getProprietariosProspeccaoLista" && q["pagina"] == "2";
+            Lista();
+            Assert.Equal(5, Vezes("row: "));
+            Send($"scroll {N("list")}");
+            int linhas = Vezes("row: ");
+            Send($"refresh {N("list")}");
+            Assert.Equal(Vezes("row: "), linhas);
+        }
+
+        [Fact]
         public void AddsOwnerWithContactsAndNotes()
         {
             var nome = "Dono Novo " + Marca();
@@ -123,6 +135,18 @@ namespace CyroTix.Tests
             Tap("row: " + titulos[0]);
             Assert.Contains("(ImoveDetalheProspeccaoPage)", Screen);
             Assert.Contains("entry: [Proprietário*] " + S(Store.Find("entidades", "205"), "nome"), Screen);
+        }
+
+        [Fact]
+        public void OwnersPropertiesPageStaysEmptyWhenItsRequestFails()
+        {
+            Abre(S(Store.Find("entidades", "205"), "nome"));
+            // The app's session hash goes stale: the server refuses the owner's properties.
+            WebCalls.Hash = "0";
+            Tap("icon_acesso_imoveis.png");
+            Assert.Contains("(ImovelListEntidadeProspPage)", Screen);
+            Assert.DoesNotContain("[error]", Screen);
+            Assert.DoesNotContain("row:", Screen);
         }
 
         [Fact]
