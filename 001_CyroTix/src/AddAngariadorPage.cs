@@ -49,6 +49,9 @@ namespace CyroTix {
             // Tapping a row sends the link request straight away, with no confirmation step.
             listView.ItemSelected += (sender, e) => {
                 AngariadorCache selected = e.SelectedItem as AngariadorCache;
+                if (selected == null)
+                    return;
+                listView.SelectedItem = null;
                 SetAngariador(selected);
             };
 

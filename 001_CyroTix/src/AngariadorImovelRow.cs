@@ -269,7 +269,7 @@ namespace CyroTix
             }
             catch (Exception ex)
             {
-
+                await Application.Current.MainPage.DisplayAlert("Acesso ao telefone falhou.", "Verifique que a sua aplicação de telefone está a funcionar corretamente.", "OK");
             }
         }
     }

@@ -37,11 +37,11 @@ namespace CyroTix
 			#region Cores reutilizadas no aplicativo
 			// Pages look these colors up by key, so renaming a key breaks those lookups.
 			this.Resources.Add("DarkBlueTextColor", Color.FromHex("#FF1E2846"));
-			this.Resources.Add("LightGrayColor", Color.FromHex("#FF1E2846"));
-			this.Resources.Add("GrayColor", Color.FromHex("#FF1E2846"));
-			this.Resources.Add("lineSeparatorColor", Color.FromHex("#FF1E2846"));
-			this.Resources.Add("HeaderRedColor", Color.FromHex("#FF1E2846"));
-			this.Resources.Add("HighlightColor", Color.FromHex("#FF1E2846"));
+			this.Resources.Add("LightGrayColor", Color.FromHex("#FFE6E6E6"));
+			this.Resources.Add("GrayColor", Color.FromHex("#FF596B79"));
+			this.Resources.Add("lineSeparatorColor", Color.FromHex("#FFE6E6E6"));
+			this.Resources.Add("HeaderRedColor", Color.FromHex("#FFE65046"));
+			this.Resources.Add("HighlightColor", Color.FromHex("#FFE9F0FA"));
 
 			#endregion
             // Set before the login page is built, so that page finds the database ready.

@@ -509,7 +509,7 @@ using Plugin.MediaManager.Forms;
                 Spacing = 30,
                 Padding = 10,
                 Children = {
-                    profileLayout, innerGrid, innerGrid1,
+                    profileLayout, childLayout, innerGrid, innerGrid1,
                 },
             };
 

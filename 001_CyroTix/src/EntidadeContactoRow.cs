@@ -61,7 +61,7 @@ namespace CyroTix
                 {
                     // Dialling is only attempted when the value is non-empty and translates to a
                     // number.
-                    if ((hiddentelef.Text != "") && OnTranslate(hiddentelef.Text))
+                    if (!string.IsNullOrEmpty(hiddentelef.Text) && OnTranslate(hiddentelef.Text))
                     {
                         PermissionsPhone();
                     }

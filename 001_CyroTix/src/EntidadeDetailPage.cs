@@ -603,15 +603,16 @@ namespace CyroTix
                     }
                     else
                     {
-                        // The handler reads GestorNumero when tapped, not when attached, so it
-                        // dials whatever Global.entidade holds at that moment.
+                        // The number is read now, so the handler dials this entity's manager even
+                        // after another entity is loaded into Global.entidade.
+                        var gestorNumero = Global.entidade.GestorNumero;
                         gestornum.GestureRecognizers.Add(new TapGestureRecognizer()
                         {
                             Command = new Command(async () =>
                             {
-                                if (Global.entidade.GestorNumero != "" && OnTranslate(Global.entidade.GestorNumero))
+                                if (gestorNumero != "" && OnTranslate(gestorNumero))
                                 {
-                                    PermissionsPhone(Global.entidade.GestorNumero);
+                                    PermissionsPhone(gestorNumero);
                                 }
                             })
                         });
@@ -733,13 +734,14 @@ namespace CyroTix
                     }
                     else
                     {
+                        var gestorNumero = Global.entidade.GestorNumero;
                         gestornum.GestureRecognizers.Add(new TapGestureRecognizer()
                         {
                             Command = new Command(async () =>
                             {
-                                if (Global.entidade.GestorNumero != "" && OnTranslate(Global.entidade.GestorNumero))
+                                if (gestorNumero != "" && OnTranslate(gestorNumero))
                                 {
-                                    PermissionsPhone(Global.entidade.GestorNumero);
+                                    PermissionsPhone(gestorNumero);
                                 }
                             })
                         });
@@ -856,13 +858,14 @@ namespace CyroTix
                     }
                     else
                     {
+                        var gestorNumero = Global.entidade.GestorNumero;
                         gestornum.GestureRecognizers.Add(new TapGestureRecognizer()
                         {
                             Command = new Command(async () =>
                             {
-                                if (Global.entidade.GestorNumero != "" && OnTranslate(Global.entidade.GestorNumero))
+                                if (gestorNumero != "" && OnTranslate(gestorNumero))
                                 {
-                                    PermissionsPhone(Global.entidade.GestorNumero);
+                                    PermissionsPhone(gestorNumero);
                                 }
                             })
                         });

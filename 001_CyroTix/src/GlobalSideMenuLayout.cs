@@ -12,7 +12,7 @@ namespace CyroTix
     {
         private Frame _panel;
         private double _panelWidth = -1;
-        private bool _PanelShowing = true;
+        private bool _PanelShowing = false;
         /// <summary>
         /// Read once in the constructor, so the header shows whatever agent was cached when the
         /// layout was built.
@@ -21,9 +21,9 @@ namespace CyroTix
 
         public GlobalSideMenuLayout()
         {
-            // The panel starts marked as showing, but its width constraint is zero, so it is drawn
-            // collapsed until the first toggle.
-            PanelShowing = true;
+            // The panel starts collapsed, as its zero width constraint draws it, so the first
+            // toggle opens it.
+            PanelShowing = false;
             // ReturnSideMenu reads Nome and NomeAgencia from this value without a null check, so a
             // vendor cache must exist before the panel is created.
             vendor = Global.database.GetVendorCache();

@@ -297,25 +297,24 @@ namespace CyroTix
                     else if (item2.TargetType != null)
                     {
 
-                        // Stays a bare Page if the contacts entry is chosen while all three
-                        // contact flags are "0".
+                        // Stays a bare Page if the contacts entry is chosen while no contact
+                        // flag is "1".
                         Page w = new Page();
 
 
                         if (item2.TargetType == typeof(EntidadesListPage))
                         {
-                            // Priority is client "0", then owner "1", then promoter "2". This
-                            // tests != "0" while the menu shows the entry on == "1", so a flag
-                            // such as "" can pick a list the agent lacks.
-                            if (WebCalls.MenuCli != "0")
+                            // Priority is client "0", then owner "1", then promoter "2", each
+                            // on the same == "1" test that shows the menu entry.
+                            if (WebCalls.MenuCli == "1")
                             {
                                 w = new EntidadesListPage("0");
                             }
-                            else if (WebCalls.MenuProp != "0")
+                            else if (WebCalls.MenuProp == "1")
                             {
                                 w = new EntidadesListPage("1");
                             }
-                            else if (WebCalls.MenuProm != "0")
+                            else if (WebCalls.MenuProm == "1")
                             {
                                 w = new EntidadesListPage("2");
                             }

@@ -88,8 +88,8 @@ namespace CyroTix
             };
             lbl5.SetBinding(Label.TextProperty, "Ref");
 
-            // The EndAndExpand options push this badge to the bottom-right of the full-size area
-            // it is given.
+            // Its own size comes from the price label and padding; the constraints below put it in
+            // the bottom-right corner of the photo.
             var StackPrice = new StackLayout
             {
                 Padding = 10,
@@ -119,12 +119,12 @@ namespace CyroTix
                 return parent.Height;
             }));
 
-            // Added after the photo so the badge is drawn on top of it; it covers the full area
-            // and its options place it in the corner.
-            contentView.Children.Add(StackPrice, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent((parent) => {
-                return parent.Width;
+            // Added after the photo so the badge is drawn on top of it; it keeps its own size and
+            // is placed in the bottom-right corner.
+            contentView.Children.Add(StackPrice, Constraint.RelativeToParent((parent) => {
+                return parent.Width - StackPrice.Measure(parent.Width, parent.Height).Request.Width;
             }), Constraint.RelativeToParent((parent) => {
-                return parent.Height;
+                return parent.Height - StackPrice.Measure(parent.Width, parent.Height).Request.Height;
             }));
 
             // Photo area, then title and reference, then location, stacked top to bottom on white

@@ -121,9 +121,11 @@ namespace CyroTix
                 WidthRequest = 30,
                 HeightRequest = 30,
                 Source = "shareButton.png",
+                IsEnabled = false,
+                IsVisible = false,
             };
-            // The share handler reads Global.thisImovel when tapped, not when built, so it shares
-            // whatever listing was loaded last.
+            // The share handler reads Global.thisImovel when tapped, not when built; the button is
+            // shown only once this listing has loaded with a share link.
             shareButton.GestureRecognizers.Add(new TapGestureRecognizer
             {
                 Command = new Command(async () => {
@@ -318,7 +320,8 @@ namespace CyroTix
                 TextColor = Color.White,
                 FontSize = 18,
                 WidthRequest = 50,
-                HeightRequest = 50
+                HeightRequest = 50,
+                IsEnabled = false
             };
             obs = new Label { VerticalOptions = LayoutOptions.FillAndExpand, FontSize = 14, TextColor = Color.Gray };
 
@@ -333,6 +336,7 @@ namespace CyroTix
 
             caracteristicasLayout = new StackLayout
             {
+                IsEnabled = false,
                 Orientation = StackOrientation.Horizontal,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Padding = new Thickness(10, 10),
@@ -349,7 +353,7 @@ namespace CyroTix
                 },
             };
             // Sets AcedeFicha to "0" on the shared listing before opening the characteristics
-            // page.
+            // page; enabled only once this listing has loaded.
             caracteristicasLayout.GestureRecognizers.Add(new TapGestureRecognizer(obj => {
                 Global.thisImovel.AcedeFicha = "0";
                 Navigation.PushAsync(new CaracteristicasImovelProspeccaoPage(idimovel, false));
@@ -520,8 +524,8 @@ namespace CyroTix
 
             GetImovelDetalhes(idimovel);
 
-            // The VR and map handlers read Global.thisImovel when clicked. Before a load succeeds
-            // they see whatever listing the shared state holds.
+            // The VR and map handlers read Global.thisImovel when clicked, so both buttons stay
+            // disabled until this listing has loaded.
             VRButton.Clicked += (object sender, EventArgs e) =>
             {
                 Navigation.PushAsync(new VRWebPage(Global.thisImovel.UrlVR));
@@ -557,6 +561,8 @@ namespace CyroTix
             if (await this.webcalls.GetImovelDetalhe(id, "0"))
             {
                 title.Text = Global.thisImovel.Tipo + " " + Global.thisImovel.Tipologia;
+                geoButton.IsEnabled = true;
+                caracteristicasLayout.IsEnabled = true;
                 subtitle.Text = Global.thisImovel.Concelho + ", " + Global.thisImovel.Freguesia;
                 referencia.Text = Global.thisImovel.Ref;
                 estado.Text = Global.thisImovel.Estado;

@@ -436,7 +436,10 @@ namespace CyroTix
 					OnCall(t);
 				}
 			}
-			catch (Exception){}
+			catch (Exception)
+			{
+				await Application.Current.MainPage.DisplayAlert("Acesso ao telefone falhou.", "Verifique que a sua aplicação de telefone está a funcionar corretamente.", "OK");
+			}
 		}
 	}
 }

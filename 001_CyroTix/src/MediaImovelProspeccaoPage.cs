@@ -39,6 +39,7 @@ namespace CyroTix
         bool thisisLoaded = false;
         bool thisisProsp = false;
         Xamarin.Forms.StackLayout videoLayout;
+        EventHandler<Plugin.MediaManager.Abstractions.EventArguments.MediaFinishedEventArgs> mediaFinished;
 		public MediaImovelProspeccaoPage(string id, bool isProspecao)
         {
             Title = AppResources.Multimedia;
@@ -83,9 +84,9 @@ namespace CyroTix
 
             videoLayout.IsVisible = false;
 
-            // The handler is attached to the shared media manager and never detached, so it keeps
-            // this page's video layer reachable and every page built adds another one.
-            Plugin.MediaManager.CrossMediaManager.Current.MediaFinished += (object sender, Plugin.MediaManager.Abstractions.EventArguments.MediaFinishedEventArgs e) => {
+            // The handler is attached to the shared media manager while the page is shown and
+            // detached when it disappears, so the manager does not keep old pages alive.
+            mediaFinished = (object sender, Plugin.MediaManager.Abstractions.EventArguments.MediaFinishedEventArgs e) => {
                 videoLayout.IsVisible = false;
             };
 
@@ -314,6 +315,7 @@ namespace CyroTix
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            Plugin.MediaManager.CrossMediaManager.Current.MediaFinished += mediaFinished;
             // Media is reloaded every time the page appears, for example after returning from
             // PhotoPage. The thumbnails are rebuilt from scratch each time.
             GetMedia();
@@ -328,7 +330,7 @@ namespace CyroTix
             if(listView.ItemsSource != null)
                 listView.SelectedItem = null;
             Plugin.MediaManager.CrossMediaManager.Current.PlaybackController.Stop();
-
+            Plugin.MediaManager.CrossMediaManager.Current.MediaFinished -= mediaFinished;
         }
 
         /// <summary>

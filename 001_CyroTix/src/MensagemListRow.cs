@@ -94,13 +94,13 @@ namespace CyroTix
 				HeightRequest = 10, 
 			};
 
-			// Only the unread icon's visibility is bound here. The read icon has no binding, so it
-			// stays visible.
-			imageNaoLido.SetBinding(Image.IsVisibleProperty, "Lido");     
+			// The read icon is shown only while Lido is true. When it is false, the unread icon
+			// below it shows through.
+			imageLido.SetBinding(Image.IsVisibleProperty, "Lido");     
 
 
 			// Both icons fill the same 10x10 box at (0,0), one on top of the other. Children added
-			// later are drawn above earlier ones, so the read icon is drawn over the unread one.
+			// later are drawn above earlier ones, so the read icon, when visible, covers the unread one.
 			var imageGroup2 = new RelativeLayout { WidthRequest = 10, HeightRequest = 10, HorizontalOptions = LayoutOptions.CenterAndExpand, VerticalOptions = LayoutOptions.CenterAndExpand };
 			imageGroup2.Children.Add(imageNaoLido, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent((parent) => { return parent.Width; }), Constraint.RelativeToParent((parent) => { return parent.Height; }));
 			imageGroup2.Children.Add(imageLido, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent((parent) => { return parent.Width; }), Constraint.RelativeToParent((parent) => { return parent.Height; }));

@@ -255,7 +255,8 @@ Constraint.RelativeToParent((parent) => { return parent.Height; })
                     var stream = file.GetStream();
                     using (var ms = new MemoryStream())
                     {
-                        file.GetStream().CopyTo(ms);
+                        using (var copia = file.GetStream())
+                            copia.CopyTo(ms);
                         file.Dispose();
                         imgBytes = ms.ToArray();
                     }
@@ -297,7 +298,8 @@ Constraint.RelativeToParent((parent) => { return parent.Height; })
                     var stream = file.GetStream();
                     using (var ms = new MemoryStream())
                     {
-                        file.GetStream().CopyTo(ms);
+                        using (var copia = file.GetStream())
+                            copia.CopyTo(ms);
                         file.Dispose();
                         imgBytes = ms.ToArray();
                     }
@@ -327,14 +329,16 @@ Constraint.RelativeToParent((parent) => { return parent.Height; })
                 {
                     await DisplayAlert(AppResources.TituloErroAlerta, AppResources.CorpoErroGravarFotoAlerta, "Ok");
                 }
-                // The overlay is hidden on both success and failure. If an exception is thrown,
-                // this line is never reached and the spinner stays visible.
+                // The overlay is hidden on both success and failure; the catch below hides it
+                // when an exception is thrown.
                 loading.IsRunning = false;
                 loadingLayout.IsVisible = false;
             }
             catch(Exception e)
             {
-
+                loading.IsRunning = false;
+                loadingLayout.IsVisible = false;
+                await DisplayAlert(AppResources.TituloErroAlerta, AppResources.CorpoErroGravarFotoAlerta, "Ok");
             }
 
         }

@@ -240,7 +240,7 @@ namespace CyroTix
 					HorizontalOptions = LayoutOptions.FillAndExpand,
 					Padding = new Thickness(20, 50, 20, 50),
 					Spacing = 50,
-					Children = { linksStack, entriesStack }
+					Children = { entriesStack }
 				},
 				Constraint.Constant(0),
 				Constraint.Constant(0),

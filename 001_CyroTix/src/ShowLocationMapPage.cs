@@ -57,8 +57,8 @@ namespace CyroTix
 
                 // Invariant culture makes "38.72" parse with a dot whatever the device locale. If
                 // parsing fails, the value stays 0.
-                double.TryParse(Global.thisImovel.Latitude, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out xMapa);
-                double.TryParse(Global.thisImovel.Longitude, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out yMapa);
+                double.TryParse(latitude, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out xMapa);
+                double.TryParse(longitude, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out yMapa);
 
                 GoToLocation(xMapa, yMapa);
                 AddPinToMap(map, xMapa, yMapa, nome, morada, "", "");

@@ -21,8 +21,8 @@ namespace CyroTix
 
             Button backBut = new Button { WidthRequest = 40, HeightRequest = 40, BackgroundColor = Color.Transparent, Image = "Repor.png" };
 
-            // The status bar is shown again before leaving, since OnAppearing hid it and
-            // OnDisappearing does not restore it.
+            // The status bar is shown again before leaving, since OnAppearing hid it;
+            // OnDisappearing restores it too when the page is left another way.
             backBut.Clicked += (sender, e) =>
              {
                  DependencyService.Get<IStatusBar>().ShowStatusBar();
@@ -77,6 +77,7 @@ namespace CyroTix
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
+            DependencyService.Get<IStatusBar>().ShowStatusBar();
         }
 
         private void OnBackClicked(object sender, System.EventArgs e)

@@ -29,9 +29,9 @@ public class StatusBarImplementation : CyroTix.IStatusBar
 
         var window = activity.Window;
         WindowManagerLayoutParams attrs = window.Attributes;
-        // Saved so ShowStatusBar can put the window flags back; calling HideStatusBar twice
-        // overwrites it with the already-hidden flags.
-        _originalFlags = attrs.Flags;
+        // Saved without fullscreen so ShowStatusBar can put the window flags back, even when
+        // HideStatusBar is called twice.
+        _originalFlags = attrs.Flags & ~WindowManagerFlags.Fullscreen;
         attrs.Flags |= WindowManagerFlags.Fullscreen;
         window.Attributes = attrs;
 

@@ -179,6 +179,9 @@ namespace CyroTix.Host
                 case CarouselView cv:
                     Add("carousel", (cv.ItemsSource?.Cast<object>().Count() ?? 0) + " items", cv, indent);
                     return;
+                case Syncfusion.SfChart.XForms.SfChart ch:
+                    Add("chart", string.Join(" | ", ch.Series.Select(x => x.Label)), ch, indent);
+                    return;
             }
             if (tap) Add("tap", string.Join(" | ", Texts(e)), e, indent);
             foreach (var c in ((IElementController)e).LogicalChildren) Walk(c, inRow, indent);
