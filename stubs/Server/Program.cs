@@ -741,8 +741,9 @@ public static class ServerApp
         {
             if (st.Find("entidades", q["idEntidade"]) is not JsonObject e) return "null";
             var o = Copia(e, "id", "ref", "nome", "isoPais", "idDistrito", "idConcelho", "idFreguesia", "cp4", "cp3", "morada", "localidade", "obs");
+            // A contact stored without a value goes out as null.
             o["contactos"] = Arr((e["contactos"] as JsonArray ?? new()).OfType<JsonObject>().Select(c => new JsonObject
-            { ["tipoContactoId"] = Grupo(st, c), ["tipo"] = st.Nome("tiposContacto", S(c, "tipoContacto"), q.Lang), ["contacto"] = S(c, "contacto") }));
+            { ["tipoContactoId"] = Grupo(st, c), ["tipo"] = st.Nome("tiposContacto", S(c, "tipoContacto"), q.Lang), ["contacto"] = c["contacto"]?.DeepClone() }));
             return o;
         };
         ops["setProprietarioProspeccaoEdit"] = q =>

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
 using static CyroTix.Server.Store;
@@ -176,6 +177,27 @@ namespace CyroTix.Tests
             Assert.Contains("[device] call 213987654", Screen);
             Send($"tap {N("label: Ana Martins") + 1}");
             Assert.Contains("[device] call 213456781", Screen);
+        }
+
+        [Fact]
+        public void ManagerCallDialsThisContactsManagerAfterAnotherContactIsOpened()
+        {
+            var assunto = "Visita " + Guid.NewGuid().ToString("N")[..6];
+            lock (Store) Store.T("accoes").Add(new JsonObject { ["id"] = Store.NextId(), ["idAngariador"] = "1", ["idTipoAccao"] = "1", ["dia"] = -1, ["hora"] = "10:00",
+                ["minutos"] = "30", ["assunto"] = assunto, ["texto"] = "", ["finalizado"] = "0", ["idEntidade"] = "101", ["idImovel"] = "3" });
+            Entidades();
+            Tap("row: Marta Sousa");
+            Tap("icon_acoes_comerciai");
+            Tap("Visita ao T1");
+            Tap("label (tap): Apartamento T1 para arrendar na Foz");
+            Tap("button: Acções");
+            Tap(assunto);
+            Tap("label (tap): João Pereira");
+            Assert.Contains("label: CLI-0001", Screen);
+            for (int i = 0; i < 6; i++) Send("back");
+            Assert.Contains("label: CLI-0002", Screen);
+            Send($"tap {N("label: Rui Costa") + 1}");
+            Assert.Contains("[device] call 226543210", Screen);
         }
 
         [Fact]

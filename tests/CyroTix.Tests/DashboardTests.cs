@@ -23,6 +23,7 @@ namespace CyroTix.Tests
             Login();
             Assert.Contains("label: Olá, Ana", Screen);
             Assert.Contains("label: O seu painel de bordo", Screen);
+            Assert.Contains("chart: 2016 | 2017", Screen);
             foreach (var (tile, page) in new[] { ("Imóveis", "ImoveisSearchPage"), ("Em prospecção", "ProspeccaoImoveisListPage"),
                 ("Clientes", "EntidadesListPage"), ("Proprietários", "EntidadesListPage"), ("Mensagens por ler", "MensagensListPage"),
                 ("Leads novos", "LeadsListPage"), ("Tarefas de hoje", "AgendaListPage"), ("Combinações", "CombosListPage") })
@@ -48,6 +49,7 @@ namespace CyroTix.Tests
         {
             Login("rui.costa", "Porto2024");
             Assert.Contains("label: Olá, Rui", Screen);
+            Assert.DoesNotContain("chart:", Screen);
             Assert.Contains("label: Em prospecção", Screen);
             Assert.DoesNotContain("| Em prospecção", Screen);
             Assert.DoesNotContain("| Proprietários", Screen);

@@ -130,9 +130,14 @@ namespace CyroTix.Tests
         {
             var nome = "Dono Contactos " + Marca();
             var e = Dono(nome);
+            lock (Store) e["contactos"].AsArray().Add(new JsonObject { ["id"] = Store.NextId(), ["tipoContacto"] = "4", ["contacto"] = null });
             Abre(nome);
             Tap("icon_call_blue.png");
             Assert.Contains("(ContactosEntidadesProspeccaoPage)", Screen);
+            // A phone contact with no value dials nothing.
+            Send($"tap {N("row: Telefone do emprego") + 1}");
+            Assert.DoesNotContain("[error]", Screen);
+            Assert.DoesNotContain("[device]", Screen);
             Send($"tap {N("row: Telemóvel pessoal | 919000001") + 1}");
             Assert.Contains("[device] call 919000001", Screen);
             Send($"tap {N("row: Email pessoal | dono@mail.pt") + 1}");
