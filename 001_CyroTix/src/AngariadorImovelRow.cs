@@ -228,8 +228,8 @@ namespace CyroTix
 
         /// <summary>
         /// On Android, checks and if needed requests phone permission before calling; other
-        /// platforms call directly. Any exception is swallowed, so a failure produces no call and
-        /// no message.
+        /// platforms call directly. Any exception ends in an alert, so a failure produces no call
+        /// but a message.
         /// </summary>
         public async void PermissionsPhone()
         {

@@ -224,6 +224,7 @@ namespace CyroTix
             }
             catch (Exception)
             {
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Acesso ao telefone falhou.", "Verifique que a sua aplicação de telefone está a funcionar corretamente.", "OK");
             }
         }
     }

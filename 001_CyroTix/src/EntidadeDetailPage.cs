@@ -542,7 +542,7 @@ namespace CyroTix
 
                                             // Values that are empty or that the phoneword
                                             // translation rejects are ignored silently.
-                                            if (contacto.Valor != "" && OnTranslate(contacto.Valor))
+                                            if (!string.IsNullOrEmpty(contacto.Valor) && OnTranslate(contacto.Valor))
                                             {
                                                 PermissionsPhone(contacto.Valor);
                                             }
@@ -677,7 +677,7 @@ namespace CyroTix
                                         Command = new Command(async () =>
                                         {
 
-                                            if (contacto.Valor != "" && OnTranslate(contacto.Valor))
+                                            if (!string.IsNullOrEmpty(contacto.Valor) && OnTranslate(contacto.Valor))
                                             {
                                                 PermissionsPhone(contacto.Valor);
                                             }
@@ -801,7 +801,7 @@ namespace CyroTix
                                         Command = new Command(async () =>
                                         {
 
-                                            if (contacto.Valor != "" && OnTranslate(contacto.Valor))
+                                            if (!string.IsNullOrEmpty(contacto.Valor) && OnTranslate(contacto.Valor))
                                             {
                                                 PermissionsPhone(contacto.Valor);
                                             }
@@ -940,7 +940,7 @@ namespace CyroTix
         /// platforms dial directly.
         /// </summary>
         public async void PermissionsPhone(string t){
-            // Any exception is swallowed, so a failed check or request means no call and no
+            // Any exception ends in an alert, so a failed check or request means no call but a
             // message. The method is async void, so an exception that escaped would not reach the
             // caller.
             try
@@ -982,7 +982,7 @@ namespace CyroTix
                 OnCall(t);
             }
             }catch(Exception ){
-
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Acesso ao telefone falhou.", "Verifique que a sua aplicação de telefone está a funcionar corretamente.", "OK");
             }
 
         }
@@ -1015,7 +1015,7 @@ namespace CyroTix
             {
                 if (id == "1" || id == "2")
                 {
-                    if (valor != "" && OnTranslate(valor))
+                    if (!string.IsNullOrEmpty(valor) && OnTranslate(valor))
                     {
                         PermissionsPhone(valor);
                     }
