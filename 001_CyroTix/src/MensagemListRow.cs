@@ -100,7 +100,7 @@ namespace CyroTix
 
 
 			// Both icons fill the same 10x10 box at (0,0), one on top of the other. Children added
-			// later are drawn above earlier ones, so the read icon, when visible, covers the unread one.
+			// later are drawn above earlier ones, so the read icon, when shown, hides the unread one.
 			var imageGroup2 = new RelativeLayout { WidthRequest = 10, HeightRequest = 10, HorizontalOptions = LayoutOptions.CenterAndExpand, VerticalOptions = LayoutOptions.CenterAndExpand };
 			imageGroup2.Children.Add(imageNaoLido, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent((parent) => { return parent.Width; }), Constraint.RelativeToParent((parent) => { return parent.Height; }));
 			imageGroup2.Children.Add(imageLido, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent((parent) => { return parent.Width; }), Constraint.RelativeToParent((parent) => { return parent.Height; }));
