@@ -61,7 +61,7 @@ namespace CyroTix
                 {
                     // Dialling is only attempted when the value is non-empty and translates to a
                     // number.
-                    if ((hiddentelef.Text != "") && OnTranslate(hiddentelef.Text))
+                    if (!string.IsNullOrEmpty(hiddentelef.Text) && OnTranslate(hiddentelef.Text))
                     {
                         PermissionsPhone();
                     }
@@ -224,6 +224,7 @@ namespace CyroTix
             }
             catch (Exception)
             {
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Acesso ao telefone falhou.", "Verifique que a sua aplicação de telefone está a funcionar corretamente.", "OK");
             }
         }
     }
