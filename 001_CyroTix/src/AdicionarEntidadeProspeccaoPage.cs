@@ -46,9 +46,11 @@ namespace CyroTix {
                     return;
 
                 // Choosing a country refills the district picker with only that country's
-                // districts, looked up by its PD code.
+                // districts, looked up by its PD code, and empties the lower pickers.
                 List<DistritoCache> distritos = Global.database.GetDistritos(pais.PD).ToList();
                 distritoP.ItemsSource = distritos;
+                concelhoP.ItemsSource = null;
+                freguesiaP.ItemsSource = null;
             };
 
             distritoP = new JALVIROPicker(AppResources.Distrito);
@@ -58,9 +60,11 @@ namespace CyroTix {
                 if (dd == null)
                     return;
 
-                // Choosing a district limits the municipalities to those with its DD code.
+                // Choosing a district limits the municipalities to those with its DD code and
+                // empties the parish picker.
                 List<ConcelhoCache> conc = Global.database.GetConcelhos(dd.DD).ToList();
                 concelhoP.ItemsSource = conc;
+                freguesiaP.ItemsSource = null;
             };
 
             concelhoP = new JALVIROPicker(AppResources.Concelho);

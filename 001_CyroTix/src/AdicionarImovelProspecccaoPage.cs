@@ -78,8 +78,8 @@ namespace CyroTix
             // Display text follows the app language by binding to a property named "Nome" plus the
             // Global.language suffix.
             this.paisP.ItemDisplayBinding = new Binding("Nome" + Global.language);
-            // Picking a country replaces the district list; the municipality and parish lists keep
-            // their previous items until a district is picked.
+            // Picking a country replaces the district list and empties the municipality and parish
+            // lists, so no selection from another country is kept.
             this.paisP.SelectedIndexChanged += (sender, e) =>
             {
                 PaisCache p = this.paisP.SelectedItem as PaisCache;
@@ -87,6 +87,8 @@ namespace CyroTix
                 {
                     List<DistritoCache> distr = Global.database.GetDistritos(p.PD).ToList();
                     this.distritoP.ItemsSource = distr;
+                    this.concelhoP.ItemsSource = null;
+                    this.freguesiaP.ItemsSource = null;
                 }
             };
 
@@ -100,6 +102,7 @@ namespace CyroTix
                 {
                     List<ConcelhoCache> conc = Global.database.GetConcelhos(p.DD).ToList();
                     this.concelhoP.ItemsSource = conc;
+                    this.freguesiaP.ItemsSource = null;
                 }
             };
 
@@ -534,10 +537,9 @@ namespace CyroTix
             {
                 foreach (PaisCache pais in paises)
                 {
-                    // The country is matched by the Nome property against the displayed item text,
-                    // while the picker displays "Nome" + Global.language, so a match relies on
-                    // those two strings being equal.
-                    if ((string)pais.Nome == (string)paisP.Items[paisP.SelectedIndex])
+                    // The country is matched by its code against the selected item, since the
+                    // picker displays "Nome" + Global.language rather than Nome.
+                    if (pais.PD == ((PaisCache)paisP.SelectedItem).PD)
                     {
                         p = pais.PD;
                     }

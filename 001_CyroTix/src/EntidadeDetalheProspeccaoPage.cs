@@ -93,8 +93,7 @@ namespace CyroTix
 			// language suffix. So the same item can show different text in different languages.
 			paisP.ItemDisplayBinding = new Binding("Nome" + Global.language);
 			// Picking a country replaces the district list with the districts for that country's
-			// PD. Municipality and parish keep whatever items they already had until a district is
-			// picked.
+			// PD and empties the municipality and parish lists.
 			paisP.SelectedIndexChanged += (sender, e) => {
 				// The selected item can be null, for example while ItemsSource is being replaced.
 				// In that case nothing is loaded.
@@ -103,6 +102,8 @@ namespace CyroTix
 					return;
 				var dL2 = Global.database.GetDistritos(pc.PD).ToList();
 				distritoP.ItemsSource = dL2;
+				concelhoP.ItemsSource = null;
+				freguesiaP.ItemsSource = null;
 			};
 
 			distritoP = new JALVIROPicker(AppResources.Distrito);
@@ -113,6 +114,7 @@ namespace CyroTix
 					return;
 				var cL2 = Global.database.GetConcelhos(dc.DD).ToList();
 				concelhoP.ItemsSource = cL2;
+				freguesiaP.ItemsSource = null;
 			};
 
 			concelhoP = new JALVIROPicker(AppResources.Concelho);

@@ -276,7 +276,15 @@ namespace CyroTix
             distritoP.ItemDisplayBinding = new Binding("Nome" + Global.language);
             distritoP.SelectedIndexChanged += (sender, e) =>
             {
+                // cat is null while a new country's districts replace the list; the council and
+                // parish lists are then emptied, so no selection from another country is kept.
                 var cat = distritoP.SelectedItem as DistritoCache;
+                if (cat == null)
+                {
+                    concelhoP.ItemsSource = null;
+                    freguesiaP.ItemsSource = null;
+                    return;
+                }
                 List<ConcelhoCache> con = Global.database.GetConcelhos(cat.DD).ToList();
                 concelhoP.ItemsSource = (System.Collections.IList)con;
                 // Auto-selects the first council so that its parish list loads at once. If the
@@ -941,10 +949,9 @@ namespace CyroTix
             {
                 foreach (var pai in pa)
                 {
-                    // Matches on Nome against the picker's item text. This works only if the item
-                    // text equals Nome. The display binding uses "Nome" plus Global.language, so
-                    // with another language the match fails and the country id is sent empty.
-                    if (pai.Nome == (String)paisP.Items[paisP.SelectedIndex])
+                    // Matches on the code of the selected item, not on the item text, since the
+                    // display binding uses "Nome" plus Global.language.
+                    if (pai.PD == ((PaisCache)paisP.SelectedItem).PD)
                     {
                         paisP1 = pai.PD;
                     }

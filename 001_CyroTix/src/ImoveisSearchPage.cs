@@ -484,11 +484,16 @@ namespace CyroTix
 			List<ImovelTiposCache> imoveltipos = Global.database.GetImovelTipos().ToList();
 			List<NegocioCache> negocios = Global.database.GetNegocios().ToList();
 
+			// The location filters start empty on each search, so a level left unselected is not
+			// sent with the value of an earlier search.
+			Global.CurrentPaisSearch = Global.CurrentDistritoSearch = Global.CurrentConcelhoSearch = Global.CurrentFreguesiaSearch = "";
 			if (pais.SelectedIndex >= 0)
 			{
 				foreach (PaisCache i in paises)
 				{
-					if (i.Nome == pais.Items[pais.SelectedIndex])
+					// Matched by the code of the selected item, since the picker shows the name in
+					// the app's language.
+					if (i.PD == ((PaisCache)pais.SelectedItem).PD)
 					{
 						Global.CurrentPaisSearch = i.PD;
 					}

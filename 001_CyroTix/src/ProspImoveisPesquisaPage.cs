@@ -367,6 +367,9 @@ namespace CyroTix {
                 Global.CurrentOrdenar = "1";
                 Global.CurrentTipologiaSearch = "";
                 Global.CurrentEstadoSearch = "";
+                Global.CurrentFotoOrNot = "0";
+                Global.CurrentMinPreco = "";
+                Global.CurrentMaxPreco = "";
             };
 			
 			var Base = new StackLayout {HorizontalOptions = LayoutOptions.FillAndExpand,Padding=10,
@@ -477,10 +480,9 @@ namespace CyroTix {
             if (paisP.SelectedIndex >= 0) {
                 foreach (var lista in listaPais)
                 {
-                    // Compares the country's Nome with the displayed item text; the picker
-                    // displays "Nome" + Global.language, so a match depends on those two giving
-                    // the same string.
-                    if (lista.Nome == paisP.Items[paisP.SelectedIndex])
+                    // Compares the country's code with the selected item's, since the picker
+                    // displays "Nome" + Global.language rather than Nome.
+                    if (lista.PD == ((PaisCache)paisP.SelectedItem).PD)
                     {
                         Global.CurrentPaisSearch = lista.PD;
 

@@ -197,6 +197,28 @@ namespace CyroTix.Tests
         }
 
         [Fact]
+        public void SearchInEnglishSendsTheChosenCountryAndANewSearchDropsIt()
+        {
+            Start();
+            Pick("picker: [Idioma]", "English");
+            Login();
+            Menu("Properties");
+            Pick("[Country]", "Spain");
+            var s = Tap("button: Search");
+            Assert.Contains("-- alert: ", s);
+            Assert.DoesNotContain("AT-1001", s);
+            Tap("button: Ok");
+            Send("back");
+            // A new search page with no country chosen searches every country.
+            Menu("Dashboard");
+            Menu("Properties");
+            Assert.Contains("picker: [Country] (0/3)", Screen);
+            s = Tap("button: Search");
+            Assert.DoesNotContain("-- alert", s);
+            Assert.Contains("AT-1001", s);
+        }
+
+        [Fact]
         public void PortfolioCharacteristicsAndRoomsAreReadOnly()
         {
             Detalhe();
