@@ -89,6 +89,50 @@ namespace CyroTix.Tests
         }
 
         [Fact]
+        public void InEnglishTheChosenCountryIsSavedAndANewCountryDropsTheLowerLevels()
+        {
+            var loc = Novo();
+            Start();
+            Pick("picker: [Idioma]", "English");
+            Login();
+            Menu("Property prospecting");
+            Tap("toolbar: Adicionar");
+            Pick("[Property type]", "House");
+            Pick("[Country]", "Portugal");
+            Pick("[District]", "Porto");
+            Pick("[Municipality]", "Porto");
+            Pick("[Parish]", "Bonfim");
+            Pick("[Country]", "Spain");
+            Type("[Town]", loc);
+            Tap("button: Create");
+            var i = Casa(loc);
+            Assert.Equal(("ES", "", ""), (S(i, "isoPais"), S(i, "idConcelho"), S(i, "idFreguesia")));
+            // On the detail, a new country empties the district and the lower levels.
+            Tap("row: Moradia em " + loc);
+            Pick("[Country]", "Portugal");
+            Pick("[District]", "Lisboa");
+            Pick("[Country]", "Spain");
+            Assert.Contains("picker: [Municipality] (0/0)", Screen);
+            Tap("button: Save");
+            Assert.Equal(("ES", "", ""), (S(i, "isoPais"), S(i, "idDistrito"), S(i, "idConcelho")));
+        }
+
+        [Fact]
+        public void SearchClearDropsThePriceAndPhotoFilters()
+        {
+            AbrirLista();
+            Tap("PesquisarDark.png");
+            Send($"type {N("label: Preço mínimo") + 1} 100000000");
+            Send($"toggle {N("switch: off")}");
+            Tap("button: Pesquisar");
+            Assert.DoesNotContain("row: ", Screen);
+            Tap("PesquisarDark.png");
+            Tap("button: Limpar");
+            Send("back");
+            Assert.Contains("row: Armazém em Matosinhos", Screen);
+        }
+
+        [Fact]
         public void ViewAndEdit()
         {
             var loc = Novo();
