@@ -87,6 +87,35 @@ namespace CyroTix.Tests
         }
 
         [Fact]
+        public void InEnglishTheOwnersCountryIsSavedAndANewCountryOrDistrictDropsTheLowerLevels()
+        {
+            var nome = "Dono Ingles " + Marca();
+            Start();
+            Pick("picker: [Idioma]", "English");
+            Login();
+            Menu("Entity prospecting");
+            Tap("toolbar: Adicionar");
+            Send($"type {N("label: Name") + 1} {nome}");
+            Pick("[Country]", "Portugal");
+            Pick("[District]", "Lisboa");
+            Pick("[Municipality]", "Cascais");
+            Pick("[Country]", "Spain");
+            Tap("button: Create");
+            var e = Store.R("entidades").Single(x => S(x, "nome") == nome);
+            Assert.Equal(("ES", "", ""), (S(e, "isoPais"), S(e, "idDistrito"), S(e, "idConcelho")));
+            Type("search", nome);
+            Send($"done {N("search")}");
+            Tap("row: " + nome);
+            Pick("[Country]", "Portugal");
+            Pick("[District]", "Lisboa");
+            Pick("[Municipality]", "Sintra");
+            Pick("[Parish]", "Colares");
+            Pick("[District]", "Porto");
+            Tap("button: Save");
+            Assert.Equal(("PT", "13", "", ""), (S(e, "isoPais"), S(e, "idDistrito"), S(e, "idConcelho"), S(e, "idFreguesia")));
+        }
+
+        [Fact]
         public void ViewsAndEditsOwner()
         {
             var nome = "Dono Edita " + Marca();
