@@ -216,6 +216,8 @@ namespace CyroTix.Tests
             s = Tap("button: Search");
             Assert.DoesNotContain("-- alert", s);
             Assert.Contains("AT-1001", s);
+            Menu("Log out");
+            Pick("picker: [Language]", "Português");
         }
 
         [Fact]

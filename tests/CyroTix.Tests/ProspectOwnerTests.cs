@@ -113,6 +113,8 @@ namespace CyroTix.Tests
             Pick("[District]", "Porto");
             Tap("button: Save");
             Assert.Equal(("PT", "13", "", ""), (S(e, "isoPais"), S(e, "idDistrito"), S(e, "idConcelho"), S(e, "idFreguesia")));
+            Menu("Log out");
+            Pick("picker: [Language]", "Português");
         }
 
         [Fact]

@@ -115,6 +115,9 @@ namespace CyroTix.Tests
             Assert.Contains("picker: [Municipality] (0/0)", Screen);
             Tap("button: Save");
             Assert.Equal(("ES", "", ""), (S(i, "isoPais"), S(i, "idDistrito"), S(i, "idConcelho")));
+            Tap("button: Ok");
+            Menu("Log out");
+            Pick("picker: [Language]", "Português");
         }
 
         [Fact]
