@@ -357,7 +357,6 @@ namespace CyroTix
                         Padding = new Thickness(20, 50, 20, 50),
                         Spacing = 50,
                         Children = {
-                            topFormPart,
                             m2
                         }
                     },

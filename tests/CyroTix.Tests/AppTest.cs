@@ -87,6 +87,9 @@ namespace CyroTix.Tests
         {
             App?.Stop();
             lock (Store) Store.Falha = null;
+            // The language is the app's static state: a test that failed in another language leaves the next one in Portuguese.
+            AppResources.Culture = new System.Globalization.CultureInfo("PT");
+            Global.language = "PT";
             try { Directory.Delete(dataDir, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
         }
     }
