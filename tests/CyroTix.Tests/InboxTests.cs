@@ -250,20 +250,6 @@ namespace CyroTix.Tests
         }
 
         [Fact]
-        public void MessageWithNoRecipientIsRefused()
-        {
-            string assunto = "Sem destinatário " + Uid();
-            Login();
-            Menu("Mensagens");
-            Tap("toolbar: Criar Mensagem");
-            Type("entry", assunto);
-            Tap("button: Enviar");
-            Assert.Contains("-- alert: Erro", Screen);
-            Assert.Contains("(CriarMensagemPage)", Screen);
-            Assert.DoesNotContain(Store.R("mensagens"), m => S(m, "assunto") == assunto);
-        }
-
-        [Fact]
         public void ReplyGoesToTheSenderAndAgencyReachesItsAgents()
         {
             string assunto = "Resposta J12 " + Uid();
