@@ -52,7 +52,7 @@ namespace CyroTix
         {
             if (string.IsNullOrEmpty(texto) || string.IsNullOrEmpty(App.UserPass))
                 return texto;
-            return texto.Replace(App.UserPass, "****");
+            return texto.Replace(Uri.EscapeDataString(App.UserPass), "****").Replace(App.UserPass, "****");
         }
 
         #region COMMON WEBSERVICES METHODS
@@ -66,7 +66,7 @@ namespace CyroTix
                 {
                     //user data
                     HttpClient client = new HttpClient();
-                    string url = genericurl + "/MobileLoginGet.aspx?Entidade=" + App.UserEmresa + "&Email=" + App.UserId + "&PassWord=" + App.UserPass;
+                    string url = genericurl + "/MobileLoginGet.aspx?Entidade=" + App.UserEmresa + "&Email=" + App.UserId + "&PassWord=" + Uri.EscapeDataString(App.UserPass);
                     client.BaseAddress = new Uri(url);
                     Database.WebException(OcultarPassword(url));
                     HttpResponseMessage httpResponNo = await client.GetAsync("");
@@ -74,8 +74,8 @@ namespace CyroTix
 
                     Database.WebException(statusCode);
 
-                    // A refusal, whether by status or by an empty answer, falls through to clearing the credentials.
-                    if (statusCode == "OK" && await httpResponNo.Content.ReadAsStringAsync() != "")
+                    // Anything but a 200 that answers "OK" is a refusal and falls through to clearing the credentials.
+                    if (statusCode == "OK" && (await httpResponNo.Content.ReadAsStringAsync()).Trim() == "OK")
                     {
                         success = true;
                         return success;
@@ -132,7 +132,7 @@ namespace CyroTix
             string val = "";
             HttpClient client = new HttpClient();
             string url = genericurl + "/MobileGetDashboardContadores"
-                + "?User=" + App.UserEmresa + "%26" + App.UserId + "%26" + App.UserPass;
+                + "?User=" + App.UserEmresa + "%26" + App.UserId + "%26" + Uri.EscapeDataString(App.UserPass);
             client.BaseAddress = new Uri(url);
             Database.WebException(OcultarPassword(url));
             HttpResponseMessage httpResponNo = await client.GetAsync("");
@@ -162,7 +162,7 @@ namespace CyroTix
 
             string val = "";
             HttpClient client = new HttpClient();
-            string url = genericurl + "/MobileEmailEnvio" + "?User=" + App.UserEmresa + "%26" + App.UserId + "%26" + App.UserPass
+            string url = genericurl + "/MobileEmailEnvio" + "?User=" + App.UserEmresa + "%26" + App.UserId + "%26" + Uri.EscapeDataString(App.UserPass)
                 + "&idimovel=" + idimovel 
                 + "&entidemail=" + idcliente
                 + "&idcontacto=" + idcontacto
@@ -202,7 +202,7 @@ namespace CyroTix
             {
                 string val = "";
                 HttpClient client = new HttpClient();
-                string url = genericurl + "/MobileImovelGetDetalhe?User=" + App.UserEmresa + "%26" + App.UserId + "%26" + App.UserPass
+                string url = genericurl + "/MobileImovelGetDetalhe?User=" + App.UserEmresa + "%26" + App.UserId + "%26" + Uri.EscapeDataString(App.UserPass)
                     + "&idimovel=" + idimovel
                     + "&user=&visu=" + acedefich;
                 client.BaseAddress = new Uri(url);
@@ -235,7 +235,7 @@ namespace CyroTix
                 string url = genericurl + "/MobileUpdateCLI?User="
                          + App.UserEmresa
                          + "%26" + App.UserId
-                         + "%26" + App.UserPass
+                         + "%26" + Uri.EscapeDataString(App.UserPass)
                                         + "&Vendedor=" + App.UserIdG
                                         + "&ID=0";
 
@@ -335,7 +335,7 @@ namespace CyroTix
                 string url = genericurl + "/MobileUpdatePRO?User="
                          + App.UserEmresa
                          + "%26" + App.UserId
-                         + "%26" + App.UserPass
+                         + "%26" + Uri.EscapeDataString(App.UserPass)
                                         + "&Vendedor=" + App.UserIdG
                                         + "&ID=0";
 
@@ -410,7 +410,7 @@ namespace CyroTix
                 string url = genericurl + "/MobileUpdatePRO?User="
                          + App.UserEmresa
                          + "%26" + App.UserId
-                         + "%26" + App.UserPass
+                         + "%26" + Uri.EscapeDataString(App.UserPass)
                                         + "&Vendedor=" + App.UserIdG
                                         + "&ID=0";
 
@@ -481,7 +481,7 @@ namespace CyroTix
         {
             string val = "";
             HttpClient client = new HttpClient();
-            string url = genericurl + "/VerifyExists?User=" + App.UserEmresa + "PxP" + App.UserId + "PxP" + App.UserPass + "&Tipo=" + tipo + "&Nome=" +
+            string url = genericurl + "/VerifyExists?User=" + App.UserEmresa + "PxP" + App.UserId + "PxP" + Uri.EscapeDataString(App.UserPass) + "&Tipo=" + tipo + "&Nome=" +
                 Uri.EscapeDataString(nom.Replace(" ", "").Replace("&", ""))
                 + "&telefone=" + Uri.EscapeDataString(tlf ?? "") + "&Telemovel=" + Uri.EscapeDataString(tlm ?? "") + "&Email=" + Uri.EscapeDataString(ema ?? "");
             client.BaseAddress = new Uri(url);
@@ -513,7 +513,7 @@ namespace CyroTix
             string val = "";
             HttpClient client = new HttpClient();
             string url = genericurl + "/MobileLeadAtribuicaoUpdate" + "?User=" + App.UserEmresa + "%26" +
-                     App.UserId + "%26" + App.UserPass + "&leada=" + idLead + "&newanga=" + idNewAngariador + "&mudaCli=" + mudaAngariadorCliente;
+                     App.UserId + "%26" + Uri.EscapeDataString(App.UserPass) + "&leada=" + idLead + "&newanga=" + idNewAngariador + "&mudaCli=" + mudaAngariadorCliente;
             client.BaseAddress = new Uri(url);
             Database.WebException(OcultarPassword(url));
             HttpResponseMessage httpResponNo = await client.GetAsync("");
@@ -542,7 +542,7 @@ namespace CyroTix
             string val = "";
             HttpClient client = new HttpClient();
             string url = genericurl + "/MobileSetMarcaLido" + "?User=" + App.UserEmresa + "%26" +
-                     App.UserId + "%26" + App.UserPass + "&tipo=" + tipo + "&id=" + id + "&flag=" + flag;
+                     App.UserId + "%26" + Uri.EscapeDataString(App.UserPass) + "&tipo=" + tipo + "&id=" + id + "&flag=" + flag;
 
             client.BaseAddress = new Uri(url);
             Database.WebException(OcultarPassword(url));
@@ -573,7 +573,7 @@ namespace CyroTix
             string val = "";
             HttpClient client = new HttpClient();
             string url = genericurl + "/MobileDomainsGetObjectivos?User=" + App.UserEmresa + "%26" +
-                     App.UserId + "%26" + App.UserPass + "&Language=PORTUGUES";
+                     App.UserId + "%26" + Uri.EscapeDataString(App.UserPass) + "&Language=PORTUGUES";
             client.BaseAddress = new Uri(url);
             Database.WebException(OcultarPassword(url));
             HttpResponseMessage httpResponNo = await client.GetAsync("");

@@ -68,10 +68,10 @@ public static class ServerApp
             return Results.Text(JsonSerializer.Serialize(new JsonObject { ["d"] = d }, Json), "application/json; charset=utf-8");
         });
 
-        // Session check: 200 when the credentials are valid, 204 otherwise (the app then logs out).
+        // Session check: "OK" when the credentials are valid, else a refusal text, both with a 200 as an .aspx page answers (the app then logs out).
         app.MapGet("/MobileLoginGet.aspx", (string? Entidade, string? Email, string? PassWord) =>
         {
-            lock (st) return st.User(Entidade ?? "", Email ?? "", PassWord ?? "") != null ? Results.Text("OK") : Results.NoContent();
+            lock (st) return Results.Text(st.User(Entidade ?? "", Email ?? "", PassWord ?? "") != null ? "OK" : "ERRO");
         });
         app.MapGet("/MobileImovelGetDetalhe", (HttpContext ctx, string? User, string? idimovel) =>
         {
