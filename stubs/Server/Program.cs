@@ -261,7 +261,7 @@ public static class ServerApp
         var ops = new Dictionary<string, Func<Q, object>>(StringComparer.OrdinalIgnoreCase);
         string Ang(string id) => S(st.Find("angariadores", id), "nome");
 
-        // ---- session (WebCalls.2) ----
+        // ---- session (WebCalls.LoginDashboard) ----
         ops["Login2VS"] = q =>
         {
             var u = st.Find("empresas", q["IdEmpresa"]) == null ? null : st.User(q["IdEmpresa"], q["Utilizador"], q["Password"]);
@@ -304,7 +304,7 @@ public static class ServerApp
             };
         };
 
-        // ---- matches (WebCalls.2, .3) ----
+        // ---- matches (WebCalls.LoginDashboard, WebCalls.Combinacoes) ----
         IEnumerable<JsonObject> Combos(Q q) => st.R("combinacoes").Where(c =>
             S(st.Find("entidades", S(c, "idEntidade")), "gestor") == q.Ang || Edita(q, st.Find("imoveis", S(c, "idImovel"))) == "1")
             .OrderByDescending(c => S(c, "data"));
@@ -370,7 +370,7 @@ public static class ServerApp
             return "1";
         };
 
-        // ---- portfolio properties (WebCalls.3, .7) ----
+        // ---- portfolio properties (WebCalls.Combinacoes, WebCalls.AccoesComerciais) ----
         ops["getImoveisLista2VS"] = q => Pagina(Ordena(st.R("imoveis").Where(i => S(i, "angariado") == "1"
             && (q["referencia"] == "" || Norm(S(i, "ref")).Contains(Norm(q["referencia"])))
             && Igual(q["isoPais"], S(i, "isoPais")) && Igual(q["distrito"], S(i, "idDistrito")) && Igual(q["concelho"], S(i, "idConcelho"))
@@ -383,7 +383,7 @@ public static class ServerApp
                 || Tem(S(i, "ref"), q["pesquisa"]) && S(i, "ref") != "" || Tem(S(i, "titulo"), q["pesquisa"]) || Tem(Local(st, i) + " " + S(i, "localidade"), q["pesquisa"]))
             .Take(20).Select(i => ImovelLinha(st, q, i)));
 
-        // ---- clients, owners, promoters (WebCalls.4, .5, .7) ----
+        // ---- clients, owners, promoters (WebCalls.Entidades, WebCalls.EntidadesNovasAgenda, WebCalls.AccoesComerciais) ----
         ops["getClientesLista2VS"] = q => Pagina(Entidades(st, q, "0").Select(e => EntLinha(st, q, e)), q["pagina"]);
         ops["getProprietariosLista2VS"] = q => Pagina(Entidades(st, q, "1").Select(e => EntLinha(st, q, e)), q["pagina"]);
         ops["getPromotoresLista2VS"] = q => Pagina(Entidades(st, q, "2").Select(e => EntLinha(st, q, e)), q["pagina"]);
@@ -428,7 +428,7 @@ public static class ServerApp
         ops["getClientesListPesquisa"] = q => Arr(st.R("entidades").Where(e => Tem(S(e, "nome"), q["pesquisa"]) || q["pesquisa"].Trim() != "" && Tem(S(e, "ref"), q["pesquisa"]))
             .OrderBy(e => S(e, "nome")).Take(20).Select(e => EntLinha(st, q, e)));
 
-        // ---- agenda (WebCalls.5) ----
+        // ---- agenda (WebCalls.EntidadesNovasAgenda) ----
         JsonObject Ligacoes(Q q, JsonObject r, JsonObject o)
         {
             var e = st.Find("entidades", S(r, "idEntidade"));
@@ -468,7 +468,7 @@ public static class ServerApp
             return "true";
         };
 
-        // ---- requests, leads, messages (WebCalls.6, .7, .8) ----
+        // ---- requests, leads, messages (WebCalls.PedidosLeadsMensagens, WebCalls.AccoesComerciais, WebCalls.Localizacoes) ----
         IEnumerable<JsonObject> Pedidos(Q q) => st.R("pedidos").Where(p => Edita(q, st.Find("imoveis", S(p, "idImovel"))) == "1")
             .OrderByDescending(p => S(p, "data") + S(p, "hora"));
         IEnumerable<JsonObject> Leads(Q q) => st.R("leads").Where(l => S(q.U, "LeadsReatribuir") == "1" || S(l, "idAngariador") == q.Ang || S(l, "idAngariador") == "")
@@ -557,7 +557,7 @@ public static class ServerApp
             return "true";
         };
 
-        // ---- commercial actions (WebCalls.7) ----
+        // ---- commercial actions (WebCalls.AccoesComerciais) ----
         ops["getAccoesComerciaisLista2Vs"] = q => Arr(st.R("accoes").Where(a => (q["idImovel"] == "" && q["idEntidade"] == "" ? S(a, "idAngariador") == q.Ang
                 : Igual(q["idImovel"], S(a, "idImovel")) && Igual(q["idEntidade"], S(a, "idEntidade"))))
             .OrderByDescending(a => S(a, "data") + S(a, "hora")).Select(a =>
@@ -596,7 +596,7 @@ public static class ServerApp
             return "true";
         };
 
-        // ---- reference lists (WebCalls.8, .9, .11) ----
+        // ---- reference lists (WebCalls.Localizacoes, WebCalls.Imoveis, WebCalls.ListasProspeccao) ----
         // filtrar "1": only the places used by properties.
         bool Usado(Q q, string campo, string valor) => q["filtrar"] != "1" || st.R("imoveis").Any(i => S(i, campo) == valor);
         ops["getListaAuxPaises"] = q => Arr(st.R("paises").Where(p => Usado(q, "isoPais", S(p, "iso"))).Select(p => Linha(p, "iso")));
@@ -614,7 +614,7 @@ public static class ServerApp
         ops["getListaAuxCodigoPostal"] = q => Arr(st.R("codigosPostais").Where(c => S(c, "cp4") == q["CP4"].Trim() && Igual(q["CP3"].Trim(), S(c, "cp3")))
             .Select(c => Copia(c, "idDistrito", "idConcelho", "idFreguesia", "morada", "localidade", "cp4", "cp3")));
 
-        // ---- prospecting (WebCalls.9, .10, .11) ----
+        // ---- prospecting (WebCalls.Imoveis, WebCalls.DivisoesAngariadores, WebCalls.ListasProspeccao) ----
         ops["getImoveisProspeccaoLista3Vs"] = q => Pagina(Ordena(st.R("imoveis").Where(i => S(i, "angariado") == "0"
             && Igual(q["estadoProspeccao"], S(i, "estadoProspeccao")) && Igual(q["isoPais"], S(i, "isoPais")) && Igual(q["distrito"], S(i, "idDistrito"))
             && Igual(q["concelho"], S(i, "idConcelho")) && Igual(q["freguesia"], S(i, "idFreguesia")) && Igual(q["objectivo"], S(i, "idObjectivo"))
