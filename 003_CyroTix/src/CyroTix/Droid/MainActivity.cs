@@ -54,8 +54,8 @@ namespace CyroTix.Droid
 
             // Converts pixels to density-independent units, e.g. 1080 px at density 3 gives (1080
             // - 0.5) / 3 ≈ 359.8.
-            App.ScreenWidth = (Convert.ToSingle(width) - 0.5f) / dens;
-            App.ScreenHeight = (Convert.ToSingle(height) - 0.5f) / dens;
+            App.ScreenWidth = (width - 0.5f) / dens;
+            App.ScreenHeight = (height - 0.5f) / dens;
 
             Acr.UserDialogs.UserDialogs.Init(this);
 

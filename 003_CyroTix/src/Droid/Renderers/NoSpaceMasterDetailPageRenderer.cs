@@ -23,16 +23,16 @@ namespace Droid.Renderers
             {
                 // Reads private members by reflection; if a name is absent, the padding is left
                 // unchanged and the view is still added.
-                var field = child.GetType().GetField("_isMaster", BindingFlags.Instance | BindingFlags.NonPublic);
-                if (field == null) return;
+                var isMasterField = child.GetType().GetField("_isMaster", BindingFlags.Instance | BindingFlags.NonPublic);
+                if (isMasterField == null) return;
 
-                var value = field.GetValue(child);
+                var value = isMasterField.GetValue(child);
                 // The master pane keeps its padding; only the detail container is adjusted.
                 if ((bool)value == true) return;
 
-                var field2 = child.GetType().GetField("_parent", BindingFlags.Instance | BindingFlags.NonPublic);
-                if (field2 == null) return;
-                var parent = field2.GetValue(child) as MasterDetailPage;
+                var parentField = child.GetType().GetField("_parent", BindingFlags.Instance | BindingFlags.NonPublic);
+                if (parentField == null) return;
+                var parent = parentField.GetValue(child) as MasterDetailPage;
                 if (parent == null || !(parent.Parent is NavigationPage)) return;
 
                 var property = child.GetType().GetProperty("TopPadding", BindingFlags.Instance | BindingFlags.Public);
