@@ -164,8 +164,7 @@ namespace CyroTix
 
 		public async void GetAccoesList()
 		{
-			bool a = await webcalls.getAccoesComerciaisLista();
-			if (a)
+			if (await webcalls.getAccoesComerciaisLista())
 			{
 				// On failure the previous ItemsSource is kept, which on the first load is the
 				// empty starting list.

@@ -101,8 +101,8 @@ namespace CyroTix {
         /// <summary>
         /// On success the page pops back; on failure it stays open and only an alert is shown.
         /// </summary>
-        public async void SetAngariador(AngariadorCache x) {
-            bool success = await webcalls.setAngariadorImovel(idimovel, x.MyId.ToString(), "1");
+        public async void SetAngariador(AngariadorCache angariador) {
+            bool success = await webcalls.setAngariadorImovel(idimovel, angariador.MyId.ToString(), "1");
 
             if (success) {
                 Navigation.PopAsync(true);

@@ -77,7 +77,7 @@ namespace CyroTix
                 }
             };
 
-            StackLayout c = new StackLayout
+            StackLayout page = new StackLayout
             {
                 Spacing = 0,
                 Children = {
@@ -110,13 +110,13 @@ namespace CyroTix
 
 
             };
-            relative.Children.Add(c,
+            relative.Children.Add(page,
                                   Constraint.Constant(0),
                                   Constraint.Constant(0),
                                   Constraint.RelativeToParent((parent) => { return parent.Width; }),
                                    Constraint.RelativeToParent((parent) => { return parent.Height; })
                                  );
-            // Added after c so the overlay is drawn on top of the form, at the same full-page
+            // Added after the form so the overlay is drawn on top of it, at the same full-page
             // size.
             relative.Children.Add(loadingLayout,
                 Constraint.Constant(0),

@@ -67,14 +67,14 @@ namespace CyroTix
                 {
                     // The cast yields null for any item that is not a DivisaoCache, and then
                     // reading MyId throws.
-                    DivisaoCache cos = e.SelectedItem as DivisaoCache;
-                    AddDivisao(cos.MyId);
+                    DivisaoCache divisao = e.SelectedItem as DivisaoCache;
+                    AddDivisao(divisao.MyId);
                 }
                 // Clearing the selection lets the same room be picked again to add it once more.
                 listView.SelectedItem = null;
             };
 
-            var content = new StackLayout
+            var overlay = new StackLayout
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand,
@@ -82,7 +82,7 @@ namespace CyroTix
 
             };
 
-            this.loadingLayout = content;
+            this.loadingLayout = overlay;
 
             loading = new ActivityIndicator()
             {
@@ -90,7 +90,7 @@ namespace CyroTix
                 VerticalOptions = LayoutOptions.CenterAndExpand
             };
 
-            content.Children.Add(loading);
+            overlay.Children.Add(loading);
 
             var layout = new RelativeLayout
             {
@@ -106,7 +106,7 @@ namespace CyroTix
                 , Constraint.RelativeToParent(
                 parent => parent.Height));
 
-            layout.Children.Add(content
+            layout.Children.Add(overlay
                 , Constraint.Constant(0)
                 , Constraint.Constant(0)
                 , Constraint.RelativeToParent(parent => parent.Width)
@@ -126,7 +126,7 @@ namespace CyroTix
         /// Async void, so nothing awaits it and exceptions are not returned to the caller. Several
         /// taps can run overlapping requests.
         /// </summary>
-        public async void AddDivisao(string divi)
+        public async void AddDivisao(string idDivisao)
         {
             loading.IsRunning = true;
             loadingLayout.IsVisible = true;
@@ -135,7 +135,7 @@ namespace CyroTix
             {
                 // Adds the room with empty measures and notes; the last argument is "1" here
                 // and "0" when an edit is saved.
-                if (await webcalls.setDivisaoDetails(idimovel, divi, "", "", "", "", "", "1"))
+                if (await webcalls.setDivisaoDetails(idimovel, idDivisao, "", "", "", "", "", "1"))
                 {
                     UserDialogs.Instance.ShowSuccess(AppResources.CorpoDIvisaoAdicionadaSucessoAlerta, 2000);
                 }

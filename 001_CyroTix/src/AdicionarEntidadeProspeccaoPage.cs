@@ -160,21 +160,18 @@ namespace CyroTix {
                 }
             };
 
-            StackLayout s = new StackLayout() { Spacing = 0 };
+            StackLayout page = new StackLayout() { Spacing = 0 };
 
             // Only the fields scroll; the save button sits in its own layout below the ScrollView,
             // so it stays in view.
-            s.Children.Add(new ScrollView() { Content = propFormPage });
+            page.Children.Add(new ScrollView() { Content = propFormPage });
 
-            s.Children.Add(new StackLayout {
+            page.Children.Add(new StackLayout {
                 Padding = 5,
                 Children = { guardarButton },
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand
             });
-
-            StackLayout page = s;
-
 
             loadingLayout = new StackLayout {
                 HorizontalOptions = LayoutOptions.FillAndExpand,

@@ -426,8 +426,8 @@ namespace CyroTix
         {
             if(await Global.CheckLogged())
             {
-                bool task = await webcalls.GetZonasFromWeb("");
-                if (task)
+                bool sucesso = await webcalls.GetZonasFromWeb("");
+                if (sucesso)
                 {
                     // Zones come from the server into Global.zonas, and CriarImovel indexes
                     // Global.zonas by the picker's SelectedIndex, so the picker must keep exactly
@@ -450,8 +450,8 @@ namespace CyroTix
             {
                 // Runs the postal code lookup on the two code parts; on success the result is read
                 // back through Global.tempMorada, set to the first address found.
-                bool task = await webcalls.getMorada(cp1.Text, cp2.Text);
-                if (task)
+                bool sucesso = await webcalls.getMorada(cp1.Text, cp2.Text);
+                if (sucesso)
                 {
                     Global.tempMorada = Global.tempMoradas.FirstOrDefault();
                     // Same top-down cascade as SetCampos: each SelectedIndex assignment fires the
@@ -517,10 +517,10 @@ namespace CyroTix
             string p = "";
             string d = "";
             string c = "";
-            string f = "";
+            string zona = "";
             string os = "";
-            string i = "";
-            string e = "";
+            string freguesia = "";
+            string tipo = "";
             string est = "";
             string t = "";
             // These direct casts need GetPaises and the others to return a List<T> instance; the
@@ -577,9 +577,9 @@ namespace CyroTix
                     FreguesiaCache actual = (FreguesiaCache)freguesiaP.ItemsSource[freguesiaP.SelectedIndex];
                     if (freg.CC == actual.CC && freg.DD == actual.DD && freg.FF == actual.FF)
                     {
-                        // The parish code goes into i and the zone id into f, matching the
+                        // The parish code goes into freguesia and the zone id into zona, matching the
                         // argument order of CriarImovelProspeccao below.
-                        i = freg.FF;
+                        freguesia = freg.FF;
                     }
                 }
             }
@@ -588,7 +588,7 @@ namespace CyroTix
                 // Index-based lookup: valid only while these lists are in the same order as the
                 // ItemsSource used by each picker, which holds when GetEstados, GetImovelTipos and
                 // GetTipologias return rows in a stable order.
-                f = Global.zonas[zonaP.SelectedIndex].MyId.ToString();
+                zona = Global.zonas[zonaP.SelectedIndex].MyId.ToString();
             }
             if (estadoP.SelectedIndex >= 0)
             {
@@ -596,7 +596,7 @@ namespace CyroTix
             }
             if (tipoP.SelectedIndex >= 0)
             {
-                e = tipos[tipoP.SelectedIndex].MyId.ToString();
+                tipo = tipos[tipoP.SelectedIndex].MyId.ToString();
             }
             if (tipologiaP.SelectedIndex >= 0)
             {
@@ -612,8 +612,8 @@ namespace CyroTix
 
             // Area and postal code fields are passed as raw text; the Telephone keyboard does not
             // restrict input to numbers, so any text may reach the server.
-            bool task = await webcalls.CriarImovelProspeccao(p, d, c, i, f, cp1.Text, cp2.Text, morada.Text, local.Text, os, e, t, est, areautil.Text, areabruta.Text, areaprivada.Text, areaterreno.Text, aplicarCaract);
-            if (task)
+            bool sucesso = await webcalls.CriarImovelProspeccao(p, d, c, freguesia, zona, cp1.Text, cp2.Text, morada.Text, local.Text, os, tipo, t, est, areautil.Text, areabruta.Text, areaprivada.Text, areaterreno.Text, aplicarCaract);
+            if (sucesso)
             {
                 // On success the page is closed; on failure the overlay is hidden and the user
                 // stays on the form with the values entered.

@@ -219,7 +219,7 @@ namespace CyroTix
                 CriarEvento();
             };
 
-            var representative = new StackLayout
+            var formLayout = new StackLayout
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Padding = 20,
@@ -283,11 +283,9 @@ namespace CyroTix
             searchstack.Children.Add(
                 new ScrollView
                 {
-                    Content = representative
+                    Content = formLayout
                 }
             );
-
-            var content = searchstack;
 
             loadingLayout = new StackLayout
             {
@@ -313,7 +311,7 @@ namespace CyroTix
             };
 
             rootPage.Children.Add(
-                content,
+                searchstack,
                 Constraint.Constant(0),
                 Constraint.Constant(0),
                 Constraint.RelativeToParent((parent) => { return parent.Width; }),
@@ -383,7 +381,7 @@ namespace CyroTix
         {
             view.HorizontalOptions = LayoutOptions.FillAndExpand;
 
-            var r = new StackLayout
+            return new StackLayout
             {
                 Padding = 5,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -397,8 +395,6 @@ namespace CyroTix
                    view
                 }
             };
-
-            return r;
         }
 
         private Entry assunto;

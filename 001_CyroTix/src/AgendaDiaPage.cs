@@ -18,7 +18,7 @@ namespace CyroTix
     {
         ListView eventosList;
         GlobalSideMenuLayout _layout;
-        DateTime today;
+        DateTime dia;
         WebCalls webcalls;
         public AgendaDiaPage(DateTime date)
         {
@@ -50,7 +50,7 @@ namespace CyroTix
                 }
             };
             // Kept so every reload asks for this same day as both start and end of the range.
-            today = date;
+            dia = date;
 
             var stack = new StackLayout
             {
@@ -86,7 +86,7 @@ namespace CyroTix
             await Global.CheckLogged();
 
             // Start and end are the same day, so the range covers one day.
-            var result = await webcalls.getAgendaLista2Vs(today.ToString("dd/MM/yyyy"), today.ToString("dd/MM/yyyy"));
+            var result = await webcalls.getAgendaLista2Vs(dia.ToString("dd/MM/yyyy"), dia.ToString("dd/MM/yyyy"));
             // On a failed call ItemsSource keeps its previous value, so an earlier list can stay
             // on screen.
             if (result)

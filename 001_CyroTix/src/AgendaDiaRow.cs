@@ -12,21 +12,21 @@ namespace CyroTix
 		{
 			// Each Text set in this constructor is only an initial value. The binding on the next
 			// line replaces it from the row's BindingContext.
-			var image = new Label { Text = "Inicio", FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), VerticalTextAlignment = TextAlignment.Center };
-			image.SetBinding(Label.TextProperty, "HoraIni");
+			var horaIniLabel = new Label { Text = "Inicio", FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), VerticalTextAlignment = TextAlignment.Center };
+			horaIniLabel.SetBinding(Label.TextProperty, "HoraIni");
 
-			var companyLabel = new Label { Text = "Fim", FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), VerticalTextAlignment = TextAlignment.Center, HorizontalTextAlignment = TextAlignment.End };
-			companyLabel.SetBinding(Label.TextProperty, "HoraFim");
+			var horaFimLabel = new Label { Text = "Fim", FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), VerticalTextAlignment = TextAlignment.Center, HorizontalTextAlignment = TextAlignment.End };
+			horaFimLabel.SetBinding(Label.TextProperty, "HoraFim");
 
-			var nameLabel = new Label { Text = "Assunto", FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)) };
-			nameLabel.SetBinding(Label.TextProperty, "Assunto");
+			var assuntoLabel = new Label { Text = "Assunto", FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)) };
+			assuntoLabel.SetBinding(Label.TextProperty, "Assunto");
 		
-			var designationLabel = new Label { Text = "Estado", FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), VerticalTextAlignment = TextAlignment.Center, HorizontalTextAlignment = TextAlignment.End ,TextColor = Global.JALVIROSilverColor };
-			designationLabel.SetBinding(Label.TextProperty, "NomeEstado");
+			var estadoLabel = new Label { Text = "Estado", FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), VerticalTextAlignment = TextAlignment.Center, HorizontalTextAlignment = TextAlignment.End ,TextColor = Global.JALVIROSilverColor };
+			estadoLabel.SetBinding(Label.TextProperty, "NomeEstado");
 
 			// The "-" label is fixed text between the start and end times, so the time line reads
 			// as a range.
-			var nameSubView = new StackLayout
+			var horasView = new StackLayout
 			{
 				Orientation = StackOrientation.Horizontal,
 				HorizontalOptions = LayoutOptions.StartAndExpand,
@@ -34,19 +34,19 @@ namespace CyroTix
 				Spacing= 10,
 				Children =
 				{
-					image,
+					horaIniLabel,
 					new Label{Text="-"},
-					companyLabel
+					horaFimLabel
 				}
 			};
 
-			var nameAndPictureView = new StackLayout
+			var assuntoView = new StackLayout
 			{
 				HorizontalOptions = LayoutOptions.StartAndExpand,
 				VerticalOptions = LayoutOptions.CenterAndExpand,
 				Children =
 				{
-					nameLabel
+					assuntoLabel
 				}
 			};
 
@@ -59,8 +59,8 @@ namespace CyroTix
 				Spacing = 5,
 				Children =
 				{
-					nameAndPictureView,
-					nameSubView
+					assuntoView,
+					horasView
 				}
 			};
 
@@ -74,7 +74,7 @@ namespace CyroTix
 				Children =
 				{
 					descriptionAndDurationView,
-					designationLabel
+					estadoLabel
 				}
 			};
 

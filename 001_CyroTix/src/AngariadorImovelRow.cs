@@ -37,14 +37,14 @@ namespace CyroTix
                 HeightRequest = 50
             };
 
-            var imgEscudo = new FFImageLoading.Forms.CachedImage
+            var imgFoto = new FFImageLoading.Forms.CachedImage
             {
                 BackgroundColor = Color.Transparent,
                 WidthRequest = 50,
                 HeightRequest = 50,
                 Aspect = Aspect.AspectFill
             };
-            imgEscudo.SetBinding(FFImageLoading.Forms.CachedImage.SourceProperty, "Foto");
+            imgFoto.SetBinding(FFImageLoading.Forms.CachedImage.SourceProperty, "Foto");
 
             relstack.Children.Add(imgnoimage,
             Constraint.Constant(0),
@@ -53,7 +53,7 @@ namespace CyroTix
             Constraint.RelativeToParent((parent) => { return parent.Height; }));
 
             // Added after the placeholder so the cached photo draws on top of it at the same size.
-            relstack.Children.Add(imgEscudo,
+            relstack.Children.Add(imgFoto,
             Constraint.Constant(0),
             Constraint.Constant(0),
             Constraint.RelativeToParent((parent) => { return parent.Width; }),
@@ -96,7 +96,7 @@ namespace CyroTix
                 HeightRequest = 40
             };
 
-            Image image = new Image { HorizontalOptions = LayoutOptions.EndAndExpand, WidthRequest = 40, Source = "icon_call_blue.png" };
+            Image imagecallblue = new Image { HorizontalOptions = LayoutOptions.EndAndExpand, WidthRequest = 40, Source = "icon_call_blue.png" };
 
             TapGestureRecognizer TapGestureRecognizertel = new TapGestureRecognizer();
             TapGestureRecognizertel.Tapped += (s, e) =>
@@ -109,8 +109,8 @@ namespace CyroTix
                 }
             };
 
-            image.GestureRecognizers.Add(TapGestureRecognizertel);
-            image.SetBinding(Image.IsVisibleProperty, "CanCall");
+            imagecallblue.GestureRecognizers.Add(TapGestureRecognizertel);
+            imagecallblue.SetBinding(Image.IsVisibleProperty, "CanCall");
 
             Image imagecall = new Image { HorizontalOptions = LayoutOptions.EndAndExpand, WidthRequest = 40, Source = "icon_call.png" };
 
@@ -122,7 +122,7 @@ namespace CyroTix
 
             // The tappable blue icon lies over the grey one; when CanCall is false it hides,
             // leaving the grey icon, which has no tap handler.
-            rellayout1.Children.Add(image,
+            rellayout1.Children.Add(imagecallblue,
             Constraint.Constant(0),
             Constraint.Constant(0),
             Constraint.RelativeToParent((parent) => { return parent.Width; }),
@@ -192,9 +192,9 @@ namespace CyroTix
         /// </summary>
         private bool OnTranslate(string result)
         {
-            var test = PhonewordTranslator.ToNumber(result.Replace("+", "00").Replace(" ", ""));
+            var number = PhonewordTranslator.ToNumber(result.Replace("+", "00").Replace(" ", ""));
 
-            if (!string.IsNullOrWhiteSpace(test))
+            if (!string.IsNullOrWhiteSpace(number))
             {
                 return true;
             }

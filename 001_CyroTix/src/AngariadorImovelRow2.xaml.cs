@@ -69,7 +69,7 @@ namespace CyroTix
             };
             name.SetBinding(Label.TextProperty, new Binding("Nome"));
 
-            var viewCellPopMenu = new StackLayout
+            var rowLayout = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -83,7 +83,7 @@ namespace CyroTix
                 }
             };
 
-            this.View = viewCellPopMenu;
+            this.View = rowLayout;
             this.View.VerticalOptions = LayoutOptions.FillAndExpand;
         }
 

@@ -8,7 +8,7 @@ namespace CyroTix
         public static double ScreenWidth;
         public static double ScreenHeight;
         // Session kept in Properties, so it survives a restart; CheckLoggedIn removes these keys.
-        public static string UserEmresa { get { return Sessao("UserEmresa"); } set { Current.Properties["UserEmresa"] = value; } }
+        public static string UserEmpresa { get { return Sessao("UserEmresa"); } set { Current.Properties["UserEmresa"] = value; } }
         public static string UserId { get { return Sessao("UserEmail"); } set { Current.Properties["UserEmail"] = value; } }
         public static string UserPass { get { return Sessao("UserPass"); } set { Current.Properties["UserPass"] = value; } }
         public static string UserIdG;

@@ -121,7 +121,7 @@ namespace CyroTix
 
                     if (login == "1")
                     {
-                        App.UserEmresa = empresa;
+                        App.UserEmpresa = empresa;
                         App.UserId = user;
                         App.UserPass = pass;
                         return true;

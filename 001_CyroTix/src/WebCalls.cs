@@ -61,12 +61,12 @@ namespace CyroTix
         {
             bool success = false;
 
-            if (App.UserEmresa != null && App.UserId != null && App.UserPass != null)
+            if (App.UserEmpresa != null && App.UserId != null && App.UserPass != null)
             {
                 {
                     //user data
                     HttpClient client = new HttpClient();
-                    string url = genericurl + "/MobileLoginGet.aspx?Entidade=" + App.UserEmresa + "&Email=" + App.UserId + "&PassWord=" + Uri.EscapeDataString(App.UserPass);
+                    string url = genericurl + "/MobileLoginGet.aspx?Entidade=" + App.UserEmpresa + "&Email=" + App.UserId + "&PassWord=" + Uri.EscapeDataString(App.UserPass);
                     client.BaseAddress = new Uri(url);
                     Database.WebException(OcultarPassword(url));
                     HttpResponseMessage httpResponNo = await client.GetAsync("");
@@ -86,7 +86,7 @@ namespace CyroTix
 
             if (success == false)
             {
-                App.UserEmresa = null;
+                App.UserEmpresa = null;
                 App.UserId = null;
                 App.UserPass = null;
 
@@ -132,7 +132,7 @@ namespace CyroTix
             string val = "";
             HttpClient client = new HttpClient();
             string url = genericurl + "/MobileGetDashboardContadores"
-                + "?User=" + App.UserEmresa + "%26" + App.UserId + "%26" + Uri.EscapeDataString(App.UserPass);
+                + "?User=" + App.UserEmpresa + "%26" + App.UserId + "%26" + Uri.EscapeDataString(App.UserPass);
             client.BaseAddress = new Uri(url);
             Database.WebException(OcultarPassword(url));
             HttpResponseMessage httpResponNo = await client.GetAsync("");
@@ -162,7 +162,7 @@ namespace CyroTix
 
             string val = "";
             HttpClient client = new HttpClient();
-            string url = genericurl + "/MobileEmailEnvio" + "?User=" + App.UserEmresa + "%26" + App.UserId + "%26" + Uri.EscapeDataString(App.UserPass)
+            string url = genericurl + "/MobileEmailEnvio" + "?User=" + App.UserEmpresa + "%26" + App.UserId + "%26" + Uri.EscapeDataString(App.UserPass)
                 + "&idimovel=" + idimovel 
                 + "&entidemail=" + idcliente
                 + "&idcontacto=" + idcontacto
@@ -202,7 +202,7 @@ namespace CyroTix
             {
                 string val = "";
                 HttpClient client = new HttpClient();
-                string url = genericurl + "/MobileImovelGetDetalhe?User=" + App.UserEmresa + "%26" + App.UserId + "%26" + Uri.EscapeDataString(App.UserPass)
+                string url = genericurl + "/MobileImovelGetDetalhe?User=" + App.UserEmpresa + "%26" + App.UserId + "%26" + Uri.EscapeDataString(App.UserPass)
                     + "&idimovel=" + idimovel
                     + "&user=&visu=" + acedefich;
                 client.BaseAddress = new Uri(url);
@@ -233,7 +233,7 @@ namespace CyroTix
             {
                 #region build url
                 string url = genericurl + "/MobileUpdateCLI?User="
-                         + App.UserEmresa
+                         + App.UserEmpresa
                          + "%26" + App.UserId
                          + "%26" + Uri.EscapeDataString(App.UserPass)
                                         + "&Vendedor=" + App.UserIdG
@@ -333,7 +333,7 @@ namespace CyroTix
             {
                 #region build url
                 string url = genericurl + "/MobileUpdatePRO?User="
-                         + App.UserEmresa
+                         + App.UserEmpresa
                          + "%26" + App.UserId
                          + "%26" + Uri.EscapeDataString(App.UserPass)
                                         + "&Vendedor=" + App.UserIdG
@@ -408,7 +408,7 @@ namespace CyroTix
             {
                 #region build url
                 string url = genericurl + "/MobileUpdatePRO?User="
-                         + App.UserEmresa
+                         + App.UserEmpresa
                          + "%26" + App.UserId
                          + "%26" + Uri.EscapeDataString(App.UserPass)
                                         + "&Vendedor=" + App.UserIdG
@@ -481,7 +481,7 @@ namespace CyroTix
         {
             string val = "";
             HttpClient client = new HttpClient();
-            string url = genericurl + "/VerifyExists?User=" + App.UserEmresa + "PxP" + App.UserId + "PxP" + Uri.EscapeDataString(App.UserPass) + "&Tipo=" + tipo + "&Nome=" +
+            string url = genericurl + "/VerifyExists?User=" + App.UserEmpresa + "PxP" + App.UserId + "PxP" + Uri.EscapeDataString(App.UserPass) + "&Tipo=" + tipo + "&Nome=" +
                 Uri.EscapeDataString(nom.Replace(" ", "").Replace("&", ""))
                 + "&telefone=" + Uri.EscapeDataString(tlf ?? "") + "&Telemovel=" + Uri.EscapeDataString(tlm ?? "") + "&Email=" + Uri.EscapeDataString(ema ?? "");
             client.BaseAddress = new Uri(url);
@@ -512,7 +512,7 @@ namespace CyroTix
 
             string val = "";
             HttpClient client = new HttpClient();
-            string url = genericurl + "/MobileLeadAtribuicaoUpdate" + "?User=" + App.UserEmresa + "%26" +
+            string url = genericurl + "/MobileLeadAtribuicaoUpdate" + "?User=" + App.UserEmpresa + "%26" +
                      App.UserId + "%26" + Uri.EscapeDataString(App.UserPass) + "&leada=" + idLead + "&newanga=" + idNewAngariador + "&mudaCli=" + mudaAngariadorCliente;
             client.BaseAddress = new Uri(url);
             Database.WebException(OcultarPassword(url));
@@ -541,7 +541,7 @@ namespace CyroTix
 
             string val = "";
             HttpClient client = new HttpClient();
-            string url = genericurl + "/MobileSetMarcaLido" + "?User=" + App.UserEmresa + "%26" +
+            string url = genericurl + "/MobileSetMarcaLido" + "?User=" + App.UserEmpresa + "%26" +
                      App.UserId + "%26" + Uri.EscapeDataString(App.UserPass) + "&tipo=" + tipo + "&id=" + id + "&flag=" + flag;
 
             client.BaseAddress = new Uri(url);
@@ -572,7 +572,7 @@ namespace CyroTix
 
             string val = "";
             HttpClient client = new HttpClient();
-            string url = genericurl + "/MobileDomainsGetObjectivos?User=" + App.UserEmresa + "%26" +
+            string url = genericurl + "/MobileDomainsGetObjectivos?User=" + App.UserEmpresa + "%26" +
                      App.UserId + "%26" + Uri.EscapeDataString(App.UserPass) + "&Language=PORTUGUES";
             client.BaseAddress = new Uri(url);
             Database.WebException(OcultarPassword(url));
