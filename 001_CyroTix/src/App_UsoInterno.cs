@@ -442,7 +442,7 @@ namespace CyroTix
         StackLayout CreateRow(string nome, View view)
         {
             view.HorizontalOptions = LayoutOptions.FillAndExpand;
-            var layout = new StackLayout
+            return new StackLayout
             {
                 Padding = 10,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -457,9 +457,8 @@ namespace CyroTix
                         view
 					}
             };
-
-            return layout;
         }
+
 
         /// <summary>
         /// Runs without being awaited from the button. On success it shows a 1000 ms toast and

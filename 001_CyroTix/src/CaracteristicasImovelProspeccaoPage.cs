@@ -180,26 +180,26 @@ namespace CyroTix
 
 			if (await Global.CheckLogged())
 			{
-				var customer = false;
+				var sucesso = false;
 
 				// Index 5 is the last picker entry (Seleccionados) and is sent as "-2"; indices 0
 				// to 4 are sent one-based, so Facilidades at index 1 requests type "2". Outside
 				// prospecting the picker is hidden and "-2" is always used.
 				if (tipoCaracteristicaPicker.SelectedIndex != 5 && isProsp == true)
 				{
-					customer = await webcalls.GetCaracteristicas(idimovel, (tipoCaracteristicaPicker.SelectedIndex + 1).ToString());
+					sucesso = await webcalls.GetCaracteristicas(idimovel, (tipoCaracteristicaPicker.SelectedIndex + 1).ToString());
 				}
 				else 
 				{
-					customer = await webcalls.GetCaracteristicas(idimovel, "-2");
+					sucesso = await webcalls.GetCaracteristicas(idimovel, "-2");
 				}
 
-				if (customer)
+				if (sucesso)
 				{
 					// Items are grouped by CaracteristicasGrupo so each group gets a
 					// CaracteristicaImovelHeaderRow; IsGroupingEnabled requires a collection of
 					// groups as the source.
-					var grouping = new ObservableCollection<Grouping<string, Caracteristica>>(Global.caracteristicaList.GroupBy(monkey => monkey.CaracteristicasGrupo).Select(monkeyGroup => new Grouping<string, Caracteristica>(monkeyGroup.Key, monkeyGroup)));
+					var grouping = new ObservableCollection<Grouping<string, Caracteristica>>(Global.caracteristicaList.GroupBy(caracteristica => caracteristica.CaracteristicasGrupo).Select(grupo => new Grouping<string, Caracteristica>(grupo.Key, grupo)));
 					listView.ItemsSource = grouping;  					 
 				}
 			}

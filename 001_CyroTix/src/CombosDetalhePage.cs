@@ -70,7 +70,7 @@ namespace CyroTix
 
 			emailButton.GestureRecognizers.Add(mailButtonCallEvent);
 
-			StackLayout maileiosbtnLayout = new StackLayout { HorizontalOptions = LayoutOptions.End, Orientation = StackOrientation.Vertical, Children = {  emailButton } };
+			StackLayout emailButtonLayout = new StackLayout { HorizontalOptions = LayoutOptions.End, Orientation = StackOrientation.Vertical, Children = {  emailButton } };
 
 
 			// Children are drawn in the order they are added. The photo goes first, the price band
@@ -79,7 +79,7 @@ namespace CyroTix
 			backimagelayout.Children.Add(bottomlabels, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent((parent) => parent.Width), Constraint.RelativeToParent((parent) => parent.Height));
 			// Places the button 50 from the right edge with a width of 45, which leaves a 5
 			// margin. For example, on a 400-wide header it spans x 350 to 395.
-			backimagelayout.Children.Add(maileiosbtnLayout, Constraint.RelativeToParent((parent) => parent.Width - 50), Constraint.Constant(10), Constraint.Constant(45), Constraint.Constant(45));
+			backimagelayout.Children.Add(emailButtonLayout, Constraint.RelativeToParent((parent) => parent.Width - 50), Constraint.Constant(10), Constraint.Constant(45), Constraint.Constant(45));
 
 
 

@@ -66,9 +66,8 @@ namespace CyroTix
             {
                 if (e.SelectedItem != null)
                 {
-                    CombosDetalhePage cd = new CombosDetalhePage(((e.SelectedItem as Combinacao).Id));
-                    
-                    Navigation.PushAsync(cd);
+                    Navigation.PushAsync(new CombosDetalhePage(((e.SelectedItem as Combinacao).Id)));
+
                 }
                 // Clearing the selection lets the same row be tapped again; this re-raises
                 // ItemSelected with null, which the null check ignores.

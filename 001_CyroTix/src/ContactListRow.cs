@@ -34,12 +34,12 @@ namespace CyroTix
                 FontSize = 14
             };
             cityLabel.SetBinding(Label.TextProperty, "Localidade");
-            Label cellLabel = new Label
+            Label referenciaLabel = new Label
             {
                 TextColor = Color.Gray,
                 FontSize = 14
             };
-            cellLabel.SetBinding(Label.TextProperty, "Referencia");
+            referenciaLabel.SetBinding(Label.TextProperty, "Referencia");
 
             Label cellLabel1 = new Label { TextColor = Color.Gray, FontSize = 14 };
 
@@ -55,14 +55,14 @@ namespace CyroTix
             StackLayout itemLay = new StackLayout() { Spacing = 5, Orientation = StackOrientation.Vertical };
             itemLay.HorizontalOptions = LayoutOptions.StartAndExpand;
             itemLay.Children.Add(cityLabel);
-            itemLay.Children.Add(cellLabel);
+            itemLay.Children.Add(referenciaLabel);
 
             // Both contact numbers sit on one line, pushed to the end of the row.
-            StackLayout leftLay = new StackLayout { Orientation = StackOrientation.Horizontal };
-            leftLay.HorizontalOptions = LayoutOptions.EndAndExpand;
-            leftLay.VerticalOptions = LayoutOptions.FillAndExpand;
-            leftLay.Children.Add(cellLabel1);
-            leftLay.Children.Add(fixoLabel);
+            StackLayout contactosLay = new StackLayout { Orientation = StackOrientation.Horizontal };
+            contactosLay.HorizontalOptions = LayoutOptions.EndAndExpand;
+            contactosLay.VerticalOptions = LayoutOptions.FillAndExpand;
+            contactosLay.Children.Add(cellLabel1);
+            contactosLay.Children.Add(fixoLabel);
 
             // Top line of the row: bold name on the left, city and reference beside it.
             StackLayout LeftAndRight = new StackLayout { Orientation = StackOrientation.Horizontal };
@@ -78,7 +78,7 @@ namespace CyroTix
             lay.Spacing = 20;
             lay.Padding = new Thickness(20, 10, 20, 10);
             lay.Children.Add(LeftAndRight);
-            lay.Children.Add(leftLay);
+            lay.Children.Add(contactosLay);
 
             View = lay;
         }

@@ -88,9 +88,8 @@ namespace CyroTix
 			var innerView = new StackLayout { Padding = 5, Orientation = StackOrientation.Horizontal, Children = { imovelChoice, new Image { Source = "arrowIconBlue.png", HeightRequest=30, HorizontalOptions = LayoutOptions.EndAndExpand } } };
 
             innerFrame.Content = innerView;
-			var outerFrame = innerFrame;
 
-            var imovelSL = new StackLayout { BackgroundColor = Color.Transparent, Padding = 10, Children = { outerFrame , new MyLineSeparator() } };
+            var imovelSL = new StackLayout { BackgroundColor = Color.Transparent, Padding = 10, Children = { innerFrame , new MyLineSeparator() } };
 
             imovelSL.GestureRecognizers.Add(tapGesture);
 
@@ -107,10 +106,9 @@ namespace CyroTix
             var innerView2 = new StackLayout { Padding = 5, Orientation = StackOrientation.Horizontal, Children = { proprietario, new Image { Source = "arrowIconBlue.png", HeightRequest = 30, HorizontalOptions = LayoutOptions.EndAndExpand } } };
 
             innerFrame2.Content = innerView2;
-            var outerFrame2 = innerFrame2;
-            var imovelSL2 = new StackLayout { BackgroundColor = Color.Transparent, Padding = 10, Children = { outerFrame2, new MyLineSeparator() } };
+            var propSL = new StackLayout { BackgroundColor = Color.Transparent, Padding = 10, Children = { innerFrame2, new MyLineSeparator() } };
 
-            imovelSL2.GestureRecognizers.Add(tap2Gesture);
+            propSL.GestureRecognizers.Add(tap2Gesture);
 
             var gravar = new Button { Text = AppResources.Criar,  FontAttributes = FontAttributes.Bold, HorizontalOptions = LayoutOptions.FillAndExpand, HeightRequest = 50, FontSize = 18, BackgroundColor = Global.JALVIROBlueColor, TextColor = Color.White, BorderRadius = 2 };
 			gravar.Clicked += (object sender, EventArgs e) => {
@@ -122,7 +120,7 @@ namespace CyroTix
 			};
 
 			var imovelRow = CreateRow(AppResources.Imovel, imovelSL);
-			var propRow = CreateRow(AppResources.Cliente, imovelSL2);
+			var propRow = CreateRow(AppResources.Cliente, propSL);
 
 			var stackInner = new StackLayout()
 			{
@@ -233,8 +231,8 @@ namespace CyroTix
 		StackLayout CreateRow(string nome, View view)
 		{
 			view.HorizontalOptions = LayoutOptions.FillAndExpand;
-			var stackRow = new StackLayout() { HorizontalOptions = LayoutOptions.FillAndExpand, Children = { new Label { Text = nome, FontSize = 11, TextColor = Global.JALVIROSilverColor, VerticalTextAlignment = TextAlignment.Center }, view } };
-			return stackRow;
+			return new StackLayout() { HorizontalOptions = LayoutOptions.FillAndExpand, Children = { new Label { Text = nome, FontSize = 11, TextColor = Global.JALVIROSilverColor, VerticalTextAlignment = TextAlignment.Center }, view } };
+
 		}
 
         /// <summary>
@@ -266,9 +264,9 @@ namespace CyroTix
                 if (tipoAccaoPicker.SelectedIndex > 0)
                 { accao = accoes[tipoAccaoPicker.SelectedIndex - 1].MyId.ToString(); }
 
-                string aaa = "0";
+                string finalizado = "0";
                 if (finalizadoSwitch.IsToggled)
-                { aaa = "1"; };
+                { finalizado = "1"; };
 
                 string agenda = "0";
                 if (agendaSwitch.IsToggled)
@@ -282,7 +280,7 @@ namespace CyroTix
                 // The date goes out as a two-digit day, two-digit month and four-digit year joined
                 // by slashes. Finished and calendar are sent as "1" or "0". The linked property or
                 // client id is whichever one OnAppearing last copied into Global.
-                if (await webcalls.setAccaoComercial(accao, Global.accaoImovel, Global.accaoEntidade, data.Date.ToString("dd/MM/yyyy"), hIni, hFim, tempo.Text, assunto.Text, descricao.Text, agenda, aaa))
+                if (await webcalls.setAccaoComercial(accao, Global.accaoImovel, Global.accaoEntidade, data.Date.ToString("dd/MM/yyyy"), hIni, hFim, tempo.Text, assunto.Text, descricao.Text, agenda, finalizado))
                 {
                     Navigation.PopAsync(true);
                 }

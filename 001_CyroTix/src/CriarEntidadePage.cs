@@ -35,7 +35,7 @@ namespace CyroTix
 		Switch refSwitch;
 		StackLayout refBlock;
 		StackLayout mainBlock;
-		StackLayout financialBlock;
+		StackLayout localizacaoBlock;
 		StackLayout extraBlock;
 		StackLayout loadingLayout;
 		public static string refAuto;
@@ -127,8 +127,7 @@ namespace CyroTix
 				freguesia.SelectedIndex = 0;
 				if (pai != null)
 				{
-					var d = Global.database.GetDistritos(pai.PD).ToList();
-					distrito.ItemsSource = d;
+					distrito.ItemsSource = Global.database.GetDistritos(pai.PD).ToList();
 					distrito.IsEnabled = true;
 					concelho.ItemsSource = null;
 					concelho.IsEnabled = false;
@@ -237,7 +236,7 @@ namespace CyroTix
 			};
 			proxAccResumo = new Editor { HeightRequest = 150, TextColor = Global.GrayColor, FontSize = 14 };
 
-			var next = new Button
+			var guardar = new Button
 			{
 				Text = AppResources.Guardar,
 				HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -248,12 +247,12 @@ namespace CyroTix
 				BorderRadius = 2
 			};
 
-			var nextLayout = new StackLayout
+			var guardarLayout = new StackLayout
 			{
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				Children =
 				{
-					next
+					guardar
 				}
 			};
 
@@ -270,21 +269,21 @@ namespace CyroTix
 					email
 				}
 			};
-			var dP = new StackLayout
+			var referenciaHeader = new StackLayout
 			{
 				Children =
 				{
 					new Label { Text = AppResources.Referencia, FontSize = 20, FontAttributes = FontAttributes.Bold}
 				}
 			};
-			var fP = new StackLayout
+			var dadosPrincipaisHeader = new StackLayout
 			{
 				Children =
 				{
 					new Label { Text = AppResources.DadosPrincipais, FontSize = 20, FontAttributes = FontAttributes.Bold}
 				}
 			};
-			financialBlock = new StackLayout
+			localizacaoBlock = new StackLayout
 			{
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				Spacing = 10,
@@ -297,7 +296,7 @@ namespace CyroTix
 					CreateRow (AppResources.Freguesia, freguesia)
 				}
 			};
-			var kP = new StackLayout
+			var localizacaoHeader = new StackLayout
 			{
 				Children =
 				{
@@ -317,7 +316,7 @@ namespace CyroTix
 					CreateRow (AppResources.NivelInteresse, interesseNivel)
 				}
 			};
-			var gP = new StackLayout
+			var dadosAdicionaisHeader = new StackLayout
 			{
 				Children =
 				{
@@ -335,7 +334,7 @@ namespace CyroTix
 					proxAccResumo
 				}
 			};
-			var hP = new StackLayout
+			var proxAccaoHeader = new StackLayout
 			{
 				Children =
 				{
@@ -352,7 +351,7 @@ namespace CyroTix
 					observacao
 				}
 			};
-			var jP = new StackLayout
+			var observacoesHeader = new StackLayout
 			{
 				Children =
 				{
@@ -367,7 +366,7 @@ namespace CyroTix
 				Children =
 				{
 					new MyLineSeparator(),
-					gP,
+					dadosAdicionaisHeader,
 					CreateRow(AppResources.Estado,estado),
 					new MyLineSeparator(),
 					CreateRow(AppResources.Situacao,situacao),
@@ -376,10 +375,10 @@ namespace CyroTix
 					new MyLineSeparator(),
 					CreateRow(AppResources.NivelInteresse,interesseNivel),
 					new MyLineSeparator(),
-					jP,
+					observacoesHeader,
 					extraLayout,
 					new MyLineSeparator(),
-					hP,
+					proxAccaoHeader,
 					CreateRow(AppResources.DataProxAccao, proxAccDataPicker),
 					new MyLineSeparator(),
 					CreateRow(AppResources.Resumo, proxAccResumo)
@@ -395,12 +394,12 @@ namespace CyroTix
 					Spacing = 10,
 					Children =
 					{
-						dP,
+						referenciaHeader,
 						refBlock,
 						new MyLineSeparator(),
 						CreateRow (AppResources.Referencia + "*", referencia),
 						new MyLineSeparator(),
-						fP,
+						dadosPrincipaisHeader,
 						CreateRow (AppResources.Nome + "*", nome),
 						new MyLineSeparator(),
 						CreateRow (AppResources.Telefone, telefone),
@@ -409,7 +408,7 @@ namespace CyroTix
 						new MyLineSeparator(),
 						CreateRow ("Email", email),
 						new MyLineSeparator(),
-						kP,
+						localizacaoHeader,
 						CreateRow (AppResources.Pais, pais),
 						new MyLineSeparator(),
 						CreateRow (AppResources.Distrito, distrito),
@@ -418,7 +417,7 @@ namespace CyroTix
 						new MyLineSeparator(),
 						CreateRow (AppResources.Freguesia, freguesia),
 						clientLayout,
-						nextLayout
+						guardarLayout
 					}
 				}
 			};
@@ -460,7 +459,7 @@ namespace CyroTix
 
 			// Only the name is checked here. The overlay is shown before the async existence check
 			// so a second tap cannot start another save.
-			next.Clicked += (sender, e) => {
+			guardar.Clicked += (sender, e) => {
 				if (string.IsNullOrWhiteSpace(nome.Text))
 				{
 					DisplayAlert(AppResources.TituloErroAlerta, AppResources.CorpoFaltaCamposObrigatoriosAlerta, "Ok");
@@ -500,7 +499,7 @@ namespace CyroTix
 		StackLayout CreateRow(string nome, View view)
 		{
 			view.HorizontalOptions = LayoutOptions.FillAndExpand;
-			var stack = new StackLayout
+			return new StackLayout
 			{
 				Padding = 10,
 				HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -510,7 +509,7 @@ namespace CyroTix
 					view
 				}
 			};
-			return stack;
+
 		}
 
 		/// <summary>
@@ -520,9 +519,7 @@ namespace CyroTix
 		/// </summary>
 		public async void GetNewRef()
 		{
-			var res = await webcalls.getEntidadeRefAutomaticaDataService(tipocriar);
-
-			if (res)
+			if (await webcalls.getEntidadeRefAutomaticaDataService(tipocriar))
 			{
 				if (Global.autoAuth == "1")
 				{
@@ -556,9 +553,9 @@ namespace CyroTix
 			var concelhoid = "";
 			var freguesiaid = "";
 			var estadoid = "";
-			var intereresadoid = "";
+			var interessadoid = "";
 			var situacaoid = "";
-			var niveid = "";
+			var nivelid = "";
 
 			var dists = Global.database.GetDistritos();
 			Global.database.GetObjectivos();
@@ -579,9 +576,9 @@ namespace CyroTix
 			// turned back into the code the web service expects. If the text is not found, the id
 			// stays null.
 			estados.TryGetValue(estado.SelectedItem as string, out estadoid);
-			interesses.TryGetValue(interessado.SelectedItem as string, out intereresadoid);
+			interesses.TryGetValue(interessado.SelectedItem as string, out interessadoid);
 			situacoes.TryGetValue(situacao.SelectedItem as string, out situacaoid);
-			niveis.TryGetValue(interesseNivel.SelectedItem as string, out niveid);
+			niveis.TryGetValue(interesseNivel.SelectedItem as string, out nivelid);
 
 			// The service takes the automatic-reference choice as the string "1" or "0", not as a
 			// bool.
@@ -589,9 +586,9 @@ namespace CyroTix
 			if (refSwitch.IsToggled)
 				refauto = "1";
 
-			var resutl = false;
+			var resultado = false;
 			if (tipocriar == "1")
-				resutl = await webcalls.setClienteDataService(refauto,
+				resultado = await webcalls.setClienteDataService(refauto,
 						referencia.Text,
 						nome.Text,
 						email.Text,
@@ -602,14 +599,14 @@ namespace CyroTix
 						concelhoid,
 						freguesiaid,
 						estadoid,
-						intereresadoid,
+						interessadoid,
 						situacaoid,
-						niveid,
+						nivelid,
 						observacao.Text,
 						proxAccDataPicker.Date.ToString("dd/MM/yyyy"),
 						proxAccResumo.Text);
 			else if (tipocriar == "2")
-				resutl = await webcalls.setProprietarioNovo(refauto,
+				resultado = await webcalls.setProprietarioNovo(refauto,
 						referencia.Text,
 						nome.Text,
 						email.Text,
@@ -620,7 +617,7 @@ namespace CyroTix
 						concelhoid,
 						freguesiaid);
 			else
-				resutl = await webcalls.setPromotorNovo(refauto,
+				resultado = await webcalls.setPromotorNovo(refauto,
 						referencia.Text,
 						nome.Text,
 						email.Text,
@@ -633,7 +630,7 @@ namespace CyroTix
 
 			// On success the page is closed. On failure the user stays on the filled form so it
 			// can be sent again.
-			if (resutl)
+			if (resultado)
 			{
 				Navigation.PopAsync();
 			}

@@ -60,8 +60,7 @@ namespace CyroTix
                 Title = AppResources.Origem
             };
 
-            var o = Global.database.GetOrigens().ToList();
-            origem.ItemsSource = (System.Collections.IList)o;
+            origem.ItemsSource = Global.database.GetOrigens().ToList();
             // The displayed property name is "Nome" plus the current language suffix. The cached
             // rows must expose one such property per language.
             origem.ItemDisplayBinding = new Binding("Nome" + CyroTix.Global.language);
@@ -94,8 +93,8 @@ namespace CyroTix
            
             };
 
-            var i = Global.database.GetInteresses().ToList();
-            interesse.ItemsSource = (System.Collections.IList)i;
+            interesse.ItemsSource = Global.database.GetInteresses().ToList();
+
             interesse.ItemDisplayBinding = new Binding("Nome" + CyroTix.Global.language);
             interesse.SelectedIndexChanged +=  (object sender, EventArgs e) =>
             {
@@ -119,7 +118,7 @@ namespace CyroTix
             };
 
             var angariadores = Global.database.GetAngariadores().ToList();
-            atribuicao.ItemsSource = (System.Collections.IList)angariadores;
+            atribuicao.ItemsSource = angariadores;
             atribuicao.ItemDisplayBinding = new Binding("Nome");
 
             atribuicao.SelectedIndexChanged +=  (object sender, EventArgs e) =>
@@ -164,7 +163,7 @@ namespace CyroTix
                 VerticalTextAlignment = TextAlignment.Center
             };
 
-            Frame yellowBorder = new Frame
+            Frame imovelFrame = new Frame
             {
                 Padding = 0,
                 OutlineColor = Color.Transparent,
@@ -195,7 +194,7 @@ namespace CyroTix
                 Children =
                 {
 
-                    yellowBorder,
+                    imovelFrame,
                     new MyLineSeparator()
                 }
 
@@ -324,7 +323,7 @@ namespace CyroTix
                 Navigation.PushAsync(new EscolhaProprietarioAccaoPage(""));
 
             };
-            Frame propYellowFrame = new Frame
+            Frame propFrame = new Frame
             {
                 Padding = 0,
                 OutlineColor = Color.Transparent,
@@ -359,7 +358,7 @@ namespace CyroTix
                 Padding = 10,
                 Children =
     {
-        propYellowFrame,
+        propFrame,
 
 
     }
@@ -383,7 +382,7 @@ namespace CyroTix
 
             var searchButton = new Button
             {
-                Image = (FileImageSource)"PesquisarDark.png",
+                Image = "PesquisarDark.png",
                 BackgroundColor = Color.White,
                 WidthRequest = 60
             };
@@ -391,7 +390,7 @@ namespace CyroTix
 
             var addButton = new Button
             {
-                Image = (FileImageSource)"AdicionarCliente.png",
+                Image = "AdicionarCliente.png",
                 BackgroundColor = Color.FromRgb(250, 250, 250),
                 WidthRequest = 60,
             };
@@ -739,24 +738,24 @@ namespace CyroTix
 
             await Global.CheckLogged();
 
-            var permissao = "";
+            var tipoEntidade = "";
 
             // Only the first toggled switch counts, in the order client, owner, promoter. So a
             // contact marked both client and owner is checked as "1".
             if (client.IsToggled == true)
             {
-                permissao = "1";
+                tipoEntidade = "1";
             }
             else if (propri.IsToggled == true)
             {
-                permissao = "2";
+                tipoEntidade = "2";
             }
             else if (promotor.IsToggled == true)
             {
-                permissao = "3";
+                tipoEntidade = "3";
             }
             // The phone text is passed in both phone positions of the call.
-            if (await webcalls.getEntidadeExiste(permissao, nome.Text, telefone.Text, telefone.Text, email.Text) == true)
+            if (await webcalls.getEntidadeExiste(tipoEntidade, nome.Text, telefone.Text, telefone.Text, email.Text) == true)
             {
 
                 // "0" means no matching entity was found. Any other value is taken as the id of
@@ -862,7 +861,7 @@ namespace CyroTix
 
             if (await webcalls.GetOrigens() == true)
             {
-                origem.ItemsSource = (System.Collections.IList)Global.origens;
+                origem.ItemsSource = Global.origens;
                 origem.ItemDisplayBinding = new Binding("Nome" + Global.language);
 
                 origem.SelectedIndexChanged +=  (object sender, EventArgs e) =>
@@ -889,7 +888,7 @@ namespace CyroTix
 
             if (await webcalls.GetAnuncios() == true)
             {
-                anuncios.ItemsSource = (System.Collections.IList)Global.anuncios;
+                anuncios.ItemsSource = Global.anuncios;
                 anuncios.ItemDisplayBinding = new Binding("Nome");
 
                 anuncios.SelectedIndexChanged +=  (object sender, EventArgs e) =>

@@ -44,7 +44,7 @@ namespace CyroTix
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
             };
-            var destinatarioPicker = new Frame { Padding = 5, OutlineColor = Color.Transparent, BackgroundColor = Color.Transparent, HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.Fill, CornerRadius = 1, HasShadow = false, Content = placeForDestinatarios };
+            var destinatarioFrame = new Frame { Padding = 5, OutlineColor = Color.Transparent, BackgroundColor = Color.Transparent, HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.Fill, CornerRadius = 1, HasShadow = false, Content = placeForDestinatarios };
 
             var tapDestinatarios = new TapGestureRecognizer();
             tapDestinatarios.Tapped += (s, e) => {
@@ -60,7 +60,7 @@ namespace CyroTix
                 Children = {
                      new StackLayout { Children = {
                                             new Label { Text = AppResources.Destinatarios, FontSize = 11, TextColor = Color.Silver, VerticalTextAlignment = TextAlignment.Center },
-                                            destinatarioPicker,
+                                            destinatarioFrame,
                                         }
                     },
                     new Image { Source = "arrowIconBlue.png", WidthRequest = 20, HeightRequest = 20, HorizontalOptions = LayoutOptions.EndAndExpand }
@@ -70,7 +70,7 @@ namespace CyroTix
             assunto = new Entry { HeightRequest = 50, HorizontalOptions = LayoutOptions.FillAndExpand };
             descricao = new Editor { HeightRequest = 150, HorizontalOptions = LayoutOptions.FillAndExpand };
             imovelChoice = new Label { Text = AppResources.PesquisarImovel, FontSize = 16, HeightRequest = 50, WidthRequest = 200, TextColor = Global.GrayColor, VerticalOptions = LayoutOptions.Fill, IsEnabled = false, VerticalTextAlignment = TextAlignment.Center };
-            var imoPicker = new Frame { Padding = 0, OutlineColor = Color.Transparent, BackgroundColor = Color.Transparent, CornerRadius = 2, HasShadow = false };
+            var imoFrame = new Frame { Padding = 0, OutlineColor = Color.Transparent, BackgroundColor = Color.Transparent, CornerRadius = 2, HasShadow = false };
 
             var imoArea = new StackLayout
             {
@@ -81,7 +81,7 @@ namespace CyroTix
                         new Image { Source = "arrowIconBlue.png", HorizontalOptions = LayoutOptions.EndAndExpand,HeightRequest=30 },
                     }
             };
-            imoPicker.Content = imoArea;
+            imoFrame.Content = imoArea;
             var tapImovel = new TapGestureRecognizer();
             tapImovel.Tapped += (s, e) => {
                 Navigation.PushAsync(new PesquisarImovelAccaoPage());
@@ -90,7 +90,7 @@ namespace CyroTix
             {
                 BackgroundColor = Color.Transparent,
                 Padding = 10,
-                Children = { imoPicker, new MyLineSeparator() },
+                Children = { imoFrame, new MyLineSeparator() },
                 GestureRecognizers = { tapImovel }
             };
 
@@ -98,7 +98,7 @@ namespace CyroTix
             proprietario = new Label { Text = AppResources.PesquisarCliente, FontSize = 16, HeightRequest = 50, WidthRequest = 200, TextColor = Global.GrayColor, IsEnabled = false, VerticalTextAlignment = TextAlignment.Center };
             var tapButton = new TapGestureRecognizer();
             tapButton.Tapped += (s, e) => Navigation.PushAsync(new EscolhaProprietarioAccaoPage(""));
-            var botao = new Frame { Padding = 0, OutlineColor = Color.Transparent, BackgroundColor = Color.Transparent, CornerRadius = 2, HasShadow = false };
+            var propFrame = new Frame { Padding = 0, OutlineColor = Color.Transparent, BackgroundColor = Color.Transparent, CornerRadius = 2, HasShadow = false };
 
             var propArea = new StackLayout
             {
@@ -109,7 +109,7 @@ namespace CyroTix
                         new Image { Source = "arrowIconBlue.png", HorizontalOptions = LayoutOptions.EndAndExpand,HeightRequest=30 },
                     }
             };
-            botao.Content = propArea;
+            propFrame.Content = propArea;
             var tapProprietario = new TapGestureRecognizer();
             tapProprietario.Tapped += (s, e) => {
                 Navigation.PushAsync(new EscolhaProprietarioAccaoPage(""));
@@ -118,7 +118,7 @@ namespace CyroTix
             {
                 BackgroundColor = Color.Transparent,
                 Padding = 10,
-                Children = { botao, new MyLineSeparator() },
+                Children = { propFrame, new MyLineSeparator() },
                 GestureRecognizers = { tapProprietario }
             };
 
@@ -220,7 +220,7 @@ namespace CyroTix
         {
             base.OnAppearing();
             // Clearing only when the list is non-empty leaves whatever was already shown if every
-            // recipient was removed elsewhere; ClearUnused handles removals made on this page
+            // recipient was removed elsewhere; RemoverDestinatario handles removals made on this page
             // itself.
             if (destinatarios.Count > 0)
             {
@@ -276,21 +276,21 @@ namespace CyroTix
             // Joins recipient ids with commas, for example ids "4", "9" and "12" give "4,9,12".
             // With no recipients the string stays empty, which is the normal case for a reply,
             // where the recipient area is hidden.
-            foreach(AngariadorCache thisA in destinatarios)
+            foreach(AngariadorCache destinatario in destinatarios)
             {
                 // The first id is written without a comma. The empty-string test relies on ids not
                 // being blank; a blank first id would cause the next one to be written without its
                 // comma.
                 if (string.IsNullOrWhiteSpace(destinatariosString))
                 {
-                    destinatariosString += thisA.MyId;
+                    destinatariosString += destinatario.MyId;
                 }
-                else { destinatariosString += "," + thisA.MyId; }
+                else { destinatariosString += "," + destinatario.MyId; }
             }
             // answerId is null or blank for a new message and holds the id of the message being
             // replied to otherwise; the constructor uses the same test to choose the title.
-            bool res = await webcalls.setMensagem(destinatariosString, Global.accaoImovel, Global.accaoEntidade, assunto.Text, descricao.Text, answerId);
-            if (res)
+            if (await webcalls.setMensagem(destinatariosString, Global.accaoImovel, Global.accaoEntidade, assunto.Text, descricao.Text, answerId))
+
             {
                 // The shared selections are cleared only on success, so after a failure the user
                 // can retry with the same client and property.
@@ -310,7 +310,7 @@ namespace CyroTix
         /// Removes every recipient with this id, including duplicates, then rebuilds all rows so
         /// the list and the display stay in step.
         /// </summary>
-        public void ClearUnused (string id)
+        public void RemoverDestinatario (string id)
         {
             destinatarios.RemoveAll(x => x.MyId == id);
             this.placeForDestinatarios.Children.Clear();
@@ -341,14 +341,14 @@ namespace CyroTix
             // the row is rebuilt later.
             thisId = ang.MyId;
 
-            var removeRow = new Label { Text = ang.Nome, FontSize = 16, VerticalOptions = LayoutOptions.Fill,TextColor = Global.GrayColor,IsEnabled=false,VerticalTextAlignment = TextAlignment.Center };
+            var nomeLabel = new Label { Text = ang.Nome, FontSize = 16, VerticalOptions = LayoutOptions.Fill,TextColor = Global.GrayColor,IsEnabled=false,VerticalTextAlignment = TextAlignment.Center };
             var remove = new Image { Source = "Repor.png", WidthRequest = 20, HeightRequest = 20 };
             var tapRemove = new TapGestureRecognizer();
             tapRemove.Tapped += (s, e) => {
-                p.ClearUnused(thisId);
+                p.RemoverDestinatario(thisId);
             };
             remove.GestureRecognizers.Add(tapRemove);
-            this.Children.Add(removeRow);
+            this.Children.Add(nomeLabel);
             this.Children.Add(remove);
             this.Orientation = StackOrientation.Horizontal;
         }

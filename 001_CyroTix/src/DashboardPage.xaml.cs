@@ -101,8 +101,8 @@ using Plugin.MediaManager.Forms;
                 HeightRequest = 80
             };
 
-            var meulabel = new Label { TextColor = Color.Black, Text = AppResources.Saudacao+vendName, FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)), HorizontalTextAlignment = TextAlignment.Center, FontAttributes = FontAttributes.Bold };
-            var meulabel2 = new Label { TextColor = Color.Gray, Text = AppResources.SeuPainelBordo, FontSize = 11, HorizontalTextAlignment = TextAlignment.Center };
+            var saudacaoLabel = new Label { TextColor = Color.Black, Text = AppResources.Saudacao+vendName, FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)), HorizontalTextAlignment = TextAlignment.Center, FontAttributes = FontAttributes.Bold };
+            var painelLabel = new Label { TextColor = Color.Gray, Text = AppResources.SeuPainelBordo, FontSize = 11, HorizontalTextAlignment = TextAlignment.Center };
 
             var profileLayout = new StackLayout()
             {
@@ -112,8 +112,8 @@ using Plugin.MediaManager.Forms;
                 Children =
                             {
                                 foto,
-                                 meulabel,
-                                  meulabel2,
+                                 saudacaoLabel,
+                                  painelLabel,
                             }
 
             };
@@ -128,7 +128,7 @@ using Plugin.MediaManager.Forms;
             prospecLabel = new Label { FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)), FontAttributes = FontAttributes.Bold, TextColor = Color.Black, HorizontalOptions = LayoutOptions.Fill, VerticalOptions = LayoutOptions.Fill, VerticalTextAlignment = TextAlignment.Start };
             propriLabel = new Label { FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)), FontAttributes = FontAttributes.Bold, TextColor = Color.Black, HorizontalOptions = LayoutOptions.Fill, VerticalOptions = LayoutOptions.Fill, VerticalTextAlignment = TextAlignment.Start };
 
-            var box2view = new Frame
+            var imoveisTile = new Frame
             {
                 Padding = 0,
                 HasShadow = false,
@@ -164,7 +164,7 @@ using Plugin.MediaManager.Forms;
             // Only the exact string "1" grants access; any other value, including null, leaves the
             // tile inert.
             if(WebCalls.MenuImo=="1")
-             box2view.GestureRecognizers.Add(new TapGestureRecognizer(obj =>
+             imoveisTile.GestureRecognizers.Add(new TapGestureRecognizer(obj =>
             {
                 // PushAsync is not awaited. Quick repeated taps can push the same page more than
                 // once.
@@ -173,7 +173,7 @@ using Plugin.MediaManager.Forms;
 
 
 
-            var box2viewProspec = new Frame
+            var prospeccaoTile = new Frame
             {
                 Padding = 0,
                 HasShadow = false,
@@ -204,14 +204,14 @@ using Plugin.MediaManager.Forms;
             };
 
 			if (WebCalls.MenuProsp=="1")
-			 box2viewProspec.GestureRecognizers.Add(new TapGestureRecognizer(obj =>
+			 prospeccaoTile.GestureRecognizers.Add(new TapGestureRecognizer(obj =>
             {
                 this.Navigation.PushAsync(new ProspeccaoImoveisListPage(), true);
             }));
             
 
 
-            var box3view = new Frame
+            var clientesTile = new Frame
             {
                 Padding = 0,
                 HasShadow = false,
@@ -242,7 +242,7 @@ using Plugin.MediaManager.Forms;
             };
 
 			if (WebCalls.MenuCli=="1")
-			 box3view.GestureRecognizers.Add(new TapGestureRecognizer(obj =>
+			 clientesTile.GestureRecognizers.Add(new TapGestureRecognizer(obj =>
             {
                 // "0" opens the entity list as clients. The owners tile passes "1" to the same
                 // page.
@@ -251,7 +251,7 @@ using Plugin.MediaManager.Forms;
             
 
 
-            var box4view = new Frame
+            var proprietariosTile = new Frame
             {
                 Padding = 0,
                 HasShadow = false,
@@ -282,7 +282,7 @@ using Plugin.MediaManager.Forms;
             };
 
 			if (WebCalls.MenuProp=="1")
-			box4view.GestureRecognizers.Add(new TapGestureRecognizer(obj =>
+			proprietariosTile.GestureRecognizers.Add(new TapGestureRecognizer(obj =>
                         {
                             this.Navigation.PushAsync(new EntidadesListPage("1"), true);
                         }));
@@ -300,7 +300,7 @@ using Plugin.MediaManager.Forms;
             // keep the tile width.
             totCombosLabel = new Label { FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)), FontAttributes = FontAttributes.Bold, TextColor = Color.White, HorizontalOptions = LayoutOptions.Fill, VerticalOptions = LayoutOptions.Fill, VerticalTextAlignment = TextAlignment.Center, HorizontalTextAlignment = TextAlignment.Center };
 
-            var box5view = new Frame
+            var mensagensTile = new Frame
             {
                 Padding = 0,
                 HasShadow = false,
@@ -330,7 +330,7 @@ using Plugin.MediaManager.Forms;
                 }
             };
             // Unlike most tiles, messages have no permission check and always open on tap.
-            box5view.GestureRecognizers.Add(new TapGestureRecognizer(obj =>
+            mensagensTile.GestureRecognizers.Add(new TapGestureRecognizer(obj =>
             {
                 this.Navigation.PushAsync(new MensagensListPage(), true);
             }));
@@ -340,7 +340,7 @@ using Plugin.MediaManager.Forms;
            
 
 
-            var box6view = new Frame
+            var leadsTile = new Frame
             {
                 Padding = 0,
                 HasShadow = false,
@@ -371,12 +371,12 @@ using Plugin.MediaManager.Forms;
             };
 
 			if (WebCalls.MenuLeads=="1")
-			box6view.GestureRecognizers.Add(new TapGestureRecognizer(obj =>
+			leadsTile.GestureRecognizers.Add(new TapGestureRecognizer(obj =>
             {
                 this.Navigation.PushAsync(new LeadsListPage(), true);
             }));
            
-            var box7view = new Frame
+            var agendaTile = new Frame
             {
                 Padding = 0,
                 HasShadow = false,
@@ -406,7 +406,7 @@ using Plugin.MediaManager.Forms;
                 }
             };
             if (WebCalls.MenuAgenda=="1")
-			box7view.GestureRecognizers.Add(new TapGestureRecognizer(obj =>
+			agendaTile.GestureRecognizers.Add(new TapGestureRecognizer(obj =>
             {
                 this.Navigation.PushAsync(new AgendaListPage(), true);
             }));
@@ -415,7 +415,7 @@ using Plugin.MediaManager.Forms;
 
 
 
-            var box8view = new Frame
+            var combosTile = new Frame
             {
                 Padding = 0,
                 HasShadow = false,
@@ -445,7 +445,7 @@ using Plugin.MediaManager.Forms;
                 }
             };
             // Matches are not gated by a permission flag either.
-            box8view.GestureRecognizers.Add(new TapGestureRecognizer(obj =>
+            combosTile.GestureRecognizers.Add(new TapGestureRecognizer(obj =>
             {
                 this.Navigation.PushAsync(new CombosListPage(), true);
             }));
@@ -464,10 +464,10 @@ using Plugin.MediaManager.Forms;
 
                 Children =
                             {
-                                {box2view, 0,0},
-                                {box2viewProspec,1,0},
-                                {box3view,0,1},
-                                {box4view,1,1}
+                                {imoveisTile, 0,0},
+                                {prospeccaoTile,1,0},
+                                {clientesTile,0,1},
+                                {proprietariosTile,1,1}
 
                             }
             };
@@ -487,10 +487,10 @@ using Plugin.MediaManager.Forms;
                 Children =
                             {
                                 {new Label{Text=AppResources.Notificacoes, TextColor=Color.Gray, FontSize=11}, 0,0 },
-                                {box5view, 0,1},
-                                {box6view, 1,1},
-                                {box7view, 0,2},
-                                {box8view,1,2},
+                                {mensagensTile, 0,1},
+                                {leadsTile, 1,1},
+                                {agendaTile, 0,2},
+                                {combosTile,1,2},
 
                             }
             };
@@ -499,8 +499,6 @@ using Plugin.MediaManager.Forms;
             // One scroll view wraps the whole dashboard so the tiles stay reachable on short
             // screens.
             var initScrollView = new ScrollView { Padding = 0, VerticalOptions = LayoutOptions.FillAndExpand };
-
-            var mscrollview = initScrollView;
 
             this.contentLayout = new StackLayout
             {
@@ -515,7 +513,7 @@ using Plugin.MediaManager.Forms;
 
 
 
-            mscrollview.Content = this.contentLayout;
+            initScrollView.Content = this.contentLayout;
 
             // Only "0" hides the chart container; any other value, including null, leaves it
             // visible.
@@ -531,7 +529,7 @@ using Plugin.MediaManager.Forms;
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 Spacing = 0,
                 Children = {
-                    mscrollview,
+                    initScrollView,
                 }
             };
 

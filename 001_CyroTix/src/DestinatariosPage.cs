@@ -59,13 +59,13 @@ namespace CyroTix
 			tAngariador.Nome = AppResources.Todos;
 			tAngariador.MyId = "0";
 
-			AngariadorCache tdiv = new AngariadorCache();
-			tdiv.Nome = AppResources.TodosNaAgencia;
-			tdiv.MyId = "-1";
+			AngariadorCache tAgencia = new AngariadorCache();
+			tAgencia.Nome = AppResources.TodosNaAgencia;
+			tAgencia.MyId = "-1";
 
 			// Inserting at index 0 in this order leaves "everyone" first and "everyone in the
 			// agency" second. Ids "0" and "-1" mark these two entries apart from real agents.
-			Destinatarios.Insert(0,tdiv);
+			Destinatarios.Insert(0,tAgencia);
 			Destinatarios.Insert(0, tAngariador);
 			listView.ItemsSource=Destinatarios;
             
@@ -87,16 +87,14 @@ namespace CyroTix
 				listView.SelectedItem = null;
 			};
 
-			var grid = new StackLayout { Spacing = 2 };
-			grid.Padding = 5;
-			grid.HorizontalOptions = LayoutOptions.FillAndExpand;
-			grid.Children.Add(listView);
+			var mainLayout = new StackLayout { Spacing = 2 };
+			mainLayout.Padding = 5;
+			mainLayout.HorizontalOptions = LayoutOptions.FillAndExpand;
+			mainLayout.Children.Add(listView);
 
 
 	
 			
-            var mainLayout = grid;
-
 
 			this.loadingLayout = new StackLayout
             {
