@@ -21,8 +21,8 @@ namespace CyroTix
             // Clear the previous property and client choices so that a selection from an earlier
             // appointment is not carried into this one. OnAppearing reads these objects on every
             // show.
-            Global.proprietId = new Entidade();
-            Global.imoId = new Imovel();
+            Global.proprietarioEscolhido = new Entidade();
+            Global.imovelEscolhido = new Imovel();
             Title = AppResources.AdicionarCompromisso;
             NavigationPage.SetBackButtonTitle(this, "");
 
@@ -113,7 +113,7 @@ namespace CyroTix
             imovelChoiceTap.Tapped += (s, e) =>
             {
                 // The property search page is pushed on top of this one. When it closes,
-                // OnAppearing picks up whatever is now in Global.imoId.
+                // OnAppearing picks up whatever is now in Global.imovelEscolhido.
                 Navigation.PushAsync(new PesquisarImovelAccaoPage());
             };
 
@@ -165,7 +165,7 @@ namespace CyroTix
             proprietarioTap.Tapped += (s, e) =>
             {
                 // Same pattern as the property row, but for the client: OnAppearing later reads
-                // Global.proprietId.
+                // Global.proprietarioEscolhido.
                 Navigation.PushAsync(new EscolhaProprietarioAccaoPage(""));
             };
 
@@ -343,23 +343,23 @@ namespace CyroTix
         {
             base.OnAppearing();
 
-            if (!string.IsNullOrWhiteSpace(Global.proprietId.Nome))
+            if (!string.IsNullOrWhiteSpace(Global.proprietarioEscolhido.Nome))
             {
-                proprietario.Text = Global.proprietId.Nome;
+                proprietario.Text = Global.proprietarioEscolhido.Nome;
             }
 
             // This runs on every appearance, including the return from a search page. It copies
             // the chosen client's Id into the field that CriarEvento sends.
-            Global.accaoEntidade = Global.proprietId.Id;
+            Global.accaoEntidade = Global.proprietarioEscolhido.Id;
 
-            if (!string.IsNullOrWhiteSpace(Global.imoId.Title))
+            if (!string.IsNullOrWhiteSpace(Global.imovelEscolhido.Title))
             {
-                imovelChoice.Text = Global.imoId.Title;
+                imovelChoice.Text = Global.imovelEscolhido.Title;
             }
 
             // Same as the client: the chosen property's Id is refreshed each time the page becomes
             // visible again.
-            Global.accaoImovel = Global.imoId.Id;
+            Global.accaoImovel = Global.imovelEscolhido.Id;
         }
 
         protected override void OnDisappearing()
@@ -367,7 +367,7 @@ namespace CyroTix
             base.OnDisappearing();
 
             // Pushing a search page also fires OnDisappearing, so these fields are cleared there
-            // too. OnAppearing rebuilds them from proprietId and imoId when the page returns.
+            // too. OnAppearing rebuilds them from proprietarioEscolhido and imovelEscolhido when the page returns.
             Global.accaoEntidade = "";
             Global.accaoImovel = "";
         }

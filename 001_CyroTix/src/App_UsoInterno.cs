@@ -9,7 +9,7 @@ namespace CyroTix
 {
     /// <summary>
     /// Lists contacts so the user can pick an owner. The page has no return value: the choice is
-    /// written to Global.proprietId and the page pops itself.
+    /// written to Global.proprietarioEscolhido and the page pops itself.
     /// </summary>
     public class EscolhaProprietarioAccaoPage : ContentPage
     {
@@ -60,7 +60,7 @@ namespace CyroTix
             // null item, the "as" cast stores null.
             listView.ItemSelected += (sender, e) =>
             {
-                Global.proprietId = e.SelectedItem as Entidade;
+                Global.proprietarioEscolhido = e.SelectedItem as Entidade;
 
                 // The page pops right after any selection, so there is no confirm step.
                 Navigation.PopAsync(true);

@@ -33,8 +33,8 @@ namespace CyroTix
 			BackgroundColor = Color.White;
             // Clears any property or client picked on an earlier visit. OnAppearing would
             // otherwise show that old selection on this new page.
-            Global.proprietId = new Entidade();
-            Global.imoId = new Imovel();
+            Global.proprietarioEscolhido = new Entidade();
+            Global.imovelEscolhido = new Imovel();
             fromCliOrImo = tipo;
             Title = AppResources.NovaAccaoComercial;
 
@@ -196,18 +196,18 @@ namespace CyroTix
         {
             base.OnAppearing();
             // Runs on first display and again on return from the search pages, which store their
-            // pick in Global.proprietId or Global.imoId. The label keeps its prompt text while no
+            // pick in Global.proprietarioEscolhido or Global.imovelEscolhido. The label keeps its prompt text while no
             // name or title is set. The id is copied on every appearance.
             if (fromCliOrImo == "0")
             {
-                if (!string.IsNullOrWhiteSpace(Global.proprietId.Nome))
-                { proprietario.Text = Global.proprietId.Nome; }
-                Global.accaoEntidade = Global.proprietId.Id;
+                if (!string.IsNullOrWhiteSpace(Global.proprietarioEscolhido.Nome))
+                { proprietario.Text = Global.proprietarioEscolhido.Nome; }
+                Global.accaoEntidade = Global.proprietarioEscolhido.Id;
             }else
             {
-                if (!string.IsNullOrWhiteSpace(Global.imoId.Title))
-                { imovelChoice.Text = Global.imoId.Title; }
-                Global.accaoImovel = Global.imoId.Id;
+                if (!string.IsNullOrWhiteSpace(Global.imovelEscolhido.Title))
+                { imovelChoice.Text = Global.imovelEscolhido.Title; }
+                Global.accaoImovel = Global.imovelEscolhido.Id;
             }
         }
 

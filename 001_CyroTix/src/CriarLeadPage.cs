@@ -37,10 +37,10 @@ namespace CyroTix
             // The property and contact pickers leave their choice in these globals. Clearing them
             // here keeps a choice made for an earlier page from being shown or sent by this one.
             // OnAppearing reads them back when a picker page returns.
-            Global.proprietId = null;
+            Global.proprietarioEscolhido = null;
             Global.accaoEntidade = "";
 
-            Global.imoId = null;
+            Global.imovelEscolhido = null;
             Global.accaoImovel = null;
             interesseToSend = "";
             origemToSend = "";
@@ -422,7 +422,7 @@ namespace CyroTix
                 searchButton.BackgroundColor = Color.FromRgb(250, 250, 250);
                 proprietario.Text = AppResources.PesquisarCliente;
                 Global.accaoEntidade = "";
-                Global.proprietId = null;
+                Global.proprietarioEscolhido = null;
             };
 
             var addSearchBlock = new StackLayout
@@ -687,15 +687,15 @@ namespace CyroTix
             base.OnAppearing();
             loadingLayout.IsVisible = false;
             loading.IsRunning = false;
-            if (Global.proprietId != null)
+            if (Global.proprietarioEscolhido != null)
             {
-                proprietario.Text = Global.proprietId.Nome;
-                Global.accaoEntidade = Global.proprietId.Id;
+                proprietario.Text = Global.proprietarioEscolhido.Nome;
+                Global.accaoEntidade = Global.proprietarioEscolhido.Id;
             }
-            if(Global.imoId != null)
+            if(Global.imovelEscolhido != null)
             {
-                imovelChoice.Text = Global.imoId.Title;
-                Global.accaoImovel = Global.imoId.Id;
+                imovelChoice.Text = Global.imovelEscolhido.Title;
+                Global.accaoImovel = Global.imovelEscolhido.Id;
             }
         }
 
@@ -838,8 +838,8 @@ namespace CyroTix
                 // After a success the page closes and the chosen contact and property are cleared.
                 // A later page then starts empty.
                 Navigation.PopAsync(true);
-                Global.proprietId = null;
-                Global.imoId = null;
+                Global.proprietarioEscolhido = null;
+                Global.imovelEscolhido = null;
             }
             else
             {

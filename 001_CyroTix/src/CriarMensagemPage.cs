@@ -28,12 +28,12 @@ namespace CyroTix
         {
             destinatarios = new List<AngariadorCache>();
             answerId = idAnswer;
-            // Global.proprietId and Global.imoId are filled by the pushed picker pages and read in
+            // Global.proprietarioEscolhido and Global.imovelEscolhido are filled by the pushed picker pages and read in
             // OnAppearing; clearing them here keeps a client or property chosen for an earlier
             // message from being linked to this one.
-            Global.proprietId = null;
+            Global.proprietarioEscolhido = null;
             Global.accaoEntidade = null;
-            Global.imoId = null;
+            Global.imovelEscolhido = null;
             Global.accaoImovel = null;
 
             placeForDestinatarios = new StackLayout()
@@ -240,15 +240,15 @@ namespace CyroTix
 
             // The picker pages store whole objects; only their Id is kept in Global.accaoEntidade
             // and Global.accaoImovel, which setMensagem sends.
-            if (Global.proprietId != null)
+            if (Global.proprietarioEscolhido != null)
             {
-                proprietario.Text = Global.proprietId.Nome;
-                Global.accaoEntidade = Global.proprietId.Id;
+                proprietario.Text = Global.proprietarioEscolhido.Nome;
+                Global.accaoEntidade = Global.proprietarioEscolhido.Id;
             }
-            if (Global.imoId != null)
+            if (Global.imovelEscolhido != null)
             {
-                imovelChoice.Text = Global.imoId.Title;
-                Global.accaoImovel = Global.imoId.Id;
+                imovelChoice.Text = Global.imovelEscolhido.Title;
+                Global.accaoImovel = Global.imovelEscolhido.Id;
             }
         }
         protected override void OnDisappearing()
@@ -295,8 +295,8 @@ namespace CyroTix
                 // The shared selections are cleared only on success, so after a failure the user
                 // can retry with the same client and property.
                 Navigation.PopAsync(true);
-                Global.proprietId = null;
-                Global.imoId = null;
+                Global.proprietarioEscolhido = null;
+                Global.imovelEscolhido = null;
             }
             else
             {

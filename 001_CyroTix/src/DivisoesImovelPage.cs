@@ -15,7 +15,7 @@ namespace CyroTix
 	{
 		Label fakeLabel;
 		WebCalls webcalls;
-		Image checkbox;
+		Image eliminarIcon;
 		string imo;
 		DivisoesImovelPage page;
 		public DivisaoRow(string idimovel, DivisoesImovelPage p)
@@ -39,7 +39,7 @@ namespace CyroTix
 			fakeLabel.SetBinding(Label.TextProperty, "Id");
 			fakeLabel.IsVisible = false;
 
-			checkbox = new Image {
+			eliminarIcon = new Image {
 				Source = "Eliminar.png",
 				WidthRequest = 30,
 				HeightRequest = 30,
@@ -48,19 +48,19 @@ namespace CyroTix
 
 			var tapGestureRecognizer1 = new TapGestureRecognizer();
 			// webcalls is created here, on tap, rather than in the constructor, so EliminarDivisao
-			// relies on this line (or OnButtonClicked_sair) having run first.
+			// relies on this line (or OnButtonClicked_eliminar) having run first.
 			tapGestureRecognizer1.Tapped += (s, e) => {
 				webcalls = new WebCalls();
 				EliminarDivisao(imo, fakeLabel.Text);
 			};
 
-			this.checkbox.GestureRecognizers.Add(tapGestureRecognizer1);
+			this.eliminarIcon.GestureRecognizers.Add(tapGestureRecognizer1);
 
 
 			// Rows for users without edit rights ("0") hide the delete icon; any other value
 			// leaves it shown.
 			if(Global.thisImovel.AcedeFicha== "0") {
-				checkbox.IsVisible = false;
+				eliminarIcon.IsVisible = false;
 			}
 
 			StackLayout plainStack = new StackLayout
@@ -97,7 +97,7 @@ namespace CyroTix
 				Children =
 				{
 					view,
-					checkbox,
+					eliminarIcon,
 					fakeLabel
 				}
 			};
@@ -184,7 +184,7 @@ namespace CyroTix
 			}
 		}
 
-		void OnButtonClicked_sair(object sender, EventArgs args)
+		void OnButtonClicked_eliminar(object sender, EventArgs args)
 		{
 			webcalls = new WebCalls();
 			EliminarDivisao(imo, fakeLabel.Text);

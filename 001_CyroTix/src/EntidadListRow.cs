@@ -20,7 +20,7 @@ namespace CyroTix
 
             // "Placeholder.png" shows only until the binding below applies; the bound "Image"
             // value then replaces it, including when that value is null.
-            var imageI = new Xamarin.Forms.Image {Source = (Xamarin.Forms.ImageSource)"Placeholder.png", VerticalOptions = LayoutOptions.Start, HeightRequest = 75, WidthRequest= 75, Aspect =Aspect.AspectFit, HorizontalOptions = LayoutOptions.Start, Margin = new Thickness(5, 5, 5, 5), };
+            var imageI = new Xamarin.Forms.Image {Source = "Placeholder.png", VerticalOptions = LayoutOptions.Start, HeightRequest = 75, WidthRequest= 75, Aspect =Aspect.AspectFit, HorizontalOptions = LayoutOptions.Start, Margin = new Thickness(5, 5, 5, 5), };
             imageI.SetBinding(Xamarin.Forms.Image.SourceProperty, "Image");
 
             var row2 = new StackLayout

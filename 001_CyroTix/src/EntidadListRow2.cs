@@ -22,7 +22,7 @@ namespace CyroTix
             var localLabel = new Label { FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), VerticalTextAlignment = TextAlignment.End, VerticalOptions = LayoutOptions.End, };
             localLabel.SetBinding(Label.TextProperty, "Local");
 
-            var imageI = new Xamarin.Forms.Image { Source = (Xamarin.Forms.ImageSource)"Placeholder.png", VerticalOptions = LayoutOptions.Start, HeightRequest = 75, WidthRequest = 75, Aspect = Aspect.AspectFit, HorizontalOptions = LayoutOptions.Start, Margin = new Thickness(5, 5, 5, 5), };
+            var imageI = new Xamarin.Forms.Image { Source = "Placeholder.png", VerticalOptions = LayoutOptions.Start, HeightRequest = 75, WidthRequest = 75, Aspect = Aspect.AspectFit, HorizontalOptions = LayoutOptions.Start, Margin = new Thickness(5, 5, 5, 5), };
             imageI.SetBinding(Xamarin.Forms.Image.SourceProperty, "Image");
 
             var row2 = new StackLayout

@@ -13,7 +13,7 @@ namespace CyroTix
     /// </summary>
     public class EntidadeContactoRow : ViewCell
     {
-        Label hiddentelef{ get; set; }
+        Label valorLabel{ get; set; }
         Label hiddenid { get; set; }
 
         Image btn { get; set; }
@@ -27,14 +27,15 @@ namespace CyroTix
             };
             lbl.SetBinding(Label.TextProperty, "Tipo");
 
-            // Despite its name this label is visible; it shows the contact value and is the single
-            // source read by the tap handler, OnCall and OnEmail.
-            hiddentelef = new Label()
+            // Shows the contact value and is the single source read by the tap handler, OnCall
+            // and OnEmail.
+
+            valorLabel = new Label()
             {
                 FontSize = 15
             };
 
-            hiddentelef.SetBinding(Label.TextProperty, "Valor");
+            valorLabel.SetBinding(Label.TextProperty, "Valor");
 
             // Hidden; it only carries the Id text so the tap handler and the icon choice can
             // branch on it.
@@ -61,14 +62,14 @@ namespace CyroTix
                 {
                     // Dialling is only attempted when the value is non-empty and translates to a
                     // number.
-                    if (!string.IsNullOrEmpty(hiddentelef.Text) && OnTranslate(hiddentelef.Text))
+                    if (!string.IsNullOrEmpty(valorLabel.Text) && OnTranslate(valorLabel.Text))
                     {
                         PermissionsPhone();
                     }
                 }
                 else if (hiddenid.Text == "4")
                 {
-                    if (hiddentelef.Text != "")
+                    if (valorLabel.Text != "")
                         OnEmail();
                 }
             };
@@ -83,7 +84,7 @@ namespace CyroTix
 
                             lbl,
 
-                          hiddentelef,hiddenid
+                          valorLabel,hiddenid
                         },
 
                         HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -168,8 +169,8 @@ namespace CyroTix
             if (dialer != null)
             {
                 // Spaces are stripped before dialling; "+" is kept, unlike in OnTranslate.
-                if (hiddentelef.Text != null)
-                    dialer.Dial(hiddentelef.Text.Replace(" ", ""));
+                if (valorLabel.Text != null)
+                    dialer.Dial(valorLabel.Text.Replace(" ", ""));
             }
         }
 
@@ -178,7 +179,7 @@ namespace CyroTix
             var email = CrossMessaging.Current.EmailMessenger;
             if (email.CanSendEmail)
             {
-                email.SendEmail(hiddentelef.Text, "Assunto", "Mensagem");
+                email.SendEmail(valorLabel.Text, "Assunto", "Mensagem");
             }
             else
             {

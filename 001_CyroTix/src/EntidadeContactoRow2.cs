@@ -9,7 +9,7 @@ namespace CyroTix
     /// </summary>
     public class EntidadeContactoRow2 : StackLayout
     {
-        Label hiddentelef;
+        Label valorLabel;
         Label hiddenid;
         Image btn;
 
@@ -19,8 +19,8 @@ namespace CyroTix
             var titulo = new Label { TextColor = Color.Silver, FontSize = 12 };
             titulo.SetBinding(Label.TextProperty, "Tipo");
 
-            hiddentelef = new Label { FontSize = 15 };
-            hiddentelef.SetBinding(Label.TextProperty, "Valor");
+            valorLabel = new Label { FontSize = 15 };
+            valorLabel.SetBinding(Label.TextProperty, "Valor");
 
             
 
@@ -38,14 +38,14 @@ namespace CyroTix
                 {
                     // The number is dialled only if the translator yields a non-blank result, so
                     // text that does not resolve to digits never reaches the permission request.
-                    if (!string.IsNullOrEmpty(hiddentelef.Text) && OnTranslate(hiddentelef.Text))
+                    if (!string.IsNullOrEmpty(valorLabel.Text) && OnTranslate(valorLabel.Text))
                     {
                     PermissionsPhone();
                     }
                 }
 
                 // The e-mail path checks only for an empty string, not for null.
-                if (hiddenid.Text == "4" && hiddentelef.Text != "")
+                if (hiddenid.Text == "4" && valorLabel.Text != "")
                 {
                     OnEmail();
                 }
@@ -59,7 +59,7 @@ namespace CyroTix
             var intslayout = new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand, BackgroundColor = Color.White, Spacing = 5, Padding = new Thickness(15, 10) };
 
             intslayout.Children.Add(titulo);
-            intslayout.Children.Add(hiddentelef);
+            intslayout.Children.Add(valorLabel);
             intslayout.Children.Add(hiddenid);
 
             var intslayoutbotao = new StackLayout {   VerticalOptions = LayoutOptions.CenterAndExpand };
@@ -101,8 +101,8 @@ namespace CyroTix
         {
             var dialer = DependencyService.Get<IDialer>();
             // Dialling strips only spaces, so a '+' is passed to the dialer as it stands.
-            if (dialer != null && hiddentelef.Text != null)
-                dialer.Dial(hiddentelef.Text.Replace(" ", ""));
+            if (dialer != null && valorLabel.Text != null)
+                dialer.Dial(valorLabel.Text.Replace(" ", ""));
         }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace CyroTix
             var emailMessenger = Plugin.Messaging.CrossMessaging.Current.EmailMessenger;
             if (emailMessenger.CanSendEmail)
             {
-                emailMessenger.SendEmail(hiddentelef.Text, "Assunto", "Mensagem");
+                emailMessenger.SendEmail(valorLabel.Text, "Assunto", "Mensagem");
             }
             else
             {

@@ -387,8 +387,8 @@ namespace CyroTix
                 interessado.Text = "N\\A";
             }
 
-            var btP = new TapGestureRecognizer();
-            btP.Tapped += (s, e) => { 
+            var accoesTap = new TapGestureRecognizer();
+            accoesTap.Tapped += (s, e) => { 
                 var editing = false;
                 // Any value other than "1" opens the actions list read-only.
                 if(editOrNot == "1"){
@@ -399,15 +399,15 @@ namespace CyroTix
                 Navigation.PushAsync(new AccaoComercialListPage(editing));
 
             };
-            accoesButton.GestureRecognizers.Add(btP);
+            accoesButton.GestureRecognizers.Add(accoesTap);
 
-            var imvP = new TapGestureRecognizer();
-            imvP.Tapped += (s, e) => {
+            var imoveisTap = new TapGestureRecognizer();
+            imoveisTap.Tapped += (s, e) => {
                 // Uses the id given to the constructor, not whatever Global.entidade holds at tap
                 // time.
                 Navigation.PushAsync(new EntidadesImovelListPage(idcli));
             };
-            imoveisButton.GestureRecognizers.Add(imvP);
+            imoveisButton.GestureRecognizers.Add(imoveisTap);
 
             topbar = new AbsoluteLayout();
             // Alpha 150 out of 255 is about 59% opacity. The grey overlay dims the page behind it
@@ -499,8 +499,7 @@ namespace CyroTix
                 // The call returns only success or failure. The data itself is read from
                 // Global.entidade, which is shared, so it must be read here before another load
                 // can replace it.
-                var result = await webcalls.cNomecliService(idcli, editcli);
-                if (result)
+                if (await webcalls.cNomecliService(idcli, editcli))
                 {
                     nome.Text = Global.entidade.Nome;
                     gestor.Text = Global.entidade.Gestor;
@@ -512,7 +511,7 @@ namespace CyroTix
                     situacao.Text = Global.entidade.SituacaoNome;
                     interessado.Text = Global.entidade.InteressadoNome;
 
-                    List<Contacto> telefones = new List<Contacto>();
+                    List<Contacto> contactos = new List<Contacto>();
 
                     bool hasTelef = false;
                     bool hasEmail = false;
@@ -570,10 +569,10 @@ namespace CyroTix
                             }
                             // Every contact is listed whatever its Id, so the list can include
                             // types that have no header button.
-                            telefones.Add(contacto);
+                            contactos.Add(contacto);
                         }
 
-                        foreach (var l in telefones)
+                        foreach (var l in contactos)
                         {
                             contactsLayout.Children.Add(GetContactLine(l.Id, l.Tipo, l.Valor));
                         }
@@ -627,7 +626,7 @@ namespace CyroTix
 
                     // Also covers a contact list that is non-null but empty, where the loop never
                     // runs.
-                    if (telefones.Count <= 0)
+                    if (contactos.Count <= 0)
                     {
                         telefButton.Source = "icon_call.png";
                         emailButton.Source = "icon_send_message.png";
@@ -644,8 +643,7 @@ namespace CyroTix
         {
             if (await Global.CheckLogged())
             {
-                var result = await webcalls.cNomecliProprDataService(idcli, editcli);
-                if (result)
+                if (await webcalls.cNomecliProprDataService(idcli, editcli))
                 {
                     nome.Text = Global.entidade.Nome;
                     gestor.Text = Global.entidade.Gestor;
@@ -657,7 +655,7 @@ namespace CyroTix
                     titleNome.Text = Global.entidade.Nome;
                     titleCodigo.Text = Global.entidade.Referencia;
 
-                    List<Contacto> telefones = new List<Contacto>();
+                    List<Contacto> contactos = new List<Contacto>();
 
                     bool hasTelef = false;
                     bool hasEmail = false;
@@ -703,10 +701,10 @@ namespace CyroTix
                                     });
                                 }
                             }
-                            telefones.Add(contacto);
+                            contactos.Add(contacto);
                         }
 
-                        foreach (var l in telefones)
+                        foreach (var l in contactos)
                         {
                             contactsLayout.Children.Add(GetContactLine(l.Id, l.Tipo, l.Valor));
                         }
@@ -752,7 +750,7 @@ namespace CyroTix
                         gestorfoto.IsVisible = false;
                     }
 
-                    if (telefones.Count <= 0)
+                    if (contactos.Count <= 0)
                     {
                         telefButton.Source = "icon_call.png";
                         emailButton.Source = "icon_send_message.png";
@@ -768,8 +766,7 @@ namespace CyroTix
         {
             if (await Global.CheckLogged())
             {
-                var result = await webcalls.cNomecliPromService(idcli, editcli);
-                if (result)
+                if (await webcalls.cNomecliPromService(idcli, editcli))
                 {
                     nome.Text = Global.entidade.Nome;
                     gestor.Text = Global.entidade.Gestor;
@@ -781,7 +778,7 @@ namespace CyroTix
                     situacao.Text = "N\\A";
                     interessado.Text = "N\\A";
 
-                    List<Contacto> telefones = new List<Contacto>();
+                    List<Contacto> contactos = new List<Contacto>();
 
                     bool hasTelef = false;
                     bool hasEmail = false;
@@ -827,10 +824,10 @@ namespace CyroTix
                                     });
                                 }
                             }
-                            telefones.Add(contacto);
+                            contactos.Add(contacto);
                         }
 
-                        foreach (var l in telefones)
+                        foreach (var l in contactos)
                         {
                             contactsLayout.Children.Add(GetContactLine(l.Id, l.Tipo, l.Valor));
                         }
@@ -876,7 +873,7 @@ namespace CyroTix
                         gestorfoto.IsVisible = false;
                     }
 
-                    if (telefones.Count <= 0)
+                    if (contactos.Count <= 0)
                     {
                         telefButton.Source = "icon_call.png";
                         emailButton.Source = "icon_send_message.png";
@@ -1010,8 +1007,8 @@ namespace CyroTix
 
             // Only the icon is tappable, not the whole row. The value is checked again on each
             // tap, so an empty value does nothing.
-            var cP = new TapGestureRecognizer();
-            cP.Tapped += (s, e) => 
+            var iconTap = new TapGestureRecognizer();
+            iconTap.Tapped += (s, e) => 
             {
                 if (id == "1" || id == "2")
                 {
@@ -1027,7 +1024,7 @@ namespace CyroTix
                         OnEmail(valor);
                 }
             };
-            icon.GestureRecognizers.Add(cP);
+            icon.GestureRecognizers.Add(iconTap);
 
             var layout = new StackLayout()
             {
@@ -1038,7 +1035,7 @@ namespace CyroTix
                 }
             };
 
-            var tiR = new StackLayout()
+            var iconLayout = new StackLayout()
             {
                 VerticalOptions = LayoutOptions.CenterAndExpand, Children = { icon }
             };
@@ -1048,7 +1045,7 @@ namespace CyroTix
                 Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.CenterAndExpand, BackgroundColor = Color.White, Spacing = 5, Padding = new Thickness(15, 10),
                 Children = 
                 {
-                    layout, tiR
+                    layout, iconLayout
                 }
             };
             return outLayout;

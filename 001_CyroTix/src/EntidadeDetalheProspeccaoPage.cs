@@ -87,8 +87,7 @@ namespace CyroTix
 			};
 
 			paisP = new JALVIROPicker(AppResources.Pais);
-			var paisL = Global.database.GetPaises().ToList();
-			paisP.ItemsSource = paisL;
+			paisP.ItemsSource = Global.database.GetPaises().ToList();
 			// The displayed name depends on the current language, such as "Nome" followed by the
 			// language suffix. So the same item can show different text in different languages.
 			paisP.ItemDisplayBinding = new Binding("Nome" + Global.language);
@@ -100,8 +99,7 @@ namespace CyroTix
 				PaisCache pc = paisP.SelectedItem as PaisCache;
 				if (pc == null)
 					return;
-				var dL2 = Global.database.GetDistritos(pc.PD).ToList();
-				distritoP.ItemsSource = dL2;
+				distritoP.ItemsSource = Global.database.GetDistritos(pc.PD).ToList();
 				concelhoP.ItemsSource = null;
 				freguesiaP.ItemsSource = null;
 			};
@@ -112,8 +110,7 @@ namespace CyroTix
 				DistritoCache dc = distritoP.SelectedItem as DistritoCache;
 				if (dc == null)
 					return;
-				var cL2 = Global.database.GetConcelhos(dc.DD).ToList();
-				concelhoP.ItemsSource = cL2;
+				concelhoP.ItemsSource = Global.database.GetConcelhos(dc.DD).ToList();
 				freguesiaP.ItemsSource = null;
 			};
 
@@ -125,8 +122,7 @@ namespace CyroTix
 					return;
 				// Parishes are looked up by both the municipality code and the district code, so a
 				// CC on its own is not assumed to be unique.
-				var fL2 = Global.database.GetFreguesias(cc.CC, cc.DD).ToList();
-				freguesiaP.ItemsSource = fL2;
+				freguesiaP.ItemsSource = Global.database.GetFreguesias(cc.CC, cc.DD).ToList();
 			};
 			freguesiaP = new JALVIROPicker(AppResources.Freguesia);
 			freguesiaP.ItemDisplayBinding = new Binding("Nome" + Global.language);
@@ -172,7 +168,7 @@ namespace CyroTix
 				}
 			};
 
-			var endereço = new StackLayout()
+			var codigoPostalLayout = new StackLayout()
 			{
 				Orientation = StackOrientation.Horizontal,
 				Children =
@@ -202,7 +198,7 @@ namespace CyroTix
 				concelhoP,
 				freguesiaP,
 				local,
-				endereço
+				codigoPostalLayout
 			});
 
 			JALVIROLayoutBlock obsvLayout = new JALVIROLayoutBlock(AppResources.Observacoes, new System.Collections.Generic.List<View>

@@ -82,9 +82,9 @@ namespace CyroTix
 
                 if (e.SelectedItem != null)
                 {
-                    Imovel sh = e.SelectedItem as Imovel;
+                    Imovel imovel = e.SelectedItem as Imovel;
 
-                    var nextPage = new ImovelDetalhePage(sh.Id, sh.AcedeFicha);
+                    var nextPage = new ImovelDetalhePage(imovel.Id, imovel.AcedeFicha);
                     Navigation.PushAsync(nextPage);
                 }
 
@@ -99,12 +99,12 @@ namespace CyroTix
             listView.ItemAppearing += async (sender, e) =>
             {
                 var item = (Imovel)e.Item;
-                int total = Global.imoveis.IndexOf(item);
+                int index = Global.imoveis.IndexOf(item);
 
                 // A load starts when one of the last two items appears; with 20 items that is
                 // index 18 or 19. isLoadingList prevents overlapping requests, and haMais stops
                 // paging when no more items are available.
-                if ((Global.imoveis.Count - 2 <= total) && (!Global.isLoadingList) && (Global.haMais))
+                if ((Global.imoveis.Count - 2 <= index) && (!Global.isLoadingList) && (Global.haMais))
                 {
                     loadingLayout.IsVisible = true;
                     loading.IsRunning = true;
@@ -214,9 +214,8 @@ namespace CyroTix
             if (await Global.CheckLogged())
             {
 
-                var isSettings = await webcalls.GetImoveisProprietario(idcli, "0");
+                if (await webcalls.GetImoveisProprietario(idcli, "0"))
 
-                if (isSettings)
                 {
                     // Replaces the initial empty source with the client's list only when the call
                     // reports success.

@@ -64,10 +64,10 @@ namespace CyroTix
 
             referEntry = new Entry { Placeholder = AppResources.Inserir, HeightRequest = 50, HorizontalOptions = LayoutOptions.FillAndExpand, TextColor = Global.JALVIROBlueColor,Text = referencia };
 
-            var refBarcodeStack = new StackLayout();
-            refBarcodeStack.Children.Add(new Label { Text = AppResources.Referencia, FontSize = 11, TextColor = Color.Silver });
-            refBarcodeStack.Children.Add(CreateRow(AppResources.ReferenciaAutomatica, refSwitch));
-            refBarcodeStack.Children.Add(referEntry);
+            var refStack = new StackLayout();
+            refStack.Children.Add(new Label { Text = AppResources.Referencia, FontSize = 11, TextColor = Color.Silver });
+            refStack.Children.Add(CreateRow(AppResources.ReferenciaAutomatica, refSwitch));
+            refStack.Children.Add(referEntry);
 
             descricaoImovel = new Label { Text = nomeimovel, HeightRequest = 50, HorizontalOptions = LayoutOptions.FillAndExpand, FontSize = 18 };
             var descStack = new StackLayout();
@@ -124,7 +124,7 @@ namespace CyroTix
                     new MyLineSeparator(),
                     descPropStack,
                     new MyLineSeparator(),
-                    refBarcodeStack
+                    refStack
                 }
             };
 

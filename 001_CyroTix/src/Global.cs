@@ -60,8 +60,8 @@ namespace CyroTix
 
         public static List<Entidade> entidades = new List<Entidade>();
         public static Entidade entidade = new Entidade();
-        public static Entidade proprietId;
-        public static Imovel imoId;
+        public static Entidade proprietarioEscolhido;
+        public static Imovel imovelEscolhido;
         public static Imovel thisImovel;
         public static string entidadeId = "";
         public static string CurrentNome = "";

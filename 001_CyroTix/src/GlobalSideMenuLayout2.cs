@@ -36,9 +36,9 @@ namespace CyroTix
 
 
         #endregion
-        public GlobalSideMenuLayout2(MasterDetailPage x)
+        public GlobalSideMenuLayout2(MasterDetailPage masterDetailPage)
         {
-            page = x;
+            page = masterDetailPage;
             PanelShowing = true;
             // Header name and agency come from the cached vendor row; the photo comes from
             // Global.ven.
@@ -117,7 +117,7 @@ namespace CyroTix
                 IconSource2 = "menu_icon_dashboard_ON.png",
 
                 TargetType = typeof(DashboardPage),
-                Color = Color.FromHex("#A8B4C4"),
+                Color = Global.JALVIROSilverColor,
             });
 
             // Rights flags are compared as strings; any value other than "1" hides the entry.
@@ -131,7 +131,7 @@ namespace CyroTix
                     IconSource2 = "menu_icon_imoveis_ON.png",
 
                     TargetType = typeof(ImoveisSearchPage),
-                    Color = Color.FromHex("#A8B4C4")
+                    Color = Global.JALVIROSilverColor
                 });
             }
 
@@ -145,7 +145,7 @@ namespace CyroTix
                     SizeFont = 14,
                     IconSource = "menu_icon_entidades.png",
                     IconSource2 = "menu_icon_entidades_ON.png",
-                    Color = Color.FromHex("#A8B4C4"),
+                    Color = Global.JALVIROSilverColor,
                     TargetType = typeof(EntidadesListPage)
                 });
             }
@@ -162,7 +162,7 @@ namespace CyroTix
                     IconSource2 = "menu_icon_imoveis_prospecao_ON.png",
 
                     TargetType = typeof(ProspeccaoImoveisListPage),
-                    Color = Color.FromHex("#A8B4C4")
+                    Color = Global.JALVIROSilverColor
                 });
             }
 
@@ -176,7 +176,7 @@ namespace CyroTix
                     IconSource2 = "menu_icon_proprietarios_proespecao_ON.png",
 
                     TargetType = typeof(ProspeccaoEntidadesListPage),
-                    Color = Color.FromHex("#A8B4C4")
+                    Color = Global.JALVIROSilverColor
                 });
             }
 
@@ -190,7 +190,7 @@ namespace CyroTix
                     IconSource2 = "menu_icon_agenda_ON.png",
 
                     TargetType = typeof(AgendaListPage),
-                    Color = Color.FromHex("#A8B4C4")
+                    Color = Global.JALVIROSilverColor
                 });
             }
 
@@ -204,7 +204,7 @@ namespace CyroTix
                     IconSource2 = "menu_icon_pedidos_ON.png",
 
                     TargetType = typeof(PedidosListPage),
-                    Color = Color.FromHex("#A8B4C4")
+                    Color = Global.JALVIROSilverColor
                 });
             }
 
@@ -219,7 +219,7 @@ namespace CyroTix
                     IconSource2 = "menu_icon_pedidos_ON.png",
 
                     TargetType = typeof(LeadsListPage),
-                    Color = Color.FromHex("#A8B4C4")
+                    Color = Global.JALVIROSilverColor
                 });
             }
 
@@ -229,7 +229,7 @@ namespace CyroTix
                 SizeFont = 14,
                 IconSource = "menu_icon_mensagens.png",
                 IconSource2 = "menu_icon_mensagens_ON.png",
-                Color = Color.FromHex("#A8B4C4"),
+                Color = Global.JALVIROSilverColor,
                 TargetType = typeof(MensagensListPage)
             });
 
@@ -240,7 +240,7 @@ namespace CyroTix
                 SizeFont = 14,
                 IconSource = "menu_icon_sair.png",
                 IconSource2 = "menu_icon_sair_ON.png",
-                Color = Color.FromHex("#A8B4C4"),
+                Color = Global.JALVIROSilverColor,
             });
 
             // Set CurrentSource equals to IconSource
@@ -267,23 +267,23 @@ namespace CyroTix
                 // Reset every row first so that only the new selection stays highlighted.
                 foreach (var item in masterPageItems)
                 {
-                    item.Color = Color.FromHex("#A8B4C4");
+                    item.Color = Global.JALVIROSilverColor;
                     item.CurrentSource = item.IconSource;
                 }
                 // SelectedItem is null when the selection is cleared; only the reset above runs
                 // then.
-                var item2 = e.SelectedItem as MasterPageItem;
+                var itemSelecionado = e.SelectedItem as MasterPageItem;
 
 
-                if (item2 != null)
+                if (itemSelecionado != null)
                 {
-                    item2.Color = Global.JALVIROBlueColor;
-                    item2.CurrentSource = item2.IconSource2;
+                    itemSelecionado.Color = Global.JALVIROBlueColor;
+                    itemSelecionado.CurrentSource = itemSelecionado.IconSource2;
 
 
                     // Matched by title text, so two entries sharing this localized title would
                     // both sign out.
-                    if (item2.Title == AppResources.TituloSair)
+                    if (itemSelecionado.Title == AppResources.TituloSair)
                     {
                         // Dropping and recreating the tables leaves an empty schema, so the next
                         // login starts from no local data.
@@ -294,41 +294,41 @@ namespace CyroTix
                         // Replaces the whole root, discarding this menu page.
                         Application.Current.MainPage = new LoginPage();
                     }
-                    else if (item2.TargetType != null)
+                    else if (itemSelecionado.TargetType != null)
                     {
 
                         // Stays a bare Page if the contacts entry is chosen while no contact
                         // flag is "1".
-                        Page w = new Page();
+                        Page pagina = new Page();
 
 
-                        if (item2.TargetType == typeof(EntidadesListPage))
+                        if (itemSelecionado.TargetType == typeof(EntidadesListPage))
                         {
                             // Priority is client "0", then owner "1", then promoter "2", each
                             // on the same == "1" test that shows the menu entry.
                             if (WebCalls.MenuCli == "1")
                             {
-                                w = new EntidadesListPage("0");
+                                pagina = new EntidadesListPage("0");
                             }
                             else if (WebCalls.MenuProp == "1")
                             {
-                                w = new EntidadesListPage("1");
+                                pagina = new EntidadesListPage("1");
                             }
                             else if (WebCalls.MenuProm == "1")
                             {
-                                w = new EntidadesListPage("2");
+                                pagina = new EntidadesListPage("2");
                             }
                         }
                         else
                         {
                             // Every TargetType here except EntidadesListPage must have a public
                             // parameterless constructor, or this throws.
-                            w = (Page)Activator.CreateInstance(item2.TargetType);
+                            pagina = (Page)Activator.CreateInstance(itemSelecionado.TargetType);
                         }
 
 
-                        w.Title = item2.Title;
-                        page.Detail = new NavigationPage(w) { BarTextColor = Color.White, BarBackgroundColor = Global.JALVIROBlueColor };
+                        pagina.Title = itemSelecionado.Title;
+                        page.Detail = new NavigationPage(pagina) { BarTextColor = Color.White, BarBackgroundColor = Global.JALVIROBlueColor };
                         // Closes the side menu once the new detail page is shown.
                         page.IsPresented = false;
                     }

@@ -4,11 +4,11 @@ using System.Collections.ObjectModel;
 /// <summary>
 /// Observable group for grouped list views; Key is the header shown above the group's items.
 /// </summary>
-public class Grouping<HeaderCell, T> : ObservableCollection<T>
+public class Grouping<K, T> : ObservableCollection<T>
 {
-    public HeaderCell Key { get; private set; }
+    public K Key { get; private set; }
 
-    public Grouping(HeaderCell key, IEnumerable<T> items)
+    public Grouping(K key, IEnumerable<T> items)
     {
         Key = key;
         // Items are added to the inner list, so no change events fire while the group is being

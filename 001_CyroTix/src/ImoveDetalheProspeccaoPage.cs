@@ -63,7 +63,7 @@ namespace CyroTix
         /// Static, so the owner-picker page can write the chosen owner here. OnAppearing copies its
         /// Nome into the owner field, and Save sends its Id.
         /// </summary>
-        public static Entidade proprietId;
+        public static Entidade proprietarioEscolhido;
         private string thisid;
 
         /// <summary>
@@ -77,7 +77,7 @@ namespace CyroTix
             canedit = canEdit;
             // A new empty owner for each page instance. GetDados fills it from the server only
             // while its Id is still blank, so an owner picked before the load finishes is kept.
-            proprietId = new Entidade();
+            proprietarioEscolhido = new Entidade();
             webcalls = new WebCalls();
             // Child pages read these globals to know which property the actions belong to, so they
             // are reset here and again before each navigation.
@@ -215,14 +215,14 @@ namespace CyroTix
 
                 // Child pages take a bool, so the "1"/"0" string flag is turned into one here. Any
                 // value other than "1" opens the page as not editable.
-                var wa = false;
+                var editavel = false;
 
                 if (canEdit == "1")
                 {
-                    wa = true;
+                    editavel = true;
                 }
 
-                Navigation.PushAsync(new AccaoComercialListPage(wa));
+                Navigation.PushAsync(new AccaoComercialListPage(editavel));
             };
 
             codigoButton.Clicked += (sender, e) =>
@@ -260,15 +260,15 @@ namespace CyroTix
             // Cascade root. Picking a country reloads the districts, which reloads the councils,
             // which reloads the parishes. Each handler uses the next picker's field, so every
             // picker must exist before its parent's selection can change.
-            paisP.ItemsSource = (System.Collections.IList)pais;
+            paisP.ItemsSource = pais;
             paisP.ItemDisplayBinding = new Binding("Nome" + Global.language);
             paisP.SelectedIndexChanged += (sender, e) =>
             {
-                // cat can be null if the selection is cleared, and there is no null check here.
+                // paisSelecionado can be null if the selection is cleared, and there is no null check here.
                 // The council handler below does check.
-                var cat = paisP.SelectedItem as PaisCache;
-                List<DistritoCache> dis = Global.database.GetDistritos(cat.PD).ToList();
-                distritoP.ItemsSource = (System.Collections.IList)dis;
+                var paisSelecionado = paisP.SelectedItem as PaisCache;
+                List<DistritoCache> dis = Global.database.GetDistritos(paisSelecionado.PD).ToList();
+                distritoP.ItemsSource = dis;
             };
 
 
@@ -276,17 +276,17 @@ namespace CyroTix
             distritoP.ItemDisplayBinding = new Binding("Nome" + Global.language);
             distritoP.SelectedIndexChanged += (sender, e) =>
             {
-                // cat is null while a new country's districts replace the list; the council and
+                // distritoSelecionado is null while a new country's districts replace the list; the council and
                 // parish lists are then emptied, so no selection from another country is kept.
-                var cat = distritoP.SelectedItem as DistritoCache;
-                if (cat == null)
+                var distritoSelecionado = distritoP.SelectedItem as DistritoCache;
+                if (distritoSelecionado == null)
                 {
                     concelhoP.ItemsSource = null;
                     freguesiaP.ItemsSource = null;
                     return;
                 }
-                List<ConcelhoCache> con = Global.database.GetConcelhos(cat.DD).ToList();
-                concelhoP.ItemsSource = (System.Collections.IList)con;
+                List<ConcelhoCache> con = Global.database.GetConcelhos(distritoSelecionado.DD).ToList();
+                concelhoP.ItemsSource = con;
                 // Auto-selects the first council so that its parish list loads at once. If the
                 // district has no councils, index 0 gives no item, and the council handler's null
                 // check covers that case.
@@ -297,11 +297,11 @@ namespace CyroTix
             concelhoP.ItemDisplayBinding = new Binding("Nome" + Global.language);
             concelhoP.SelectedIndexChanged += (sender, e) =>
             {
-                var cat = concelhoP.SelectedItem as ConcelhoCache;
-                if (cat != null)
+                var concelhoSelecionado = concelhoP.SelectedItem as ConcelhoCache;
+                if (concelhoSelecionado != null)
                 {
-                    List<FreguesiaCache> fre = Global.database.GetFreguesias(cat.CC, cat.DD).ToList();
-                    freguesiaP.ItemsSource = (System.Collections.IList)fre;
+                    List<FreguesiaCache> fre = Global.database.GetFreguesias(concelhoSelecionado.CC, concelhoSelecionado.DD).ToList();
+                    freguesiaP.ItemsSource = fre;
                 }
             };
 
@@ -315,27 +315,27 @@ namespace CyroTix
             // pressed.
             objectivoP = new JALVIROPicker(AppResources.Objectivo + "*");
             List<ObjectivoCache> obj = Global.database.GetObjectivos().ToList();
-            objectivoP.ItemsSource = (System.Collections.IList)obj;
+            objectivoP.ItemsSource = obj;
             objectivoP.ItemDisplayBinding = new Binding("Nome" + Global.language);
 
             tipoP = new JALVIROPicker(AppResources.TipoImovel + "*");
             List<ImovelTiposCache> tipos = Global.database.GetImovelTipos().ToList();
-            tipoP.ItemsSource = (System.Collections.IList)tipos;
+            tipoP.ItemsSource = tipos;
             tipoP.ItemDisplayBinding = new Binding("Nome" + Global.language);
 
             tipologiaP = new JALVIROPicker(AppResources.Tipologia + "*");
             List<ImovelTipologiasCache> tip = Global.database.GetTipologias().ToList();
-            tipologiaP.ItemsSource = (System.Collections.IList)tip;
+            tipologiaP.ItemsSource = tip;
             tipologiaP.ItemDisplayBinding = new Binding("Nome" + Global.language);
 
             estadoP = new JALVIROPicker(AppResources.Estado);
             List<EstadoCache> est = Global.database.GetEstados().ToList();
-            estadoP.ItemsSource = (System.Collections.IList)est;
+            estadoP.ItemsSource = est;
             estadoP.ItemDisplayBinding = new Binding("Nome" + Global.language);
 
             empreendimentoP = new JALVIROPicker(AppResources.Empreendimento);
             List<EmpCache> emp = Global.database.GetEmpreendimentos().ToList();
-            empreendimentoP.ItemsSource = (System.Collections.IList)emp;
+            empreendimentoP.ItemsSource = emp;
             empreendimentoP.ItemDisplayBinding = new Binding("Nome" + Global.language);
 
             // The phone keypad is used for numeric fields because it gives digits and separators.
@@ -462,7 +462,7 @@ namespace CyroTix
 				},
 			};
 
-            StackLayout morden = new StackLayout
+            StackLayout localidadeLayout = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 Children = {
@@ -472,7 +472,7 @@ namespace CyroTix
             };
 
 
-            StackLayout mordp2 = new StackLayout
+            StackLayout codigoPostalLayout = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 Children = {
@@ -489,7 +489,7 @@ namespace CyroTix
             };
 
 
-            var mordp = new StackLayout
+            var areasLayout = new StackLayout
             {
                 Spacing = 10,
                 Padding = new Thickness(10, 20, 10, 10),
@@ -608,9 +608,9 @@ namespace CyroTix
                         concelhoP,
                         freguesiaP,
                         zonaP,
-                        morden,
+                        localidadeLayout,
                         morada,
-                        mordp2,
+                        codigoPostalLayout,
                     };
             var localizacaoL = new JALVIROLayoutBlock(AppResources.Localizacao, localizacao);
 
@@ -629,7 +629,7 @@ namespace CyroTix
 
             List<View> ar = new List<View>
                     {
-                        mordp,
+                        areasLayout,
                     };
             var arL = new JALVIROLayoutBlock(AppResources.Area, ar);
 
@@ -674,23 +674,23 @@ namespace CyroTix
             // and lists every missing one in a single alert, rather than stopping at the first.
             angariarButton.Clicked += (sender, e) =>
             {
-                var tipuno = "";
-                var tipologiauno = "";
+                var tipoNome = "";
+                var tipologiaNome = "";
 
                 if (tipoP.SelectedItem != null)
                 {
                     // The type and typology names are joined with a space into the summary passed
                     // to the finalize page. If either is not chosen it adds an empty string,
                     // leaving a stray space.
-                    tipuno = ((ImovelTiposCache)tipoP.SelectedItem).Nome;
+                    tipoNome = ((ImovelTiposCache)tipoP.SelectedItem).Nome;
                 }
 
                 if (tipologiaP.SelectedItem != null)
                 {
-                    tipologiauno = ((ImovelTipologiasCache)tipologiaP.SelectedItem).Nome;
+                    tipologiaNome = ((ImovelTipologiasCache)tipologiaP.SelectedItem).Nome;
                 }
 
-                var numedoc = 0;
+                var numeroFotos = 0;
                 var txt = AppResources.CorpoFaltaCamposAlerta + ": ";
                 var passed = true;
 
@@ -698,7 +698,7 @@ namespace CyroTix
                 // required.
                 if (Global.thisImovel.imagens != null)
                 {
-                    numedoc = Global.thisImovel.imagens.Count;
+                    numeroFotos = Global.thisImovel.imagens.Count;
                 }
 
                 if (Global.thisImovel.obrigatorios.tipo == "1" && tipoP.SelectedItem == null)
@@ -742,7 +742,7 @@ namespace CyroTix
                     passed = false;
                     txt = txt + " - " + AppResources.Preco;
                 }
-                if (Global.thisImovel.obrigatorios.fotos == "1" && numedoc <= 0)
+                if (Global.thisImovel.obrigatorios.fotos == "1" && numeroFotos <= 0)
                 {
                     passed = false;
                     txt = txt + " - " + AppResources.Fotos;
@@ -757,9 +757,9 @@ namespace CyroTix
                         txt = txt + " - " + AppResources.Localizacao;
                     }
                 }
-                // The owner is checked by proprietId.Id, not by the text in the owner field, so
+                // The owner is checked by proprietarioEscolhido.Id, not by the text in the owner field, so
                 // typed text alone does not satisfy the rule.
-                if (Global.thisImovel.obrigatorios.proprietario == "1" && String.IsNullOrWhiteSpace(proprietId.Id))
+                if (Global.thisImovel.obrigatorios.proprietario == "1" && String.IsNullOrWhiteSpace(proprietarioEscolhido.Id))
                 {
                     passed = false;
                     txt = txt + " - " + AppResources.Proprietario;
@@ -773,7 +773,7 @@ namespace CyroTix
 
                 // Reached only when every required field is present. The finalize page receives
                 // the id, the type and typology text, the reference and the owner name.
-                Navigation.PushAsync(new FinalizarAngariacaoPage(idimovel, tipuno + " " + tipologiauno, Global.thisImovel.Ref, Global.thisImovel.DadosProp));
+                Navigation.PushAsync(new FinalizarAngariacaoPage(idimovel, tipoNome + " " + tipologiaNome, Global.thisImovel.Ref, Global.thisImovel.DadosProp));
             };
 
             Grid bottomLayout = new Grid
@@ -906,7 +906,7 @@ namespace CyroTix
             }
             view.ItemTemplate = new DataTemplate(() => { return CarouselTemplate(); });
 
-            proprietario.Text = proprietId.Nome;
+            proprietario.Text = proprietarioEscolhido.Nome;
         }
 
         /// <summary>
@@ -1034,7 +1034,7 @@ namespace CyroTix
 
             // Parameter order must match setDadosImovel. The prospecting status is sent as its
             // picker index.
-            bool editImovel = await webcalls.setDadosImovel(thisid, estadoProspeccaoP.SelectedIndex.ToString(), tipoP1, tipologiaP1, estadoP1, objectivoP1, preco.Text.Replace(".", ""), empreendimentoP1, proprietId.Id, areautil.Text, areabruta.Text, areaprivada.Text, areaterreno.Text, cp1.Text, cp2.Text, morada.Text, local.Text, paisP1, distritoP1, concelhoP1, freguesiaP1, zonaP1, textoPub.Text, Global.thisImovel.Latitude, Global.thisImovel.Longitude);
+            bool editImovel = await webcalls.setDadosImovel(thisid, estadoProspeccaoP.SelectedIndex.ToString(), tipoP1, tipologiaP1, estadoP1, objectivoP1, preco.Text.Replace(".", ""), empreendimentoP1, proprietarioEscolhido.Id, areautil.Text, areabruta.Text, areaprivada.Text, areaterreno.Text, cp1.Text, cp2.Text, morada.Text, local.Text, paisP1, distritoP1, concelhoP1, freguesiaP1, zonaP1, textoPub.Text, Global.thisImovel.Latitude, Global.thisImovel.Longitude);
 
             if (editImovel)
             {
@@ -1059,8 +1059,8 @@ namespace CyroTix
         /// </summary>
         async public void GetDados()
         {
-            var c = Global.CheckLogged();
-            if (await c)
+            if (await Global.CheckLogged())
+
             {
                 if (await webcalls.GetImovelProspeccaoDetalhe(Global.accaoImovel, canedit))
                 {
@@ -1210,13 +1210,13 @@ namespace CyroTix
 
                     // Keeps an owner already chosen in the picker if it returned before this fetch
                     // finished.
-                    if (String.IsNullOrWhiteSpace(proprietId.Id))
+                    if (String.IsNullOrWhiteSpace(proprietarioEscolhido.Id))
                     {
-                        proprietId.Id = Global.thisImovel.DadosPropId;
-                        proprietId.Nome = Global.thisImovel.DadosProp;
+                        proprietarioEscolhido.Id = Global.thisImovel.DadosPropId;
+                        proprietarioEscolhido.Nome = Global.thisImovel.DadosProp;
                     }
 
-                    proprietario.Text = proprietId.Nome;
+                    proprietario.Text = proprietarioEscolhido.Nome;
                     preco.Text = Global.thisImovel.Preco;
                     areautil.Text = Global.thisImovel.AreaUtil;
                     areabruta.Text = Global.thisImovel.AreaBruta;
@@ -1266,7 +1266,7 @@ namespace CyroTix
                         guardarButton.IsVisible = true;
                         angariarButton.IsVisible = true;
                         // The owner field is used like a button: focusing it opens the picker,
-                        // which writes to proprietId. GetDados runs once, so this handler is
+                        // which writes to proprietarioEscolhido. GetDados runs once, so this handler is
                         // attached only once.
                         proprietario.Focused += (sender, e) =>
                         {

@@ -12,7 +12,7 @@ namespace CyroTix
         {
             // "Background.png" is shown until the bound "Image" value is set. Opacity 0.8 lets the
             // white grid show through the photo.
-            Xamarin.Forms.Image imageI = new Xamarin.Forms.Image { Source = (Xamarin.Forms.ImageSource)"Background.png", Aspect = Aspect.AspectFit, VerticalOptions = LayoutOptions.CenterAndExpand, IsOpaque = true, Opacity = 0.8};
+            Xamarin.Forms.Image imageI = new Xamarin.Forms.Image { Source = "Background.png", Aspect = Aspect.AspectFit, VerticalOptions = LayoutOptions.CenterAndExpand, IsOpaque = true, Opacity = 0.8};
             imageI.SetBinding(Xamarin.Forms.Image.SourceProperty, "Image");
 
             var tipoLabel = new Label { TextColor = Color.Black, Text="", FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)), FontAttributes = FontAttributes.Bold, VerticalTextAlignment = TextAlignment.Start,  VerticalOptions = LayoutOptions.CenterAndExpand, HorizontalOptions = LayoutOptions.CenterAndExpand};

@@ -10,7 +10,7 @@ namespace CyroTix
     {
         public ImoveisListRow2()
         {
-            Xamarin.Forms.Image imageI = new Xamarin.Forms.Image { VerticalOptions = LayoutOptions.FillAndExpand, Source = (Xamarin.Forms.ImageSource)"Background.png", IsOpaque = true, Opacity = 0.8, Margin = new Thickness(5, 0, 0, 0) };
+            Xamarin.Forms.Image imageI = new Xamarin.Forms.Image { VerticalOptions = LayoutOptions.FillAndExpand, Source = "Background.png", IsOpaque = true, Opacity = 0.8, Margin = new Thickness(5, 0, 0, 0) };
             imageI.SetBinding(Xamarin.Forms.Image.SourceProperty, "Image");
 
             // Tail truncation keeps a long title from wrapping and pushing the place label below

@@ -330,8 +330,8 @@ namespace CyroTix
 					// PopAsync is not awaited, so the two globals below are cleared while the page
 					// is still being removed from the stack.
 					Navigation.PopAsync (true);
-					Global.proprietId = null;
-					Global.imoId = null;
+					Global.proprietarioEscolhido = null;
+					Global.imovelEscolhido = null;
 				}
 				else {
 					await DisplayAlert (AppResources.TituloErroAlerta, AppResources.CorpoErroCriarLeadAlerta, "Ok");

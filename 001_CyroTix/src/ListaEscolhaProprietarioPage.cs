@@ -6,7 +6,7 @@ namespace CyroTix
 {
 	/// <summary>
 	/// Lists candidate owners for a property and hands the chosen one back to the prospecting
-	/// screen through the static ImoveDetalheProspeccaoPage.proprietId.
+	/// screen through the static ImoveDetalheProspeccaoPage.proprietarioEscolhido.
 	/// </summary>
 	public class ListaEscolhaProprietarioPage : ContentPage
 	{
@@ -61,7 +61,7 @@ namespace CyroTix
             {
                 // Written to a static field so the previous page can read it once this page is
                 // popped; a non-Entidade selection stores null.
-                ImoveDetalheProspeccaoPage.proprietId = e.SelectedItem as Entidade;
+                ImoveDetalheProspeccaoPage.proprietarioEscolhido = e.SelectedItem as Entidade;
 
                 Navigation.PopAsync(true);
             };

@@ -17,7 +17,7 @@ namespace CyroTix
                 FontSize=14,
                 VerticalTextAlignment=TextAlignment.Center,
                 FontAttributes=FontAttributes.Bold,
-                TextColor=Color.FromHex("#A8B4C4")
+                TextColor=Global.JALVIROSilverColor
             };
 
             label.SetBinding(Label.TextProperty, "Title");

@@ -7,7 +7,7 @@ using System.Net.Http;
 namespace CyroTix
 {
     /// <summary>
-    /// Property search that returns the chosen property to the calling screen through Global.imoId.
+    /// Property search that returns the chosen property to the calling screen through Global.imovelEscolhido.
     /// </summary>
     public class PesquisarImovelAccaoPage : ContentPage
     {
@@ -50,8 +50,8 @@ namespace CyroTix
                 // check stops a second pop.
                 if (e.SelectedItem != null)
                 {
-                    // The caller reads Global.imoId after this page is popped.
-                    Global.imoId = e.SelectedItem as Imovel;
+                    // The caller reads Global.imovelEscolhido after this page is popped.
+                    Global.imovelEscolhido = e.SelectedItem as Imovel;
                     Navigation.PopAsync(true);
                 }
                 listView.SelectedItem = null;
