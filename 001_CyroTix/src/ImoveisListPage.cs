@@ -67,8 +67,8 @@ namespace CyroTix
                 if (e.SelectedItem != null)
                 {
                     Imovel im = e.SelectedItem as Imovel;
-                    var navigationPage = new ImovelDetalhePage(im.Id, im.AcedeFicha);
-                    Navigation.PushAsync(navigationPage);//To Next View
+                    var detalhePage = new ImovelDetalhePage(im.Id, im.AcedeFicha);
+                    Navigation.PushAsync(detalhePage);//To Next View
                 }
                 // Clear the selection so the same property can be tapped again after coming back
                 // from its detail page. Clearing it raises ItemSelected again with null, which the
@@ -198,23 +198,23 @@ namespace CyroTix
                 listView.IsVisible = false;
             };
 
-            StackLayout btnViewSelectore = new StackLayout
+            StackLayout btnViewSelector = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Padding = 5,
                 Spacing = 10
             };
-            btnViewSelectore.Children.Add(bigList);
-            btnViewSelectore.Children.Add(smallList);
-            btnViewSelectore.Children.Add(mapList);
+            btnViewSelector.Children.Add(bigList);
+            btnViewSelector.Children.Add(smallList);
+            btnViewSelector.Children.Add(mapList);
             //Necessário para o botão no featured mudar os imoveis de featured para a lista toda
             StackLayout layout = new StackLayout()
             {
                 Spacing = 0,
                 Padding = 5,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
-                Children = { btnViewSelectore , listView, stack }
+                Children = { btnViewSelector , listView, stack }
             };
 
             // The search toolbar item goes back to the previous page with PopAsync instead of

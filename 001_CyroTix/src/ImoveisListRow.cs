@@ -41,7 +41,7 @@ namespace CyroTix
             };
 
             // Textview
-            var lbl1 = new Label
+            var tituloLabel = new Label
             {
                 TextColor = Color.Black,
                 Text = "Apartamento T2 Venda Novo",
@@ -50,19 +50,19 @@ namespace CyroTix
             };
             // The literal Text values are design-time placeholders; these bindings overwrite them
             // when an item is bound.
-            lbl1.SetBinding(Label.TextProperty, "Title");
+            tituloLabel.SetBinding(Label.TextProperty, "Title");
 
-            var lbl2 = new Label
+            var localLabel = new Label
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 TextColor = Color.Black,
                 Text = "Rua General Liberdade 25 Abril, Aliados Porto Lisboa, Vinho",
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
             };
-            lbl2.SetBinding(Label.TextProperty, "Local");
+            localLabel.SetBinding(Label.TextProperty, "Local");
 
             // White text sits on the blue StackPrice background, not on the white card.
-            var lbl4 = new Label
+            var precoLabel = new Label
             {
                 TextColor = Color.White,
                 Text = "11.000€",
@@ -72,11 +72,11 @@ namespace CyroTix
                 HorizontalTextAlignment = TextAlignment.End,
                 FontAttributes = FontAttributes.Bold
             };
-            lbl4.SetBinding(Label.TextProperty, "Preco");
+            precoLabel.SetBinding(Label.TextProperty, "Preco");
 
             // A fixed width of 100 keeps the reference column aligned and leaves the rest of the
             // row to the title.
-            var lbl5 = new Label()
+            var refLabel = new Label()
             {
                 WidthRequest = 100,
                 TextColor = Color.Silver,
@@ -86,7 +86,7 @@ namespace CyroTix
                 HorizontalTextAlignment = TextAlignment.End,
                 VerticalTextAlignment = TextAlignment.Center
             };
-            lbl5.SetBinding(Label.TextProperty, "Ref");
+            refLabel.SetBinding(Label.TextProperty, "Ref");
 
             // Its own size comes from the price label and padding; the constraints below put it in
             // the bottom-right corner of the photo.
@@ -97,7 +97,7 @@ namespace CyroTix
                 HorizontalOptions = LayoutOptions.EndAndExpand,
                 VerticalOptions = LayoutOptions.EndAndExpand,
                 Spacing = 10,
-                Children = { lbl4 }
+                Children = { precoLabel }
             };
 
             StackLayout StackRef = new StackLayout()
@@ -108,7 +108,7 @@ namespace CyroTix
                 
                 Padding = new Thickness(0, 5),
                 Spacing = 10,
-                Children = { lbl1,  lbl5 }
+                Children = { tituloLabel,  refLabel }
             };
 
             // Stretches the photo to fill the whole RelativeLayout, so its size follows the 250
@@ -134,7 +134,7 @@ namespace CyroTix
                 BackgroundColor = Color.White,
                 Padding = new Thickness(20, 10, 20, 10),
                 Spacing = 5,
-                Children = { contentView, StackRef, lbl2 }
+                Children = { contentView, StackRef, localLabel }
 
             };
 

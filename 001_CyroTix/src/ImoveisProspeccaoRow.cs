@@ -10,7 +10,7 @@ namespace CyroTix
         public ImoveisProspeccaoRow()
         {
             //	Title and Location
-            var tituloLabel4 = new Label
+            var tituloLabel = new Label
             {
                 TextColor = Color.Black,
                 Text = "Apartamento T2 Venda Novo",
@@ -20,7 +20,7 @@ namespace CyroTix
             };
             // Binds to the item's Title, Local, Preco and Ref properties; a missing property
             // leaves the label blank without an error.
-            tituloLabel4.SetBinding(Label.TextProperty, "Title");
+            tituloLabel.SetBinding(Label.TextProperty, "Title");
 
 
             var localLabel = new Label
@@ -64,7 +64,7 @@ namespace CyroTix
                 HorizontalOptions = LayoutOptions.StartAndExpand,
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 Spacing = 10,
-                Children = { tituloLabel4, localLabel }
+                Children = { tituloLabel, localLabel }
             };
 
             var stack2 = new StackLayout

@@ -40,7 +40,7 @@ namespace CyroTix
 			tipoButtons = new List<TipoImovel>();
 
 			AddToGrid();
-			StackLayout row3 = new StackLayout
+			StackLayout tipoSection = new StackLayout
 			{
 				Spacing = 10, Padding = new Thickness(8, 20, 8, 10),
 				Children = {
@@ -100,12 +100,12 @@ namespace CyroTix
 			distrito.SelectedIndexChanged += (sender, e) =>
 			{
 				Global.CurrentConcelhoSearch = "";
-				DistritoCache pd = distrito.SelectedItem as DistritoCache;
+				DistritoCache dc = distrito.SelectedItem as DistritoCache;
 				concelho.SelectedIndex = 0;
 				freguesia.SelectedIndex = 0;
-				if (pd != null)
+				if (dc != null)
 				{
-					List<ConcelhoCache> concs = Global.database.GetConcelhos(pd.DD).ToList();
+					List<ConcelhoCache> concs = Global.database.GetConcelhos(dc.DD).ToList();
 					concelho.ItemsSource = concs;
 					freguesia.ItemsSource = null;
 					freguesia.IsEnabled = false;
@@ -128,11 +128,11 @@ namespace CyroTix
 			concelho.SelectedIndexChanged += (sender, e) =>
 			{
 				Global.CurrentFreguesiaSearch = "";
-				ConcelhoCache cp = concelho.SelectedItem as ConcelhoCache;
+				ConcelhoCache cc = concelho.SelectedItem as ConcelhoCache;
 				freguesia.SelectedIndex = 0;
-				if (cp != null)
+				if (cc != null)
 				{
-					List<FreguesiaCache> freg = Global.database.GetFreguesias(cp.CC, cp.DD).ToList();
+					List<FreguesiaCache> freg = Global.database.GetFreguesias(cc.CC, cc.DD).ToList();
 					freguesia.ItemsSource = freg;
 					freguesia.IsEnabled = true;
 				}
@@ -150,7 +150,7 @@ namespace CyroTix
 			};
 
 			freguesia.ItemDisplayBinding = new Binding("Nome" + Global.language);
-			StackLayout row5 = new StackLayout
+			StackLayout localizacaoSection = new StackLayout
 			{
 				Spacing = 20, Padding = new Thickness(10, 20, 10, 10),
 				Children = {
@@ -167,7 +167,7 @@ namespace CyroTix
 				Title = AppResources.Objectivo,
 				HeightRequest = 50
 			};
-			StackLayout row6 = new StackLayout
+			StackLayout objectivoSection = new StackLayout
 			{
 				Spacing = 10, Padding = new Thickness(10, 20, 10, 10),
 				Children = {
@@ -177,7 +177,7 @@ namespace CyroTix
 			};
 
 			referencia = new Entry { HeightRequest = 50, HorizontalOptions = LayoutOptions.FillAndExpand };
-			StackLayout row4 = new StackLayout
+			StackLayout referenciaSection = new StackLayout
 			{
 				Spacing = 10, Padding = new Thickness(10, 20, 10, 10),
 				Children = {
@@ -207,7 +207,7 @@ namespace CyroTix
 					{ new StackLayout{ Children = { new Label { Text = AppResources.PriceMax, FontSize = 11, TextColor=Color.Silver }, maxpreco} },1, 0 }
 				}
 			};
-			StackLayout row7 = new StackLayout
+			StackLayout precoSection = new StackLayout
 			{
 				Spacing = 10, Padding = new Thickness(10, 20, 10, 10),
 				Children = {
@@ -235,7 +235,7 @@ namespace CyroTix
 					{ new StackLayout{ Children = { new Label { Text = AppResources.AreaMax, FontSize = 11, TextColor=Color.Silver }, maxarea} },1, 0 }
 				}
 			};
-			StackLayout row8 = new StackLayout
+			StackLayout areaSection = new StackLayout
 			{
 				Spacing = 10, Padding = new Thickness(10, 20, 10, 10),
 				Children = {
@@ -263,7 +263,7 @@ namespace CyroTix
 					{ new StackLayout{ Children = { new Label { Text = AppResources.MaxQuartos, FontSize = 11, TextColor=Color.Silver }, maxquarto} },1, 0 }
 				}
 			};
-			StackLayout row9 = new StackLayout
+			StackLayout tipologiaSection = new StackLayout
 			{
 				Spacing = 10, Padding = new Thickness(10, 20, 10, 10),
 				Children = {
@@ -304,7 +304,7 @@ namespace CyroTix
 				HeightRequest = 50
 			};
 
-			StackLayout row10 = new StackLayout
+			StackLayout opcoesSection = new StackLayout
 			{
 				Spacing = 20, Padding = new Thickness(10, 20, 10, 10),
 				Children = {
@@ -324,15 +324,15 @@ namespace CyroTix
 				Padding = 10,
 				Spacing = 20,
 				Children = {
-					row4,
+					referenciaSection,
 					new MyLineSeparator(),
-					row3,
-					row5,
-					row6,
-					row9,
-					row7,
-					row8,
-					row10
+					tipoSection,
+					localizacaoSection,
+					objectivoSection,
+					tipologiaSection,
+					precoSection,
+					areaSection,
+					opcoesSection
  				}
 			};
 

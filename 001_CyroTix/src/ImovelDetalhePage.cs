@@ -48,7 +48,7 @@ namespace CyroTix
         private Label obs;
         private Label textoPub;
         private Image backgroundHeader;
-        private CarouselView view;
+        private CarouselView carousel;
         private WebCalls webcalls = new WebCalls();
 
         private StackLayout caracteristicasLayout;
@@ -150,7 +150,7 @@ namespace CyroTix
             shareLayout.Orientation = StackOrientation.Horizontal;
             shareLayout.Children.Add(shareButton);
 
-            view = new CarouselView
+            carousel = new CarouselView
             {
                 BackgroundColor = Color.Silver,
                 HeightRequest = 200,
@@ -161,7 +161,7 @@ namespace CyroTix
 
             // The carousel fills the whole 300-high header, and the two toolbars are added after
             // it so they draw on top.
-            headerLayout.Children.Add(view, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent((parent) => { return parent.Width; }), Constraint.RelativeToParent((parent) => { return parent.Height; }));
+            headerLayout.Children.Add(carousel, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent((parent) => { return parent.Width; }), Constraint.RelativeToParent((parent) => { return parent.Height; }));
             // With a 360-wide header the media toolbar sits at x = 300, y = 10 in a 45x45 box.
             // That leaves 15 units to the right edge.
             headerLayout.Children.Add(toolbarLayout, Constraint.RelativeToParent((parent) => { return parent.Width - 60; }), Constraint.Constant(10), Constraint.Constant(45), Constraint.Constant(45));
@@ -176,7 +176,7 @@ namespace CyroTix
                 IsEnabled = false,
                 BackgroundColor = Global.JALVIROSilverColor,
                 Text = "360º VR",
-                Image = (FileImageSource)"icon_VR.png",
+                Image = "icon_VR.png",
                 FontAttributes = FontAttributes.Bold,
                 TextColor = Color.White,
                 FontSize = 18,
@@ -187,7 +187,7 @@ namespace CyroTix
             Button agendarButton = new Button
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
-                Image = (FileImageSource)"Agenda_White.png",
+                Image = "Agenda_White.png",
                 BackgroundColor = Global.JALVIROGreenColor,
                 Text = AppResources.Accoes,
                 FontAttributes = FontAttributes.Bold,
@@ -315,7 +315,7 @@ namespace CyroTix
                 HorizontalOptions = LayoutOptions.End,
                 VerticalOptions = LayoutOptions.Center,
                 BackgroundColor = Color.Transparent,
-                Image = (FileImageSource)"icon_location.png",
+                Image = "icon_location.png",
                 FontAttributes = FontAttributes.Bold,
                 TextColor = Color.White,
                 FontSize = 18,
@@ -484,7 +484,7 @@ namespace CyroTix
 
             ScrollView scroll = new ScrollView { VerticalOptions = LayoutOptions.FillAndExpand, Content = mainLayout };
 
-            StackLayout welcomeStackLayout = new StackLayout
+            StackLayout scrollLayout = new StackLayout
             {
                 Spacing = 0,
                 Children =
@@ -511,7 +511,7 @@ namespace CyroTix
                 VerticalOptions = LayoutOptions.FillAndExpand
             };
 
-            relativeLayout.Children.Add(welcomeStackLayout, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent((parent) => { return parent.Width; }), Constraint.RelativeToParent((parent) => { return parent.Height; }));
+            relativeLayout.Children.Add(scrollLayout, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent((parent) => { return parent.Width; }), Constraint.RelativeToParent((parent) => { return parent.Height; }));
             relativeLayout.Children.Add(loadingLayout, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent((parent) => { return parent.Width; }), Constraint.RelativeToParent((parent) => { return parent.Height; }));
 
             this.Content = relativeLayout;
@@ -642,10 +642,10 @@ namespace CyroTix
                     images.Add(m);
                 }
 
-                view.ItemsSource = images;
+                carousel.ItemsSource = images;
                 // The template is set again after ItemsSource, with the same builder used in the
                 // constructor.
-                view.ItemTemplate = new DataTemplate(() => CarouselTemplate());
+                carousel.ItemTemplate = new DataTemplate(() => CarouselTemplate());
 
                 List<Angariador> angariadoreslist = new List<Angariador>();
 
@@ -738,7 +738,7 @@ namespace CyroTix
             };
             cachedImage.SetBinding(CachedImage.SourceProperty, "Url");
 
-            StackLayout footerStackLayout = new StackLayout
+            StackLayout cellLayout = new StackLayout
             {
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 BackgroundColor = Color.Transparent,
@@ -746,7 +746,7 @@ namespace CyroTix
                 Children = { cachedImage }
             };
 
-            return footerStackLayout;
+            return cellLayout;
         }
 
         /// <summary>

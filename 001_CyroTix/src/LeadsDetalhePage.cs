@@ -67,7 +67,7 @@ namespace CyroTix
 
 			referLabel = new Label { WidthRequest = 100, TextColor = Color.Silver, HorizontalOptions = LayoutOptions.EndAndExpand, Text = lead.RefImovel, FontSize = Device.GetNamedSize (NamedSize.Micro, typeof(Label)), HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
 
-			StackLayout cor = new StackLayout
+			StackLayout precoLayout = new StackLayout
 			{
 				Padding = 10,
 				BackgroundColor = Global.JALVIROBlueColor,
@@ -76,7 +76,7 @@ namespace CyroTix
 				Children = { price }
 			};
 
-			StackLayout corr = new StackLayout
+			StackLayout tituloRefLayout = new StackLayout
 			{
 				Orientation= StackOrientation.Vertical,
 				HorizontalOptions  = LayoutOptions.FillAndExpand, VerticalOptions=LayoutOptions.EndAndExpand,
@@ -90,7 +90,7 @@ namespace CyroTix
 				Constraint.RelativeToParent((parent) => { return parent.Width; }),
 				Constraint.RelativeToParent((parent) => { return parent.Height; })
 			);
-			rl.Children.Add (cor,
+			rl.Children.Add (precoLayout,
 				Constraint.Constant (0),
 				Constraint.Constant (0),
 				Constraint.RelativeToParent((parent) => { return parent.Width; }),
@@ -99,7 +99,7 @@ namespace CyroTix
 
 			StackLayout imovelLayout = new StackLayout {
 				BackgroundColor=Color.White, Padding=10, Spacing=5,
-				Children = { rl, corr, ubicazione }};
+				Children = { rl, tituloRefLayout, ubicazione }};
 
 			angariadorLabel = new Label { Text=lead.NomeAngariador, FontSize = Device.GetNamedSize (NamedSize.Large, typeof(Label)), FontAttributes=FontAttributes.Bold  };
 
@@ -264,7 +264,7 @@ namespace CyroTix
 				Children = { showTransfer, transferControlsLayout }
 			};
 
-			StackLayout stackk = new StackLayout{ Spacing=8.0, Padding=10,
+			StackLayout contentLayout = new StackLayout{ Spacing=8.0, Padding=10,
 				Children = { transferLayout, new MyLineSeparator(), nomeLabel, dataLabel, imovelLayout, new MyLineSeparator(),
 					CreateRow(AppResources.NomeAngariador, angTitleLayout), new MyLineSeparator(),
 					CreateRow(AppResources.PessoalTelefone, telefNumberLayout),  new MyLineSeparator(),
@@ -272,7 +272,7 @@ namespace CyroTix
 					CreateRow(AppResources.Mensagem,msgLabel) }
 			};
 
-			ScrollView sc = new ScrollView {Content = stackk };
+			ScrollView sc = new ScrollView {Content = contentLayout };
 
 			loadingLayout = new StackLayout{ HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.FillAndExpand, BackgroundColor = Color.FromRgba(100,100,100,50) };
 			loading = new ActivityIndicator { HorizontalOptions = LayoutOptions.CenterAndExpand, VerticalOptions = LayoutOptions.CenterAndExpand };

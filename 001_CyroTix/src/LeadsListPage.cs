@@ -78,7 +78,7 @@ namespace CyroTix
                 }
             };
 
-            var garage = new StackLayout
+            var listLayout = new StackLayout
             {
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -115,7 +115,7 @@ namespace CyroTix
 
             // The list and the loading overlay both fill the whole page at the same origin, with
             // the overlay added last so it sits on top.
-            layout.Children.Add(garage,
+            layout.Children.Add(listLayout,
                             Constraint.Constant(0),
                         Constraint.Constant(0),
                             Constraint.RelativeToParent((parent) =>

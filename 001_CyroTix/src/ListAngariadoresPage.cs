@@ -96,7 +96,7 @@ namespace CyroTix {
             {
                 this.ToolbarItems.Add (
                     new ToolbarItem {
-                        Icon = (FileImageSource)"Mais.png",
+                        Icon = "Mais.png",
                         Name = "Adicionar",
                         Command = new Command ( () => {
                             this.Navigation.PushAsync(new AddAngariadorPage(idimovel));
@@ -129,8 +129,8 @@ namespace CyroTix {
         /// OnAppearing.
         /// </summary>
         async public void GetAngariadores () {
-            var hasConnectivity = await Global.CheckLogged ();
-            if (hasConnectivity) {
+            var logged = await Global.CheckLogged ();
+            if (logged) {
                 // On success the list switches from the local empty source to Global.angList,
                 // which the web call is expected to fill.
                 if (await webcalls.getAngariadoresImovel(idimovel)) {

@@ -184,9 +184,9 @@ namespace CyroTix
 			{
 			// The search filters come from Global, so whatever the search page leaves there
 			// narrows the list.
-			bool valcalls = await webcalls.GetEscolhasProprietariosProspeccao(Global.CurrentNome, Global.CurrentContacto, Global.CurrentBI, Global.CurrentContri, "1");
+			bool ok = await webcalls.GetEscolhasProprietariosProspeccao(Global.CurrentNome, Global.CurrentContacto, Global.CurrentBI, Global.CurrentContri, "1");
 
-			if (valcalls == true)
+			if (ok == true)
 			{
 				// The list binds to the shared Global.entidades that the call filled, not to a
 				// copy.

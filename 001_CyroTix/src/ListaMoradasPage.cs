@@ -147,9 +147,9 @@ namespace CyroTix
 			if (logged == true)
 			{
 			// cod1 and cod2 are passed as given, with no check for empty or malformed parts.
-			bool valcalls = await webcalls.getMorada(cod1, cod2);
+			bool ok = await webcalls.getMorada(cod1, cod2);
 
-			if (valcalls == true)
+			if (ok == true)
 			{
 				// Binds to the shared Global.tempMoradas filled by the call.
 				listView.ItemsSource = Global.tempMoradas;

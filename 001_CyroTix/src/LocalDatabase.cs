@@ -128,8 +128,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.Insert(prod);
+                _connection.Insert(f);
             }
         }
 
@@ -179,8 +178,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.Insert(prod);
+                _connection.Insert(f);
             }
         }
 
@@ -228,8 +226,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.Insert(prod);
+                _connection.Insert(f);
             }
         }
 
@@ -297,8 +294,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = ec;
-                _connection.Insert(prod);
+                _connection.Insert(ec);
             }
         }
 
@@ -355,8 +351,8 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var vendOut = _connection.Query<SavedContact>("SELECT * FROM SavedContact WHERE IdContact = ?", id).ToList();
-                if (vendOut.Count > 0)
+                var savedContacts = _connection.Query<SavedContact>("SELECT * FROM SavedContact WHERE IdContact = ?", id).ToList();
+                if (savedContacts.Count > 0)
                 {
                     return true;
                 }
@@ -408,8 +404,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = ne;
-                _connection.Insert(prod);
+                _connection.Insert(ne);
             }
         }
 
@@ -621,8 +616,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var version = ver;
-                _connection.Insert(version);
+                _connection.Insert(ver);
             }
         }
         public int CountVersion()
@@ -680,8 +674,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.Insert(prod);
+                _connection.Insert(f);
             }
         }
 
@@ -696,10 +689,9 @@ namespace CyroTix
             lock (locker)
             {
                 _connection.DeleteAll<PaisCache>();
-                var prod = f;
                 // The second argument runs the whole insert in one transaction. If one row fails,
                 // none of the list is kept.
-                _connection.InsertAll(prod,true);
+                _connection.InsertAll(f,true);
             }
         }
 
@@ -727,8 +719,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.Insert(prod);
+                _connection.Insert(f);
             }
         }
 
@@ -737,8 +728,7 @@ namespace CyroTix
             lock (locker)
             {
                 _connection.DeleteAll<DistritoCache>();
-                var prod = f;
-                _connection.InsertAll(prod,true);
+                _connection.InsertAll(f,true);
             }
         }
 
@@ -777,8 +767,7 @@ namespace CyroTix
 
         public void AddConcelho(ConcelhoCache f)
         {
-            var prod = f;
-            _connection.Insert(prod);
+            _connection.Insert(f);
         }
 
         /// <summary>
@@ -789,8 +778,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.InsertAll(prod,true);
+                _connection.InsertAll(f,true);
             }
         }
 
@@ -827,16 +815,14 @@ namespace CyroTix
 
         public void AddFreguesia(FreguesiaCache f)
         {
-            var prod = f;
-            _connection.Insert(prod);
+            _connection.Insert(f);
         }
 
         public void AddAllFreguesias(List<FreguesiaCache> f)
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.InsertAll(prod,true);
+                _connection.InsertAll(f,true);
             }
         }
 
@@ -852,11 +838,11 @@ namespace CyroTix
         /// Both CC and DD must match, so a parish is found only under the pair of codes it was
         /// stored with.
         /// </summary>
-        public IEnumerable<FreguesiaCache> GetFreguesias(string cd, string dd)
+        public IEnumerable<FreguesiaCache> GetFreguesias(string cc, string dd)
         {
             lock (locker)
             {
-                return (from t in _connection.Table<FreguesiaCache>() select t).Where(s => (s.CC == cd && s.DD == dd)).ToList();
+                return (from t in _connection.Table<FreguesiaCache>() select t).Where(s => (s.CC == cc && s.DD == dd)).ToList();
             }
         }
 
@@ -876,8 +862,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.Insert(prod);
+                _connection.Insert(f);
             }
         }
 
@@ -888,8 +873,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.InsertAll(prod,true);
+                _connection.InsertAll(f,true);
             }
         }
 
@@ -917,8 +901,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.Insert(prod);
+                _connection.Insert(f);
             }
         }
 
@@ -929,8 +912,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.InsertAll(prod,true);
+                _connection.InsertAll(f,true);
             }
         }
 
@@ -958,8 +940,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.Insert(prod);
+                _connection.Insert(f);
             }
         }
 
@@ -970,8 +951,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.InsertAll(prod,true);
+                _connection.InsertAll(f,true);
             }
         }
 
@@ -999,8 +979,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.Insert(prod);
+                _connection.Insert(f);
             }
         }
 
@@ -1011,8 +990,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.InsertAll(prod, true);
+                _connection.InsertAll(f, true);
             }
         }
 
@@ -1040,8 +1018,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.Insert(prod);
+                _connection.Insert(f);
             }
         }
 
@@ -1052,8 +1029,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.InsertAll(prod, true);
+                _connection.InsertAll(f, true);
             }
         }
 
@@ -1090,8 +1066,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.Insert(prod);
+                _connection.Insert(f);
             }
         }
 
@@ -1102,8 +1077,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.InsertAll(prod, true);
+                _connection.InsertAll(f, true);
             }
         }
 
@@ -1131,8 +1105,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.Insert(prod);
+                _connection.Insert(f);
             }
         }
 
@@ -1143,8 +1116,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.InsertAll(prod, true);
+                _connection.InsertAll(f, true);
             }
         }
 
@@ -1181,8 +1153,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.Insert(prod);
+                _connection.Insert(f);
             }
         }
 
@@ -1193,8 +1164,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.InsertAll(prod, true);
+                _connection.InsertAll(f, true);
             }
         }
 
@@ -1222,8 +1192,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.Insert(prod);
+                _connection.Insert(f);
             }
         }
 
@@ -1234,8 +1203,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.InsertAll(prod, true);
+                _connection.InsertAll(f, true);
             }
         }
 
@@ -1263,8 +1231,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.Insert(prod);
+                _connection.Insert(f);
             }
         }
 
@@ -1275,8 +1242,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.InsertAll(prod, true);
+                _connection.InsertAll(f, true);
             }
         }
 
@@ -1304,8 +1270,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.Insert(prod);
+                _connection.Insert(f);
             }
         }
 
@@ -1316,8 +1281,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.InsertAll(prod, true);
+                _connection.InsertAll(f, true);
             }
         }
 
@@ -1345,8 +1309,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.Insert(prod);
+                _connection.Insert(f);
             }
         }
 
@@ -1357,8 +1320,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.InsertAll(prod, true);
+                _connection.InsertAll(f, true);
             }
         }
 
@@ -1390,8 +1352,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.Insert(prod);
+                _connection.Insert(f);
             }
         }
 
@@ -1402,8 +1363,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.InsertAll(prod, true);
+                _connection.InsertAll(f, true);
             }
         }
 
@@ -1431,8 +1391,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.Insert(prod);
+                _connection.Insert(f);
             }
         }
 
@@ -1443,8 +1402,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.InsertAll(prod, true);
+                _connection.InsertAll(f, true);
             }
         }
 
@@ -1476,8 +1434,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.Insert(prod);
+                _connection.Insert(f);
             }
         }
 
@@ -1488,8 +1445,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.InsertAll(prod, true);
+                _connection.InsertAll(f, true);
             }
         }
 
@@ -1520,8 +1476,7 @@ namespace CyroTix
         {
             lock (locker)
             {
-                var prod = f;
-                _connection.Insert(prod);
+                _connection.Insert(f);
             }
         }
 
