@@ -114,7 +114,7 @@ namespace CyroTix
                 Title = AppResources.TituloDashLateral,
                 SizeFont = 14,
                 IconSource = "menu_icon_dashboard.png",
-                IconSource2 = "menu_icon_dashboard_ON.png",
+                IconSourceOn = "menu_icon_dashboard_ON.png",
 
                 TargetType = typeof(DashboardPage),
                 Color = Global.JALVIROSilverColor,
@@ -128,7 +128,7 @@ namespace CyroTix
                     Title = AppResources.TituloImoveis,
                     SizeFont = 14,
                     IconSource = "menu_icon_imoveis.png",
-                    IconSource2 = "menu_icon_imoveis_ON.png",
+                    IconSourceOn = "menu_icon_imoveis_ON.png",
 
                     TargetType = typeof(ImoveisSearchPage),
                     Color = Global.JALVIROSilverColor
@@ -144,7 +144,7 @@ namespace CyroTix
                     Title = AppResources.TituloEntidades,
                     SizeFont = 14,
                     IconSource = "menu_icon_entidades.png",
-                    IconSource2 = "menu_icon_entidades_ON.png",
+                    IconSourceOn = "menu_icon_entidades_ON.png",
                     Color = Global.JALVIROSilverColor,
                     TargetType = typeof(EntidadesListPage)
                 });
@@ -159,7 +159,7 @@ namespace CyroTix
                     Title = AppResources.TituloImoveisProspecao,
                     SizeFont = 14,
                     IconSource = "menu_icon_imoveis_prospecao.png",
-                    IconSource2 = "menu_icon_imoveis_prospecao_ON.png",
+                    IconSourceOn = "menu_icon_imoveis_prospecao_ON.png",
 
                     TargetType = typeof(ProspeccaoImoveisListPage),
                     Color = Global.JALVIROSilverColor
@@ -173,7 +173,7 @@ namespace CyroTix
                     Title = AppResources.TituloEntidadesProspecao,
                     SizeFont = 14,
                     IconSource = "menu_icon_proprietarios_proespecao.png",
-                    IconSource2 = "menu_icon_proprietarios_proespecao_ON.png",
+                    IconSourceOn = "menu_icon_proprietarios_proespecao_ON.png",
 
                     TargetType = typeof(ProspeccaoEntidadesListPage),
                     Color = Global.JALVIROSilverColor
@@ -187,7 +187,7 @@ namespace CyroTix
                     Title = AppResources.TituloAgenda,
                     SizeFont = 14,
                     IconSource = "menu_icon_agenda.png",
-                    IconSource2 = "menu_icon_agenda_ON.png",
+                    IconSourceOn = "menu_icon_agenda_ON.png",
 
                     TargetType = typeof(AgendaListPage),
                     Color = Global.JALVIROSilverColor
@@ -201,7 +201,7 @@ namespace CyroTix
                     Title = AppResources.TituloPedidos,
                     SizeFont = 14,
                     IconSource = "menu_icon_pedidos.png",
-                    IconSource2 = "menu_icon_pedidos_ON.png",
+                    IconSourceOn = "menu_icon_pedidos_ON.png",
 
                     TargetType = typeof(PedidosListPage),
                     Color = Global.JALVIROSilverColor
@@ -216,7 +216,7 @@ namespace CyroTix
                     Title = AppResources.TituloLeads,
                     SizeFont = 14,
                     IconSource = "menu_icon_pedidos.png",
-                    IconSource2 = "menu_icon_pedidos_ON.png",
+                    IconSourceOn = "menu_icon_pedidos_ON.png",
 
                     TargetType = typeof(LeadsListPage),
                     Color = Global.JALVIROSilverColor
@@ -228,7 +228,7 @@ namespace CyroTix
                 Title = AppResources.TituloMensagens,
                 SizeFont = 14,
                 IconSource = "menu_icon_mensagens.png",
-                IconSource2 = "menu_icon_mensagens_ON.png",
+                IconSourceOn = "menu_icon_mensagens_ON.png",
                 Color = Global.JALVIROSilverColor,
                 TargetType = typeof(MensagensListPage)
             });
@@ -239,14 +239,14 @@ namespace CyroTix
                 Title = AppResources.TituloSair,
                 SizeFont = 14,
                 IconSource = "menu_icon_sair.png",
-                IconSource2 = "menu_icon_sair_ON.png",
+                IconSourceOn = "menu_icon_sair_ON.png",
                 Color = Global.JALVIROSilverColor,
             });
 
             // Set CurrentSource equals to IconSource
             foreach (var item in masterPageItems)
             {
-                // Every row starts with the unselected icon; IconSource2 is the highlighted one.
+                // Every row starts with the unselected icon; IconSourceOn is the highlighted one.
                 item.CurrentSource = item.IconSource;
             }
 
@@ -278,7 +278,7 @@ namespace CyroTix
                 if (itemSelecionado != null)
                 {
                     itemSelecionado.Color = Global.JALVIROBlueColor;
-                    itemSelecionado.CurrentSource = itemSelecionado.IconSource2;
+                    itemSelecionado.CurrentSource = itemSelecionado.IconSourceOn;
 
 
                     // Matched by title text, so two entries sharing this localized title would

@@ -21,7 +21,7 @@ namespace CyroTix
         Button login, esqueceu;
         WebCalls webcalls;
         /// <summary>
-        /// Set true when GetStuff starts and false by any list that fails to load; GetStuff returns it.
+        /// Set true when CarregarListas starts and false by any list that fails to load; CarregarListas returns it.
         /// </summary>
         bool isItReady;
         Picker languagePicker;
@@ -109,7 +109,7 @@ namespace CyroTix
             };
             empresa.Completed += Empresa_Completed;
 
-            Frame ef = new Frame
+            Frame empresaFrame = new Frame
             {
                 CornerRadius = 0,
                 OutlineColor = Color.FromRgba(240, 240, 240, 40),
@@ -139,7 +139,7 @@ namespace CyroTix
 
             utilizador.Completed += Utilizador_Completed;
 
-            Frame uf = new Frame
+            Frame utilizadorFrame = new Frame
             {
                 CornerRadius = 0,
                 OutlineColor = Color.FromRgba(240, 240, 240, 40),
@@ -171,7 +171,7 @@ namespace CyroTix
 
             password.Completed += Password_Completed;
 
-            Frame pf = new Frame
+            Frame passwordFrame = new Frame
             {
                 CornerRadius = 0,
                 OutlineColor = Color.FromRgba(240, 240, 240, 40),
@@ -217,7 +217,7 @@ namespace CyroTix
                 Navigation.PushModalAsync(new RecuperarContaPage(empresa.Text));
             };
 
-            //#6 - Login LoadingLayout
+            // Login LoadingLayout
 
             loadingLayout = new StackLayout
             {
@@ -310,16 +310,16 @@ namespace CyroTix
             };
 
 
-            StackLayout m2 = new StackLayout
+            StackLayout formLayout = new StackLayout
             {
                 VerticalOptions = LayoutOptions.EndAndExpand,
                 Padding = 0,
                 Spacing = 5,
                 Children = {
                     topFormPart,
-                    ef,
-                    uf,
-                    pf,
+                    empresaFrame,
+                    utilizadorFrame,
+                    passwordFrame,
                     langframe,
                     login,
                     esqueceu,
@@ -357,7 +357,7 @@ namespace CyroTix
                         Padding = new Thickness(20, 50, 20, 50),
                         Spacing = 50,
                         Children = {
-                            m2
+                            formLayout
                         }
                     },
                     Constraint.Constant(0),
@@ -460,11 +460,11 @@ namespace CyroTix
             bool resultcalls = await WebCalls.Login(empresa.Text, utilizador.Text, password.Text);
             if (resultcalls)
             {
-                // GetStuff runs before the session is saved. On an app version change it drops and
+                // CarregarListas runs before the session is saved. On an app version change it drops and
                 // recreates all tables, which would wipe a vendor row written earlier. When a list
                 // fails to load, the session is not saved and the user can sign in again.
-                bool stuff = await GetStuff();
-                if (!stuff)
+                bool listasOk = await CarregarListas();
+                if (!listasOk)
                 {
                     DisplayAlert(AppResources.TituloErroAlerta, AppResources.CorpoErroLigacaoServidorAlerta, "Ok");
                     return;
@@ -491,7 +491,7 @@ namespace CyroTix
         /// Makes sure the local reference lists exist, downloading only those whose table is empty.
         /// Lists that already have rows are never refreshed here.
         /// </summary>
-        public async Task<bool> GetStuff()
+        public async Task<bool> CarregarListas()
         {
             isItReady = true;
             try

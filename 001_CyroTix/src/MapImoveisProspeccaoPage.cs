@@ -234,7 +234,7 @@ namespace CyroTix
         }
 
        
-        bool ox()
+        bool GoToDefaultRegion()
         {
 
 

@@ -10,7 +10,7 @@ namespace CyroTix
 
         public string IconSource { get; set; }
 
-        public string IconSource2 { get; set; }
+        public string IconSourceOn { get; set; }
 
         public bool HasItems { get; set; }
 

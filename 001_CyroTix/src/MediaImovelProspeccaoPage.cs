@@ -33,7 +33,7 @@ namespace CyroTix
         VideoView videoplayer;
         List<MediaImovel> todoMedia = new List<MediaImovel>();
         ImageGallery sidescroller;
-        Image concluir;
+        Image cameraButton;
         Image backButton;
         Image bibliotecaButton;
         bool thisisLoaded = false;
@@ -143,14 +143,14 @@ namespace CyroTix
 				Navigation.PopAsync();
 			}));
 
-			concluir = new Image{
+			cameraButton = new Image{
 				HeightRequest = 60, 
 				HorizontalOptions = LayoutOptions.CenterAndExpand, 
 				BackgroundColor = Color.Transparent, 
 				Source = "camera.png"
 			};
 
-			concluir.GestureRecognizers.Add(new TapGestureRecognizer((View obj) => 
+			cameraButton.GestureRecognizers.Add(new TapGestureRecognizer((View obj) => 
 			{
 				// The second PhotoPage argument is a mode string: "0" here from the camera button,
 				// "1" from the library button.
@@ -183,7 +183,7 @@ namespace CyroTix
 			};
 
 			buttonMenu.Children.Add(backButton, 0, 0);
-			buttonMenu.Children.Add(concluir, 1, 0);
+			buttonMenu.Children.Add(cameraButton, 1, 0);
 			buttonMenu.Children.Add(bibliotecaButton, 2, 0);
 
 			mediawrap = new MediaWrapLayout
@@ -191,7 +191,7 @@ namespace CyroTix
 				VerticalOptions=LayoutOptions.FillAndExpand
 			};
 
-			ScrollView webgrid = new ScrollView()
+			ScrollView mediaScroll = new ScrollView()
 			{
 				VerticalOptions = LayoutOptions.FillAndExpand,
 				Margin = new Thickness(0, 20, 0, 20),
@@ -205,7 +205,7 @@ namespace CyroTix
 				VerticalOptions=LayoutOptions.FillAndExpand,
 				Children =
 				{
-					webgrid,
+					mediaScroll,
 					buttonMenu
 				}
 			};

@@ -10,7 +10,7 @@ namespace CyroTix
 	{
 		public MensagemListRow()
 		{
-			var image = new Label
+			var nomeLabel = new Label
 			{
 				HorizontalOptions = LayoutOptions.Start, 
 				LineBreakMode = LineBreakMode.TailTruncation,
@@ -19,9 +19,9 @@ namespace CyroTix
 				VerticalTextAlignment = TextAlignment.Center,
 				FontAttributes = FontAttributes.Bold
 			};
-			image.SetBinding(Label.TextProperty, "NomeEnviado");
+			nomeLabel.SetBinding(Label.TextProperty, "NomeEnviado");
 
-			var companyLabel = new Label
+			var assuntoLabel = new Label
 			{
 				HorizontalOptions = LayoutOptions.Start, 
 				LineBreakMode = LineBreakMode.TailTruncation,
@@ -30,11 +30,11 @@ namespace CyroTix
 				FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
 				VerticalTextAlignment = TextAlignment.Center
 			};
-			companyLabel.SetBinding(Label.TextProperty, "Assunto");
+			assuntoLabel.SetBinding(Label.TextProperty, "Assunto");
 
 			// WidthRequest 150 asks for room so the date is not squeezed by the expanding middle
 			// column.
-			var nameLabel = new Label
+			var dataLabel = new Label
 			{ 
 				WidthRequest = 150, 
 				HorizontalOptions = LayoutOptions.FillAndExpand, 
@@ -43,9 +43,9 @@ namespace CyroTix
 				FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)), 
 				VerticalTextAlignment = TextAlignment.Center
 			};
-			nameLabel.SetBinding(Label.TextProperty, "Data");
+			dataLabel.SetBinding(Label.TextProperty, "Data");
 
-			var designationLabel = new Label
+			var horaLabel = new Label
 			{
 				LineBreakMode = LineBreakMode.TailTruncation,
 				Text = "Hora",
@@ -54,7 +54,7 @@ namespace CyroTix
 				FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
 				VerticalTextAlignment = TextAlignment.Center
 			};
-			designationLabel.SetBinding(Label.TextProperty, "Hora");
+			horaLabel.SetBinding(Label.TextProperty, "Hora");
 
 			var nameSubView = new StackLayout
 			{
@@ -63,12 +63,12 @@ namespace CyroTix
 				Spacing = 10,
 				Children =
 				{
-					image,
-					companyLabel
+					nomeLabel,
+					assuntoLabel
 				}
 			};
 
-			var nameAndPictureView = new StackLayout
+			var dataHoraView = new StackLayout
 			{
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				VerticalOptions = LayoutOptions.CenterAndExpand,
@@ -76,8 +76,8 @@ namespace CyroTix
 				Spacing = 10,
 				Children =
 				{
-					nameLabel,
-					designationLabel
+					dataLabel,
+					horaLabel
 				}
 			};
 
@@ -101,9 +101,9 @@ namespace CyroTix
 
 			// Both icons fill the same 10x10 box at (0,0), one on top of the other. Children added
 			// later are drawn above earlier ones, so the read icon, when shown, hides the unread one.
-			var imageGroup2 = new RelativeLayout { WidthRequest = 10, HeightRequest = 10, HorizontalOptions = LayoutOptions.CenterAndExpand, VerticalOptions = LayoutOptions.CenterAndExpand };
-			imageGroup2.Children.Add(imageNaoLido, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent((parent) => { return parent.Width; }), Constraint.RelativeToParent((parent) => { return parent.Height; }));
-			imageGroup2.Children.Add(imageLido, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent((parent) => { return parent.Width; }), Constraint.RelativeToParent((parent) => { return parent.Height; }));
+			var imageGroup = new RelativeLayout { WidthRequest = 10, HeightRequest = 10, HorizontalOptions = LayoutOptions.CenterAndExpand, VerticalOptions = LayoutOptions.CenterAndExpand };
+			imageGroup.Children.Add(imageNaoLido, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent((parent) => { return parent.Width; }), Constraint.RelativeToParent((parent) => { return parent.Height; }));
+			imageGroup.Children.Add(imageLido, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent((parent) => { return parent.Width; }), Constraint.RelativeToParent((parent) => { return parent.Height; }));
 
 
 			var cellWrapper = new StackLayout
@@ -112,14 +112,14 @@ namespace CyroTix
 				VerticalOptions = LayoutOptions.CenterAndExpand,
 				Children =
 				{
-					imageGroup2
+					imageGroup
 				}
 			};
 
 
 			// The star widths are proportions of the row width. On a 300-unit row, 0.1/0.6/0.3
 			// gives 30/180/90 for the marker, the name and subject, and the date and time.
-			var circuitView = new Grid
+			var rowGrid = new Grid
 			{
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				RowDefinitions =
@@ -134,11 +134,11 @@ namespace CyroTix
 			};
 
 			// Each part goes in row 0. The arguments are the column index and then the row index.
-			circuitView.Children.Add(cellWrapper, 0, 0);
-			circuitView.Children.Add(nameSubView, 1, 0);
-			circuitView.Children.Add(nameAndPictureView, 2, 0);
+			rowGrid.Children.Add(cellWrapper, 0, 0);
+			rowGrid.Children.Add(nameSubView, 1, 0);
+			rowGrid.Children.Add(dataHoraView, 2, 0);
 
-			View = circuitView;
+			View = rowGrid;
 			View.VerticalOptions = LayoutOptions.CenterAndExpand;
 		}
 	}

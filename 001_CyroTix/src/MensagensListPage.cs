@@ -68,7 +68,7 @@ namespace CyroTix
                 }
             };
 
-            var imagesStackLayout = new StackLayout
+            var listStackLayout = new StackLayout
             {
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -88,7 +88,7 @@ namespace CyroTix
 
             var layout = new RelativeLayout { HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.FillAndExpand };
 
-            layout.Children.Add(imagesStackLayout,
+            layout.Children.Add(listStackLayout,
                       Constraint.Constant(0),
                       Constraint.Constant(0),
                       Constraint.RelativeToParent((parent) =>

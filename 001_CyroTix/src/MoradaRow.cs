@@ -9,7 +9,7 @@ namespace CyroTix
 	{
 		public MoradaRow()
 		{
-			var speakersLabel = new Label
+			var moradaLabel = new Label
 			{
 				TextColor = Color.Black,
 				FontAttributes = FontAttributes.Bold,
@@ -18,14 +18,14 @@ namespace CyroTix
 
 			// The path is resolved against each list item's BindingContext at runtime; a missing
 			// Morada property leaves the label blank without raising an error.
-			speakersLabel.SetBinding(Label.TextProperty, "Morada");
+			moradaLabel.SetBinding(Label.TextProperty, "Morada");
 
-			var descriptionLabel = new StackLayout
+			var moradaStack = new StackLayout
 			{
 				Orientation = StackOrientation.Vertical,
 				VerticalOptions = LayoutOptions.FillAndExpand,
 				Children = {
-					speakersLabel
+					moradaLabel
 				}
 			};
 
@@ -36,7 +36,7 @@ namespace CyroTix
 				Spacing = 20,
 				Padding = new Thickness (20, 5, 20, 5),
 				Children = {
-					descriptionLabel
+					moradaStack
 				}
 			};
 			 

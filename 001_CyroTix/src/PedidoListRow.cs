@@ -11,7 +11,7 @@ namespace CyroTix
 		public PedidoListRow()
 		{
 
-			var image = new Label 
+			var nomeLabel = new Label 
 			{ 
 				LineBreakMode = LineBreakMode.TailTruncation ,
 				Text = "Nome",
@@ -19,9 +19,9 @@ namespace CyroTix
 				VerticalTextAlignment = TextAlignment.Center,
 				FontAttributes = FontAttributes.Bold
 			}; 
-			image.SetBinding (Label.TextProperty, "NomeCliente");
+			nomeLabel.SetBinding (Label.TextProperty, "NomeCliente");
 
-			var companyLabel = new Label 
+			var tipoRefLabel = new Label 
 			{ 
 				LineBreakMode = LineBreakMode.TailTruncation ,
 				Text = "RefImovel",
@@ -29,11 +29,11 @@ namespace CyroTix
 				FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
 				VerticalTextAlignment = TextAlignment.Center
 			}; 
-			companyLabel.SetBinding (Label.TextProperty, "TipoRef");
+			tipoRefLabel.SetBinding (Label.TextProperty, "TipoRef");
 
 			// WidthRequest 100 with tail truncation keeps a long date from widening the right
 			// column.
-			var nameLabel = new Label 
+			var dataLabel = new Label 
 			{ 
 				WidthRequest = 100, 
 				LineBreakMode = LineBreakMode.TailTruncation ,
@@ -42,9 +42,9 @@ namespace CyroTix
 				FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
 				VerticalTextAlignment = TextAlignment.Center
 			}; 
-			nameLabel.SetBinding (Label.TextProperty, "Data");
+			dataLabel.SetBinding (Label.TextProperty, "Data");
 
-			var designationLabel = new Label 
+			var horaLabel = new Label 
 			{   
 				LineBreakMode = LineBreakMode.TailTruncation ,
 				Text="Hora",
@@ -53,7 +53,7 @@ namespace CyroTix
 				FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
 				VerticalTextAlignment = TextAlignment.Center
 			}; 
-			designationLabel.SetBinding (Label.TextProperty, "Hora");
+			horaLabel.SetBinding (Label.TextProperty, "Hora");
 
 			var nameSubView = new StackLayout 
 			{
@@ -63,12 +63,12 @@ namespace CyroTix
 				Spacing = 10,
 				Children =
 				{
-					image,
-					companyLabel
+					nomeLabel,
+					tipoRefLabel
 				}
 			};
 
-			var nameAndPictureView = new StackLayout 
+			var dataHoraView = new StackLayout 
 			{
 				HorizontalOptions = LayoutOptions.EndAndExpand,
 				VerticalOptions = LayoutOptions.CenterAndExpand,
@@ -76,8 +76,8 @@ namespace CyroTix
 				Spacing = 10,
 				Children =
 				{
-					nameLabel,
-					designationLabel
+					dataLabel,
+					horaLabel
 				}
 			};
 
@@ -96,9 +96,9 @@ namespace CyroTix
 
 			// The two icons share one 10x10 box. The read icon is added second, so it is drawn
 			// over the unread one whenever it is visible.
-			var imageGroup2 = new RelativeLayout { WidthRequest = 10, HeightRequest = 10, HorizontalOptions = LayoutOptions.CenterAndExpand, VerticalOptions = LayoutOptions.CenterAndExpand };
-			imageGroup2.Children.Add(imageNaoLido, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent((parent) => { return parent.Width; }), Constraint.RelativeToParent((parent) => { return parent.Height; }));
-			imageGroup2.Children.Add(imageLido, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent((parent) => { return parent.Width; }), Constraint.RelativeToParent((parent) => { return parent.Height; }));
+			var imageGroup = new RelativeLayout { WidthRequest = 10, HeightRequest = 10, HorizontalOptions = LayoutOptions.CenterAndExpand, VerticalOptions = LayoutOptions.CenterAndExpand };
+			imageGroup.Children.Add(imageNaoLido, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent((parent) => { return parent.Width; }), Constraint.RelativeToParent((parent) => { return parent.Height; }));
+			imageGroup.Children.Add(imageLido, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent((parent) => { return parent.Width; }), Constraint.RelativeToParent((parent) => { return parent.Height; }));
 
 
 			var cellWrapper = new StackLayout 
@@ -107,14 +107,14 @@ namespace CyroTix
 				VerticalOptions = LayoutOptions.CenterAndExpand,
 				Children =
 				{
-					imageGroup2
+					imageGroup
 				}
 			};
 
 
 			// This split gives the right column more room than the message row does. On a 300-unit
 			// row, 0.1/0.5/0.4 gives 30/150/120.
-			var circuitView = new Grid
+			var rowGrid = new Grid
 			{
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				RowDefinitions =
@@ -129,11 +129,11 @@ namespace CyroTix
 			};
 
 			// Each part goes in row 0. The arguments are the column index and then the row index.
-			circuitView.Children.Add(cellWrapper, 0, 0);
-			circuitView.Children.Add(nameSubView, 1, 0);
-			circuitView.Children.Add(nameAndPictureView, 2, 0);
+			rowGrid.Children.Add(cellWrapper, 0, 0);
+			rowGrid.Children.Add(nameSubView, 1, 0);
+			rowGrid.Children.Add(dataHoraView, 2, 0);
 
-			View = circuitView;
+			View = rowGrid;
 			View.VerticalOptions = LayoutOptions.CenterAndExpand;
 		}
 	}

@@ -92,7 +92,7 @@ namespace CyroTix
                 VerticalTextAlignment = TextAlignment.Center
             };
 
-            var preco1 = new StackLayout
+            var precoLayout = new StackLayout
             {
                 Padding = 10,
                 BackgroundColor = Global.JALVIROBlueColor,
@@ -135,7 +135,7 @@ namespace CyroTix
                                                );
             // The price box gets the same bounds as the photo, so it overlays the picture instead
             // of sitting beside it.
-            nestedContainer.Children.Add(preco1,
+            nestedContainer.Children.Add(precoLayout,
                                                 Constraint.Constant(0),
                                                 Constraint.Constant(0),
                                                 Constraint.RelativeToParent((RelativeLayout parent) =>
@@ -215,29 +215,29 @@ namespace CyroTix
                 HorizontalOptions = LayoutOptions.EndAndExpand
             };
 
-            var tctf = new TapGestureRecognizer();
+            var telefTap = new TapGestureRecognizer();
             // A call is only attempted when the text is not empty and OnTranslate yields a usable
             // number. Permission handling happens before dialling.
-            tctf.Tapped += (s, e) =>
+            telefTap.Tapped += (s, e) =>
             {
                 if (telefLabel.Text != "" && OnTranslate(telefLabel.Text))
                 {
                     PermissionsPhone(telefLabel.Text);
                 }
             };
-            telefButton.GestureRecognizers.Add(tctf);
+            telefButton.GestureRecognizers.Add(telefTap);
 
-            var tcte = new TapGestureRecognizer();
+            var emailTap = new TapGestureRecognizer();
             // An empty address does nothing. Whether mail can be sent is checked later, in
             // OnEmail.
-            tcte.Tapped += (s, e) =>
+            emailTap.Tapped += (s, e) =>
             {
                 if (emailLabel.Text != "")
                 {
                     OnEmail(emailLabel.Text);
                 }
             };
-            emailButton.GestureRecognizers.Add(tcte);
+            emailButton.GestureRecognizers.Add(emailTap);
 
             var areaFormulario = new StackLayout
             {

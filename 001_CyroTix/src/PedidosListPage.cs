@@ -59,10 +59,10 @@ namespace CyroTix
 
                 // Items are looked up by reference in Global.pedidos, so they must be the same
                 // objects held in that list.
-                int currentItem = Global.pedidos.IndexOf(item);
+                int index = Global.pedidos.IndexOf(item);
 
                 // load more items before the last item is shown
-                if (Global.pedidos.Count - 2 <= currentItem && !Global.isLoadingList && Global.haMais)
+                if (Global.pedidos.Count - 2 <= index && !Global.isLoadingList && Global.haMais)
                 {
                     // Set before the request so rows appearing while it runs do not bump the page
                     // again.

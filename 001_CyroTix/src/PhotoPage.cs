@@ -17,7 +17,7 @@ namespace CyroTix
         string thisid;
         WebCalls webcalls;
         byte[] imgBytes;
-        Image backButton,photoButton,acceptButton;
+        Image discardButton,photoButton,acceptButton;
         StackLayout loadingLayout;
         bool tookPic;
         bool entering;
@@ -39,7 +39,7 @@ namespace CyroTix
             };
             photoImage.HorizontalOptions = LayoutOptions.FillAndExpand;
             photoImage.VerticalOptions = LayoutOptions.FillAndExpand;
-            backButton = new Image
+            discardButton = new Image
             {
                 IsVisible = false,
                 HorizontalOptions = LayoutOptions.StartAndExpand,
@@ -48,7 +48,7 @@ namespace CyroTix
                 Source = "delete.png",
             };
             // The discard control does nothing until a picture exists.
-            backButton.GestureRecognizers.Add(new TapGestureRecognizer((obj) =>
+            discardButton.GestureRecognizers.Add(new TapGestureRecognizer((obj) =>
             {
                 if (tookPic)
                 {
@@ -58,7 +58,7 @@ namespace CyroTix
                     {
                         photoImage.Source = "foto_placeholder.png";
                         tookPic = false;
-                        backButton.IsVisible = false;
+                        discardButton.IsVisible = false;
                         acceptButton.IsVisible = false;
                     }
                     else
@@ -88,7 +88,7 @@ namespace CyroTix
             {
                 // Hides the discard and save actions and clears tookPic before a new capture, so a
                 // cancelled capture cannot upload the earlier image.
-                backButton.IsVisible = false;
+                discardButton.IsVisible = false;
                 acceptButton.IsVisible = false;
                 tookPic = false;
                 if (typeImage == "0")
@@ -138,7 +138,7 @@ namespace CyroTix
                         new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) },
                 }
             };
-            grid.Children.Add(backButton, 0, 0);
+            grid.Children.Add(discardButton, 0, 0);
             grid.Children.Add(photoButton, 1, 0);
             grid.Children.Add(acceptButton, 2, 0);
 
@@ -244,7 +244,7 @@ Constraint.RelativeToParent((parent) => { return parent.Height; })
                     return;
                 }
                 tookPic = true;
-                backButton.IsVisible = true;
+                discardButton.IsVisible = true;
                 acceptButton.IsVisible = true;
                 // FromStream defers the delegate until the image loads, so imgBytes stays unset
                 // until the preview has rendered, and tookPic is set to true before that.
@@ -291,7 +291,7 @@ Constraint.RelativeToParent((parent) => { return parent.Height; })
                 if (file == null)
                     return;
                 tookPic = true;
-                backButton.IsVisible = true;
+                discardButton.IsVisible = true;
                 acceptButton.IsVisible = true;
                 photoImage.Source = ImageSource.FromStream(() =>
                 {

@@ -260,7 +260,7 @@ namespace CyroTix {
 			foto = new Switch{HorizontalOptions=LayoutOptions.EndAndExpand,IsToggled=false };
             foto.Effects.Add(Effect.Resolve("EffectsSample.BlueSwitchEffect"));
 			// Photo switch; its state is saved as "1" when on and "0" when off.
-			StackLayout Outros3 = new StackLayout {Spacing=20,Orientation = StackOrientation.Horizontal,Padding=new Thickness(15,20,15,10),HorizontalOptions=LayoutOptions.FillAndExpand,Children = {
+			StackLayout ComFotos = new StackLayout {Spacing=20,Orientation = StackOrientation.Horizontal,Padding=new Thickness(15,20,15,10),HorizontalOptions=LayoutOptions.FillAndExpand,Children = {
 				new Label() { Text= AppResources.ComFotos,FontSize=18,FontAttributes=FontAttributes.Bold,HorizontalOptions=LayoutOptions.StartAndExpand,VerticalTextAlignment=TextAlignment.Center},
 				foto
 			}};
@@ -374,7 +374,7 @@ namespace CyroTix {
 			
 			var Base = new StackLayout {HorizontalOptions = LayoutOptions.FillAndExpand,Padding=10,
                 Spacing=20,
-                Children = { Dados, block1, block2, block3, block4, block6, Preco, Outros3, Outros}
+                Children = { Dados, block1, block2, block3, block4, block6, Preco, ComFotos, Outros}
             };
 
             StackLayout Base2 = new StackLayout {Spacing=0,Children={
@@ -427,7 +427,7 @@ namespace CyroTix {
                 block2.IsVisible = false;
                 block3.IsVisible = false;
                 Preco.IsVisible = false;
-                Outros3.IsVisible = false;
+                ComFotos.IsVisible = false;
                 block1.IsVisible = false;
             } else
             {
@@ -436,7 +436,7 @@ namespace CyroTix {
                 block2.IsVisible = true;
                 block3.IsVisible = true;
                 Preco.IsVisible = true;
-                Outros3.IsVisible = true;
+                ComFotos.IsVisible = true;
                 block1.IsVisible = true;
             }
 
@@ -478,55 +478,55 @@ namespace CyroTix {
             List<ImovelTipologiasCache> listaTipologia = Global.database.GetTipologias().ToList();
 
             if (paisP.SelectedIndex >= 0) {
-                foreach (var lista in listaPais)
+                foreach (var pais in listaPais)
                 {
                     // Compares the country's code with the selected item's, since the picker
                     // displays "Nome" + Global.language rather than Nome.
-                    if (lista.PD == ((PaisCache)paisP.SelectedItem).PD)
+                    if (pais.PD == ((PaisCache)paisP.SelectedItem).PD)
                     {
-                        Global.CurrentPaisSearch = lista.PD;
+                        Global.CurrentPaisSearch = pais.PD;
 
                     }
                 }
             }
             if (distritoP.SelectedIndex >= 0)
             {
-                foreach (var lista in listaDistrito)
+                foreach (var distrito in listaDistrito)
                 {
                     // The district is read from the picker's own ItemsSource, because that list is
                     // filtered by country and its indices do not match listaDistrito.
                     DistritoCache distritoL = (DistritoCache)distritoP.ItemsSource[distritoP.SelectedIndex];
-                    if (lista.DD == distritoL.DD)
+                    if (distrito.DD == distritoL.DD)
                     {
-                        Global.CurrentDistritoSearch = lista.DD;
+                        Global.CurrentDistritoSearch = distrito.DD;
 
                     }
                 }
             }
             if (concelhoP.SelectedIndex >= 0)
             {
-                foreach (var lista in listaConcelhos)
+                foreach (var concelho in listaConcelhos)
                 {
                     ConcelhoCache concelhoL = (ConcelhoCache)concelhoP.ItemsSource[concelhoP.SelectedIndex];
 
                     // A council is matched on CC and DD together; CC alone can repeat between
                     // districts.
-                    if (lista.CC == concelhoL.CC && lista.DD == concelhoL.DD)
+                    if (concelho.CC == concelhoL.CC && concelho.DD == concelhoL.DD)
                     {
-                        Global.CurrentConcelhoSearch = lista.CC;
+                        Global.CurrentConcelhoSearch = concelho.CC;
                     }
                 }
             }
             if (freguesiaP.SelectedIndex >= 0)
             {
-                foreach (var lista in listaFreguesias)
+                foreach (var freguesia in listaFreguesias)
                 {
                     FreguesiaCache freguesiaL = (FreguesiaCache)freguesiaP.ItemsSource[freguesiaP.SelectedIndex];
 
                     // A parish needs FF, CC and DD together to be identified uniquely.
-                    if (lista.CC == freguesiaL.CC && lista.DD == freguesiaL.DD && lista.FF == freguesiaL.FF)
+                    if (freguesia.CC == freguesiaL.CC && freguesia.DD == freguesiaL.DD && freguesia.FF == freguesiaL.FF)
                     {
-                        Global.CurrentFreguesiaSearch = lista.FF;
+                        Global.CurrentFreguesiaSearch = freguesia.FF;
                     }
                 }
             }

@@ -53,21 +53,21 @@ namespace CyroTix
                 if (((ListView)sender).SelectedItem == null)
                     return;
 
-                var objecto = e.Item as Entidade;
+                var entidade = e.Item as Entidade;
 
                 string id = "";
                 string edit = "";
 
-                id = objecto.Id;
-                edit = objecto.Edit;
+                id = entidade.Id;
+                edit = entidade.Edit;
 
                 Navigation.PushAsync(new EntidadeDetalheProspeccaoPage(id, edit));
             };
 
             listView.ItemAppearing += (sender, e) =>
             {
-                var myObject = (Entidade)e.Item;
-                var index = Global.entidades.IndexOf(myObject);
+                var entidade = (Entidade)e.Item;
+                var index = Global.entidades.IndexOf(entidade);
                 // The next page is requested when one of the last two items appears. With 20
                 // items, index 18 or 19 triggers it. The flag stops repeat requests while a page
                 // is still loading.
@@ -139,8 +139,6 @@ namespace CyroTix
 
             stack.Children.Add(listView);
 
-            var _masterLayout = stack;
-
 
 
             // Fully transparent overlay. It is added to the RelativeLayout after the list, so it
@@ -158,7 +156,7 @@ namespace CyroTix
 
 
 
-            relativeLayout.Children.Add(_masterLayout, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent((parent) =>
+            relativeLayout.Children.Add(stack, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent((parent) =>
             {
                 return parent.Width;
             }), Constraint.RelativeToParent((parent) =>

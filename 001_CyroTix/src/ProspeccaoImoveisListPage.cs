@@ -133,24 +133,24 @@ namespace CyroTix
                 Navigation.PushAsync(new MapImoveisProspeccaoPage("", "", "", "", true, false));
             };
 
-            var tipoPicker = new Picker
+            var estadoPicker = new Picker
             {
                 Title = AppResources.Estado,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
             };
 
-            tipoPicker.Items.Add(AppResources.NaoContactado);
-            tipoPicker.Items.Add(AppResources.ProspeccaoEmCurso);
-            tipoPicker.Items.Add(AppResources.PendenteDeAngariacao);
-            tipoPicker.Items.Add(AppResources.Arquivado);
+            estadoPicker.Items.Add(AppResources.NaoContactado);
+            estadoPicker.Items.Add(AppResources.ProspeccaoEmCurso);
+            estadoPicker.Items.Add(AppResources.PendenteDeAngariacao);
+            estadoPicker.Items.Add(AppResources.Arquivado);
 
-            tipoPicker.SelectedIndexChanged += (sender, e) =>
+            estadoPicker.SelectedIndexChanged += (sender, e) =>
             {
                 loadingLayout.IsVisible = true;
                 loading.IsRunning = true;
                 // The index becomes the status code sent to the server, so the order of the
                 // Items.Add calls above defines the codes (0 to 3).
-                Global.CurrentEstadoProspSearch = tipoPicker.SelectedIndex.ToString();
+                Global.CurrentEstadoProspSearch = estadoPicker.SelectedIndex.ToString();
                 Global.page = 1;
                 this.lastPosition = 0;
                 Global.imoveis = new List<Imovel>();
@@ -164,7 +164,7 @@ namespace CyroTix
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Padding = 0,
                 Spacing = 10,
-                Children = { tipoPicker, mapButton, searchButton }
+                Children = { estadoPicker, mapButton, searchButton }
             };
 
             var imovelLayout = new StackLayout
