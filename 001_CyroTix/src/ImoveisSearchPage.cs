@@ -836,7 +836,7 @@ namespace CyroTix
 		{
 			foreach (TipoImovel tipo in tipoButtons)
 			{
-				tipo.ClearStuff();
+				tipo.LimparSelecao();
 			}
 		}
 

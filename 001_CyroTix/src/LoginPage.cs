@@ -663,7 +663,7 @@ namespace CyroTix
                 if (Global.database.CountInteresses() == 0)
                 {
                     loadingLabel.Text = AppResources.CarregarInteresses;
-                    if (!await webcalls.getDado())
+                    if (!await webcalls.GetInteresses())
                     {
                         isItReady = false;
                     }

@@ -12,9 +12,9 @@ namespace CyroTix
             Icon = "icon_hamburger.png";
 
             // A master page needs a Title; a single space keeps the bar text blank.
-            var x = new ContentPage() { Icon = "icon_hamburger.png", Title = " " };
-            x.Content = new GlobalSideMenuLayout2(this);
-            Master = x;
+            var menuPage = new ContentPage() { Icon = "icon_hamburger.png", Title = " " };
+            menuPage.Content = new GlobalSideMenuLayout2(this);
+            Master = menuPage;
 
             // Menu selections replace this Detail with another NavigationPage in the same colours.
             Detail = new NavigationPage(new DashboardPage()) { BarTextColor = Color.White, BarBackgroundColor = Global.JALVIROBlueColor };

@@ -10,7 +10,7 @@ namespace CyroTix
 	/// </summary>
 	public class RecuperarContaPage : ContentPage
 	{
-		Button login;
+		Button enviar;
 		Button cancelar;
 		/// <summary>
 		/// The constructor replaces this instance, and only the one it creates is put in the
@@ -111,7 +111,7 @@ namespace CyroTix
 				}
 			};
 
-			login = new Button
+			enviar = new Button
 			{
 				Text = AppResources.Enviar,
 				FontSize = 18,
@@ -123,7 +123,7 @@ namespace CyroTix
 				BorderRadius = 0
 			};
 
-			login.Clicked += (sender, e) =>
+			enviar.Clicked += (sender, e) =>
 			{
 				// Both fields must hold non-blank text; whitespace-only counts as empty, and the
 				// e-mail format is not checked here.
@@ -191,7 +191,7 @@ namespace CyroTix
 					Informacao,
 					empresaFrame,
 					emailFrame,
-					login,
+					enviar,
 					cancelar
 				}
 			};

@@ -27,7 +27,7 @@ namespace CyroTix
             source2 = imagesource2;
             // The button shows source1 at first. Passing null for either image source leaves that
             // state without an icon.
-            selectButton = new Button (){BackgroundColor = Color.Transparent, Image = (FileImageSource) source1, WidthRequest=60.0, HeightRequest=60.0};
+            selectButton = new Button (){BackgroundColor = Color.Transparent, Image = source1, WidthRequest=60.0, HeightRequest=60.0};
             nomeTipo = new Label { FontSize = 13.0, Text = texto, HorizontalTextAlignment = TextAlignment.Center, TextColor = Color.Black, FontAttributes = FontAttributes.Bold, LineBreakMode=LineBreakMode.WordWrap };
 
             this.Children.Add(selectButton);
@@ -47,27 +47,28 @@ namespace CyroTix
                 // instances of that page.
                 ImoveisSearchPage.tipoId = Id;
                 IsSelected = true;
-                selectButton.Image = (FileImageSource)source2;
+                selectButton.Image = source2;
                 nomeTipo.TextColor = Global.JALVIROBlueColor;
                 };
         }
 
         /// <summary>
-        /// Resets the tile passed in, not this one; the parameter name does not refer to a page.
+        /// Resets the tile passed in, not this one.
+
         /// </summary>
-        public void ChangeImage(TipoImovel page){
-            page.IsSelected = false;
-            page.selectButton.Image = (FileImageSource)page.source1;
-            page.nomeTipo.TextColor = Color.Black;
+        public void ChangeImage(TipoImovel tipoImovel){
+            tipoImovel.IsSelected = false;
+            tipoImovel.selectButton.Image = tipoImovel.source1;
+            tipoImovel.nomeTipo.TextColor = Color.Black;
         }
 
         /// <summary>
         /// Resets this tile to its idle look, the same as ChangeImage(this).
         /// </summary>
-        public void ClearStuff()
+        public void LimparSelecao()
         {
             IsSelected = false;
-            selectButton.Image = (FileImageSource)source1;
+            selectButton.Image = source1;
             nomeTipo.TextColor = Color.Black;
         }
     }

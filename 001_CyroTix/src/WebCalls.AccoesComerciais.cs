@@ -107,7 +107,7 @@ namespace CyroTix
 
                 for (var i = 0; i < jsons2.Count; i++)
                 {
-                    Dictionary<string, string> d = (Dictionary<string, string>)jsons2[i];
+                    Dictionary<string, string> d = jsons2[i];
                     AccaoComercial accaoComercial = new AccaoComercial();
                     string aux;
 
@@ -240,7 +240,7 @@ namespace CyroTix
 
                 for (var i = 0; i < jsons2.Count; i++)
                 {
-                    Dictionary<string, string> d = (Dictionary<string, string>)jsons2[i];
+                    Dictionary<string, string> d = jsons2[i];
                     Imovel imovel = new Imovel();
                     string aux;
 
@@ -328,7 +328,7 @@ namespace CyroTix
 
                 for (var i = 0; i < jsons2.Count; i++)
                 {
-                    Dictionary<string, object> d = (Dictionary<string, object>)jsons2[i];
+                    Dictionary<string, object> d = jsons2[i];
                     Entidade entidade = new Entidade();
                     object aux;
 

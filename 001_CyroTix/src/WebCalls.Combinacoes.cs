@@ -57,7 +57,7 @@ namespace CyroTix
                     Dictionary<string, string> jsonValues = JsonConvert.DeserializeObject<Dictionary<string, string>>(result);
                     jsonValues.TryGetValue("d", out auxiliar);
 
-                    Dictionary<string, object> test = JsonConvert.DeserializeObject<Dictionary<string, object>>(auxiliar);
+                    Dictionary<string, object> dados = JsonConvert.DeserializeObject<Dictionary<string, object>>(auxiliar);
 
                     // Global.combo is replaced before any field is read, so a failure further down
                     // leaves it holding a partly filled object while the method returns false.
@@ -96,37 +96,37 @@ namespace CyroTix
                     object remetenteEmail;
                     object alterarAssinatura;
 
-                    test.TryGetValue("urlFoto", out urlFoto);
-                    test.TryGetValue("idCombinacao", out idCombinacao);
-                    test.TryGetValue("idImovel", out idImovel);
-                    test.TryGetValue("idEntidade", out idEntidade);
-                    test.TryGetValue("nomeCliente", out nomeCliente);
-                    test.TryGetValue("nomeAngariadorCliente", out nomeAngariadorCliente);
-                    test.TryGetValue("ref", out refe);
-                    test.TryGetValue("titulo", out titulo);
-                    test.TryGetValue("objectivo", out objectivo);
-                    test.TryGetValue("estado", out estado);
-                    test.TryGetValue("estadoNegocio", out estadoNegocio);
-                    test.TryGetValue("preco", out preco);
-                    test.TryGetValue("nomeAngariadorImovel", out nomeAngariadorImovel);
-                    test.TryGetValue("prefNomeTipos", out prefNomeTipos);
-                    test.TryGetValue("prefNomeTipologias", out prefNomeTipologias);
-                    test.TryGetValue("prefNomeObjectivos", out prefNomeObjectivos);
-                    test.TryGetValue("prefNomeEstados", out prefNomeEstados);
-                    test.TryGetValue("prefNQuartosMin", out prefNQuartosMin);
-                    test.TryGetValue("prefNQuartosMax", out prefNQuartosMax);
-                    test.TryGetValue("prefPrecoMin", out prefPrecoMin);
-                    test.TryGetValue("prefPrecoMax", out prefPrecoMax);
-                    test.TryGetValue("prefNomePais", out prefNomePais);
-                    test.TryGetValue("prefNomeDistrito", out prefNomeDistrito);
-                    test.TryGetValue("prefNomeConcelho", out prefNomeConcelho);
-                    test.TryGetValue("prefNomeFreguesias", out prefNomeFreguesias);
-                    test.TryGetValue("editaCliente", out editaCliente);
-                    test.TryGetValue("editaImovel", out editaImovel);
-                    test.TryGetValue("difundirImovelEmail", out difundirImovelEmail);
-                    test.TryGetValue("difundirImovelAlterarRemetente", out difundirImovelAlterarRemetente);
-                    test.TryGetValue("remetenteEmail", out remetenteEmail);
-                    test.TryGetValue("alterarAssinatura", out alterarAssinatura);
+                    dados.TryGetValue("urlFoto", out urlFoto);
+                    dados.TryGetValue("idCombinacao", out idCombinacao);
+                    dados.TryGetValue("idImovel", out idImovel);
+                    dados.TryGetValue("idEntidade", out idEntidade);
+                    dados.TryGetValue("nomeCliente", out nomeCliente);
+                    dados.TryGetValue("nomeAngariadorCliente", out nomeAngariadorCliente);
+                    dados.TryGetValue("ref", out refe);
+                    dados.TryGetValue("titulo", out titulo);
+                    dados.TryGetValue("objectivo", out objectivo);
+                    dados.TryGetValue("estado", out estado);
+                    dados.TryGetValue("estadoNegocio", out estadoNegocio);
+                    dados.TryGetValue("preco", out preco);
+                    dados.TryGetValue("nomeAngariadorImovel", out nomeAngariadorImovel);
+                    dados.TryGetValue("prefNomeTipos", out prefNomeTipos);
+                    dados.TryGetValue("prefNomeTipologias", out prefNomeTipologias);
+                    dados.TryGetValue("prefNomeObjectivos", out prefNomeObjectivos);
+                    dados.TryGetValue("prefNomeEstados", out prefNomeEstados);
+                    dados.TryGetValue("prefNQuartosMin", out prefNQuartosMin);
+                    dados.TryGetValue("prefNQuartosMax", out prefNQuartosMax);
+                    dados.TryGetValue("prefPrecoMin", out prefPrecoMin);
+                    dados.TryGetValue("prefPrecoMax", out prefPrecoMax);
+                    dados.TryGetValue("prefNomePais", out prefNomePais);
+                    dados.TryGetValue("prefNomeDistrito", out prefNomeDistrito);
+                    dados.TryGetValue("prefNomeConcelho", out prefNomeConcelho);
+                    dados.TryGetValue("prefNomeFreguesias", out prefNomeFreguesias);
+                    dados.TryGetValue("editaCliente", out editaCliente);
+                    dados.TryGetValue("editaImovel", out editaImovel);
+                    dados.TryGetValue("difundirImovelEmail", out difundirImovelEmail);
+                    dados.TryGetValue("difundirImovelAlterarRemetente", out difundirImovelAlterarRemetente);
+                    dados.TryGetValue("remetenteEmail", out remetenteEmail);
+                    dados.TryGetValue("alterarAssinatura", out alterarAssinatura);
 
                     // TryGetValue leaves a missing key as null, and ToString then throws. Every
                     // key read here is therefore required for the method to return true.
@@ -386,9 +386,9 @@ namespace CyroTix
                         kvp.TryGetValue("acedeFichaEdit", out acedeFich);
                         string refe;
                         kvp.TryGetValue("ref", out refe);
-                        string udfnum1;
+                        string urlFoto;
                         // urlFoto is stored in the Image property.
-                        kvp.TryGetValue("urlFoto", out udfnum1);
+                        kvp.TryGetValue("urlFoto", out urlFoto);
                         string titulo;
                         kvp.TryGetValue("titulo", out titulo);
                         string objectivo;
@@ -413,7 +413,7 @@ namespace CyroTix
                         newImovel.Id = id;
                         newImovel.AcedeFicha = acedeFich;
                         newImovel.Ref = refe;
-                        newImovel.Image = udfnum1;
+                        newImovel.Image = urlFoto;
                         newImovel.Title = titulo;
                         newImovel.Objectivo = objectivo;
                         newImovel.Estado = estado;
@@ -484,7 +484,7 @@ namespace CyroTix
                     {
                         var kvp = jsonValuesNew[i];
 
-                        var newImovel = new Entidade();
+                        var newEntidade = new Entidade();
 
                         string id;
                         kvp.TryGetValue("id", out id);
@@ -501,14 +501,14 @@ namespace CyroTix
                         // leave the fields null.
                         kvp.TryGetValue("estadoNegocio", out estado);
 
-                        newImovel.Id = id;
-                        newImovel.Referencia = refe;
-                        newImovel.Nome = name;
-                        newImovel.Telefone = tel;
-                        newImovel.Email = mail;
-                        newImovel.EstadoNome = estado;
+                        newEntidade.Id = id;
+                        newEntidade.Referencia = refe;
+                        newEntidade.Nome = name;
+                        newEntidade.Telefone = tel;
+                        newEntidade.Email = mail;
+                        newEntidade.EstadoNome = estado;
 
-                        Global.entidades.Add(newImovel);
+                        Global.entidades.Add(newEntidade);
                     }
 
                     string showNextPage;

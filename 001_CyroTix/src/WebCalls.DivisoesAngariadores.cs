@@ -60,11 +60,11 @@ namespace CyroTix
 
                 using var response = await httpClient.SendAsync(request);
 
-                string x = await response.Content.ReadAsStringAsync();
+                string jsonString = await response.Content.ReadAsStringAsync();
 
                 string isOkay;
 
-                var dict = JsonConvert.DeserializeObject<Dictionary<string, string>>(x);
+                var dict = JsonConvert.DeserializeObject<Dictionary<string, string>>(jsonString);
 
                 // ASMX JSON services wrap the method's result in a "d" property. If "d" is absent,
                 // isOkay stays null, the Replace below throws, and the catch returns false.
@@ -116,19 +116,19 @@ namespace CyroTix
 
                 using var response = await httpClient.SendAsync(request);
 
-                string x = await response.Content.ReadAsStringAsync();
+                string jsonString = await response.Content.ReadAsStringAsync();
 
-                string isOkay;
+                string d;
 
-                var dict = JsonConvert.DeserializeObject<Dictionary<string, string>>(x);
+                var dict = JsonConvert.DeserializeObject<Dictionary<string, string>>(jsonString);
 
                 // Here "d" holds a JSON array encoded as a string, so it is parsed a second time
                 // below.
-                dict.TryGetValue("d", out isOkay);
+                dict.TryGetValue("d", out d);
 
                 // A "d" of "null" yields a null list, and list.Count then throws, so the call
                 // reports false.
-                var list = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(isOkay);
+                var list = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(d);
 
                 // The previous list is replaced before parsing items. If an item fails part-way,
                 // Global.angList keeps only the agents added so far while the call returns false.
@@ -199,11 +199,11 @@ namespace CyroTix
 
                 using var response = await httpClient.SendAsync(request);
 
-                string x = await response.Content.ReadAsStringAsync();
+                string jsonString = await response.Content.ReadAsStringAsync();
 
                 string isOkay;
 
-                var dict = JsonConvert.DeserializeObject<Dictionary<string, string>>(x);
+                var dict = JsonConvert.DeserializeObject<Dictionary<string, string>>(jsonString);
 
                 dict.TryGetValue("d", out isOkay);
 
@@ -253,11 +253,11 @@ namespace CyroTix
 
                 using var response = await httpClient.SendAsync(request);
 
-                string x = await response.Content.ReadAsStringAsync();
+                string jsonString = await response.Content.ReadAsStringAsync();
 
                 string isOkay;
 
-                var dict = JsonConvert.DeserializeObject<Dictionary<string, string>>(x);
+                var dict = JsonConvert.DeserializeObject<Dictionary<string, string>>(jsonString);
 
                 dict.TryGetValue("d", out isOkay);
 

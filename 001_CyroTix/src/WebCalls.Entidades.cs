@@ -61,8 +61,8 @@ public partial class WebCalls
             HttpResponseMessage response = await client.SendAsync(request);
             String content = await response.Content.ReadAsStringAsync();
             String box;
-            Dictionary<String, String> mystr = JsonConvert.DeserializeObject<Dictionary<String, String>>(content);
-            mystr.TryGetValue("d", out box);
+            Dictionary<String, String> jsonValues = JsonConvert.DeserializeObject<Dictionary<String, String>>(content);
+            jsonValues.TryGetValue("d", out box);
             // The service returns its payload as a JSON string inside the "d" property, already
             // unescaped by the parse above, so it is parsed as it stands.
             List<Dictionary<String, Object>> _json = JsonConvert.DeserializeObject<List<Dictionary<String, Object>>>(box);
@@ -137,8 +137,8 @@ public partial class WebCalls
             HttpResponseMessage response = await client.SendAsync(request);
             String content = await response.Content.ReadAsStringAsync();
             String box;
-            Dictionary<String, String> mystr = JsonConvert.DeserializeObject<Dictionary<String, String>>(content);
-            mystr.TryGetValue("d", out box);
+            Dictionary<String, String> jsonValues = JsonConvert.DeserializeObject<Dictionary<String, String>>(content);
+            jsonValues.TryGetValue("d", out box);
             List<Dictionary<String, Object>> _json = JsonConvert.DeserializeObject<List<Dictionary<String, Object>>>(box);
             if (pagina == "0" || pagina == "1")
                 Global.entidades = new List<Entidade>();
@@ -193,8 +193,8 @@ public partial class WebCalls
             HttpResponseMessage response = await client.SendAsync(request);
             String content = await response.Content.ReadAsStringAsync();
             String box;
-            Dictionary<String, String> mystr = JsonConvert.DeserializeObject<Dictionary<String, String>>(content);
-            mystr.TryGetValue("d", out box);
+            Dictionary<String, String> jsonValues = JsonConvert.DeserializeObject<Dictionary<String, String>>(content);
+            jsonValues.TryGetValue("d", out box);
             List<Dictionary<String, Object>> _json = JsonConvert.DeserializeObject<List<Dictionary<String, Object>>>(box);
             if (pagina == "0" || pagina == "1")
                 Global.entidades = new List<Entidade>();
@@ -247,8 +247,8 @@ public partial class WebCalls
         HttpResponseMessage response = await client.SendAsync(request);
         String content = await response.Content.ReadAsStringAsync();
         String _json;
-        Dictionary<String, String> mystr = JsonConvert.DeserializeObject<Dictionary<String, String>>(content);
-        mystr.TryGetValue("d", out _json);
+        Dictionary<String, String> jsonValues = JsonConvert.DeserializeObject<Dictionary<String, String>>(content);
+        jsonValues.TryGetValue("d", out _json);
         // Only the first element of the returned array is read; an empty array throws when that
         // element is accessed.
         List<Dictionary<String, Object>> box = JsonConvert.DeserializeObject<List<Dictionary<String, Object>>>(_json);
@@ -314,8 +314,8 @@ public partial class WebCalls
         HttpResponseMessage response = await client.SendAsync(request);
         String content = await response.Content.ReadAsStringAsync();
         String _json;
-        Dictionary<String, String> mystr = JsonConvert.DeserializeObject<Dictionary<String, String>>(content);
-        mystr.TryGetValue("d", out _json);
+        Dictionary<String, String> jsonValues = JsonConvert.DeserializeObject<Dictionary<String, String>>(content);
+        jsonValues.TryGetValue("d", out _json);
         List<Dictionary<String, Object>> box = JsonConvert.DeserializeObject<List<Dictionary<String, Object>>>(_json);
         Entidade ent = new Entidade();
         Object tipoCLi, refer, nome, nomefiscal, morada, dist, conc, email, tel, tlm, fax, nib, contribuinte, pais, gerente, certidao, datapartida;
@@ -377,8 +377,8 @@ public partial class WebCalls
         HttpResponseMessage response = await client.SendAsync(request);
         String content = await response.Content.ReadAsStringAsync();
         String _json;
-        Dictionary<String, String> mystr = JsonConvert.DeserializeObject<Dictionary<String, String>>(content);
-        mystr.TryGetValue("d", out _json);
+        Dictionary<String, String> jsonValues = JsonConvert.DeserializeObject<Dictionary<String, String>>(content);
+        jsonValues.TryGetValue("d", out _json);
         List<Dictionary<String, Object>> box = JsonConvert.DeserializeObject<List<Dictionary<String, Object>>>(_json);
         Entidade ent = new Entidade();
         Object tipoCLi, refer, nome, nomefiscal, morada, dist, conc, email, tel, tlm, fax, nib, contribuinte, pais, gerente, tipoProp, estadoPreenc, obs;
@@ -440,8 +440,8 @@ public partial class WebCalls
             HttpResponseMessage response = await client.SendAsync(request);
             String content = await response.Content.ReadAsStringAsync();
             String box;
-            Dictionary<String, String> mystr = JsonConvert.DeserializeObject<Dictionary<String, String>>(content);
-            mystr.TryGetValue("d", out box);
+            Dictionary<String, String> jsonValues = JsonConvert.DeserializeObject<Dictionary<String, String>>(content);
+            jsonValues.TryGetValue("d", out box);
             Dictionary<String, Object> _json = JsonConvert.DeserializeObject<Dictionary<String, Object>>(box);
             Object refer, auto;
             _json.TryGetValue("ref", out refer);
@@ -475,8 +475,8 @@ public partial class WebCalls
             HttpResponseMessage response = await client.SendAsync(request);
             String content = await response.Content.ReadAsStringAsync();
             String box;
-            Dictionary<String, String> mystr = JsonConvert.DeserializeObject<Dictionary<String, String>>(content);
-            mystr.TryGetValue("d", out box);
+            Dictionary<String, String> jsonValues = JsonConvert.DeserializeObject<Dictionary<String, String>>(content);
+            jsonValues.TryGetValue("d", out box);
             box = box.Replace("\\r", "\r");
             box = box.Replace("\\n", "\n");
             box = box.Replace("\\", "");

@@ -187,15 +187,15 @@ namespace CyroTix
                 Dictionary<string, string> valores = JsonConvert.DeserializeObject<Dictionary<string, string>>(await response.Content.ReadAsStringAsync());
                 valores.TryGetValue("d", out resposta);
                 // "d" is parsed a second time, as a JSON object.
-                object Resposta ; 
+                object idExistente ; 
                 Dictionary<string, object> valoresid = JsonConvert.DeserializeObject<Dictionary<string, object>>(resposta);
-                valoresid.TryGetValue("id", out Resposta);
+                valoresid.TryGetValue("id", out idExistente);
 
-                // If the reply has no "id", Resposta is null and ToString throws, so the method
+                // If the reply has no "id", idExistente is null and ToString throws, so the method
                 // returns false and Global.jaExisteEnt keeps its old value. A true result means
                 // only that an id was read, not that the entity exists. Callers must inspect
                 // Global.jaExisteEnt.
-                Global.jaExisteEnt = Resposta.ToString();
+                Global.jaExisteEnt = idExistente.ToString();
 
                 return true;
             }
@@ -235,17 +235,17 @@ namespace CyroTix
                 Dictionary<string, string> valores = JsonConvert.DeserializeObject<Dictionary<string, string>>(await response.Content.ReadAsStringAsync());
                 valores.TryGetValue("d", out resposta);
 
-                List<Dictionary<string, String>> carData = JsonConvert.DeserializeObject<List<Dictionary<string, String>>>(resposta);
+                List<Dictionary<string, String>> itens = JsonConvert.DeserializeObject<List<Dictionary<string, String>>>(resposta);
 
                 // The list is replaced before the loop. If any item fails part way, Global.eventos
                 // is left holding only the events read so far, yet the method returns false.
                 Global.eventos = new List<AgendaEvento>();
 
                 // An empty JSON array gives zero events and still returns true. A "d" of null or
-                // empty makes carData null, so Count throws and the method returns false.
-                for (var i = 0; i < carData.Count; i++)
+                // empty makes itens null, so Count throws and the method returns false.
+                for (var i = 0; i < itens.Count; i++)
                 {
-                    Dictionary<string, String> item = carData[i];
+                    Dictionary<string, String> item = itens[i];
 
                     AgendaEvento novoEvento = new AgendaEvento();
 
@@ -446,15 +446,15 @@ namespace CyroTix
                 Dictionary<string, string> valores = JsonConvert.DeserializeObject<Dictionary<string, string>>(await response.Content.ReadAsStringAsync());
                 valores.TryGetValue("d", out resposta);
 
-                List<Dictionary<string, String>> carData = JsonConvert.DeserializeObject<List<Dictionary<string, String>>>(resposta);
+                List<Dictionary<string, String>> itens = JsonConvert.DeserializeObject<List<Dictionary<string, String>>>(resposta);
 
                 // As in the agenda load, a failure part way through leaves a partial Global.avisos
                 // while the method returns false.
                 Global.avisos = new List<Aviso>();
 
-                for (var i = 0; i < carData.Count; i++)
+                for (var i = 0; i < itens.Count; i++)
                 {
-                    Dictionary<string, String> item = carData[i];
+                    Dictionary<string, String> item = itens[i];
 
                     Aviso novoAviso = new Aviso();
 

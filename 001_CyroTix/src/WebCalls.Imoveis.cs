@@ -12,7 +12,7 @@ namespace CyroTix
 
         //Recriar a cach
 
-        public async Task<Boolean> getDado()
+        public async Task<Boolean> GetInteresses()
         {
             try
             {
@@ -189,11 +189,11 @@ namespace CyroTix
                     Global.imoveis.Add(model);
                 }
 
-                string need;
+                string showNextPage;
 
-                arrData[arrData.Count - 1].TryGetValue("showNextPage", out need);
+                arrData[arrData.Count - 1].TryGetValue("showNextPage", out showNextPage);
 
-                if (need == "1")
+                if (showNextPage == "1")
                 {
                     Global.haMais = true;
                 } else
@@ -295,7 +295,7 @@ namespace CyroTix
 
 
 
-        public async Task<Boolean> getMorada(string codigo1, string codigo2)
+        public async Task<Boolean> getMorada(string cp4, string cp3)
         {
             try
             {
@@ -309,7 +309,7 @@ namespace CyroTix
 
                 var request = new HttpRequestMessage(HttpMethod.Post, "/jalviroM.asmx/getListaAuxCodigoPostal");
 
-                request.Content = new StringContent("{\"IdEmpresa\":\"" + JsonEscape(IdEmpresa) + "\",\"hashLogin\":\"" + JsonEscape(Hash) + "\",\"CP4\":\"" + JsonEscape(codigo1) + "\",\"CP3\":\"" + JsonEscape(codigo2) + "\"}",
+                request.Content = new StringContent("{\"IdEmpresa\":\"" + JsonEscape(IdEmpresa) + "\",\"hashLogin\":\"" + JsonEscape(Hash) + "\",\"CP4\":\"" + JsonEscape(cp4) + "\",\"CP3\":\"" + JsonEscape(cp3) + "\"}",
                     Encoding.UTF8,
                 "application/json"); //CONTENT-TYPE header
 

@@ -257,20 +257,20 @@ namespace CyroTix
                 Global.eventos = new List<AgendaEvento>();
                 for (int i = 0; i < agenda.Count; i++)
                 {
-                    Dictionary<string, string> momo = agenda[i];
+                    Dictionary<string, string> item = agenda[i];
                     AgendaEvento eve = new AgendaEvento();
                     string id, data, horaIni, horaFim, assunto, nomeEstado, descricao, tipo, destinatario, cliente, imovel;
-                    momo.TryGetValue("id", out id);
-                    momo.TryGetValue("data", out data);
-                    momo.TryGetValue("horaInicio", out horaIni);
-                    momo.TryGetValue("horaFinal", out horaFim);
-                    momo.TryGetValue("assunto", out assunto);
-                    momo.TryGetValue("nomeEstado", out nomeEstado);
-                    momo.TryGetValue("descricao", out descricao);
-                    momo.TryGetValue("tipoAccao", out tipo);
-                    momo.TryGetValue("nomeDestinatario", out destinatario);
-                    momo.TryGetValue("nomeEntidade", out cliente);
-                    momo.TryGetValue("refImovel", out imovel);
+                    item.TryGetValue("id", out id);
+                    item.TryGetValue("data", out data);
+                    item.TryGetValue("horaInicio", out horaIni);
+                    item.TryGetValue("horaFinal", out horaFim);
+                    item.TryGetValue("assunto", out assunto);
+                    item.TryGetValue("nomeEstado", out nomeEstado);
+                    item.TryGetValue("descricao", out descricao);
+                    item.TryGetValue("tipoAccao", out tipo);
+                    item.TryGetValue("nomeDestinatario", out destinatario);
+                    item.TryGetValue("nomeEntidade", out cliente);
+                    item.TryGetValue("refImovel", out imovel);
 
                     eve.Id = id;
                     eve.Data = data;
@@ -326,17 +326,17 @@ namespace CyroTix
                     List<Dictionary<string, string>> combos = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(datajson);
                     for (int i = 0; i < combos.Count-1; i++)
                     {
-                        Dictionary<string, string> momo = combos[i];
+                        Dictionary<string, string> item = combos[i];
                         Combinacao combo = new Combinacao();
                         string id, idImo, nomeCli, refe, urlFoto, titulo, preco, data;
-                        momo.TryGetValue("idCombinacao", out id);
-                        momo.TryGetValue("idImovel", out idImo);
-                        momo.TryGetValue("nomeCliente", out nomeCli);
-                        momo.TryGetValue("ref", out refe);
-                        momo.TryGetValue("urlFoto", out urlFoto);
-                        momo.TryGetValue("titulo", out titulo);
-                        momo.TryGetValue("preco", out preco);
-                        momo.TryGetValue("data", out data);
+                        item.TryGetValue("idCombinacao", out id);
+                        item.TryGetValue("idImovel", out idImo);
+                        item.TryGetValue("nomeCliente", out nomeCli);
+                        item.TryGetValue("ref", out refe);
+                        item.TryGetValue("urlFoto", out urlFoto);
+                        item.TryGetValue("titulo", out titulo);
+                        item.TryGetValue("preco", out preco);
+                        item.TryGetValue("data", out data);
                         combo.Id = id;
                         combo.IdImovel = idImo;
                         combo.NomeCliente = nomeCli;

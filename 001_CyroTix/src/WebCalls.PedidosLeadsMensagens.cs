@@ -37,14 +37,14 @@ namespace CyroTix
                 var response = await client.SendAsync(request);
 
                 var stringCalls = await response.Content.ReadAsStringAsync();
-                // A missing "d" leaves ResponseText1 null, and the following parse throws into
+                // A missing "d" leaves responseText null, and the following parse throws into
                 // the catch below, so the method returns false.
                 Dictionary<string, string> JSONdata = JsonConvert.DeserializeObject<Dictionary<string,string>>(stringCalls);
-                string ResponseText1;
-                JSONdata.TryGetValue("d", out ResponseText1);
+                string responseText;
+                JSONdata.TryGetValue("d", out responseText);
                 // The "d" member is a JSON string that itself holds the JSON array.
 
-                var root = JsonConvert.DeserializeObject<List<Dictionary<string,string>>>(ResponseText1);
+                var root = JsonConvert.DeserializeObject<List<Dictionary<string,string>>>(responseText);
                     // The last element of the returned array is not a record; it only carries
                     // "showNextPage", which is why the loop stops at Count - 1. An empty array
                     // makes root[root.Count-1] below throw, and the method then returns false.
@@ -60,11 +60,11 @@ namespace CyroTix
                         string readStatus;
                         string data;
                         dict.TryGetValue("data", out data);
-                        string assunto;
-                        dict.TryGetValue("refImovel", out assunto);
+                        string refImovel;
+                        dict.TryGetValue("refImovel", out refImovel);
 
-                        string angariador;
-                        dict.TryGetValue("tipo", out angariador);
+                        string tipo;
+                        dict.TryGetValue("tipo", out tipo);
 
                         string cliente;
                         dict.TryGetValue("nomeCliente", out cliente);
@@ -112,9 +112,9 @@ namespace CyroTix
                     {
 
                     }
-                    p.RefImovel = assunto.ToString();
-                    p.Tipo = angariador.ToString();
-                    p.TipoRef = (angariador.ToString()) + " - " + (assunto.ToString());
+                    p.RefImovel = refImovel.ToString();
+                    p.Tipo = tipo.ToString();
+                    p.TipoRef = (tipo.ToString()) + " - " + (refImovel.ToString());
                     p.NomeCliente = cliente.ToString();
                     p.Mensagem = message;
                     p.ImovelFoto = mediaURL;
@@ -184,10 +184,10 @@ namespace CyroTix
 
                 var stringCalls = await response.Content.ReadAsStringAsync();
                 Dictionary<string, string> JSONdata = JsonConvert.DeserializeObject<Dictionary<string,string>>(stringCalls);
-                string ResponseText1;
-                JSONdata.TryGetValue("d", out ResponseText1);
+                string responseText;
+                JSONdata.TryGetValue("d", out responseText);
 
-                var root = JsonConvert.DeserializeObject<List<Dictionary<string,string>>>(ResponseText1);
+                var root = JsonConvert.DeserializeObject<List<Dictionary<string,string>>>(responseText);
 
                 // As with the enquiry list, the final array element holds only the paging flag and
                 // is skipped here.
@@ -203,11 +203,11 @@ namespace CyroTix
                     string readStatus;
                     string data;
                     dict.TryGetValue("data", out data);
-                    string assunto;
-                    dict.TryGetValue("refImovel", out assunto);
+                    string refImovel;
+                    dict.TryGetValue("refImovel", out refImovel);
 
-                    string angariador;
-                    dict.TryGetValue("tipo", out angariador);
+                    string tipo;
+                    dict.TryGetValue("tipo", out tipo);
 
                     string cliente;
                     dict.TryGetValue("nomeCliente", out cliente);
@@ -252,9 +252,9 @@ namespace CyroTix
                     {
 
                     }
-                    p.RefImovel = assunto.ToString();
-                    p.Tipo = angariador.ToString();
-                    p.TipoRef = (angariador.ToString()) + " - " + (assunto.ToString());
+                    p.RefImovel = refImovel.ToString();
+                    p.Tipo = tipo.ToString();
+                    p.TipoRef = (tipo.ToString()) + " - " + (refImovel.ToString());
                     p.NomeCliente = cliente.ToString();
                     p.Mensagem = message;
                     p.ImovelFoto = mediaURL;
@@ -324,16 +324,16 @@ namespace CyroTix
                 
                 var stringData = await response.Content.ReadAsStringAsync();
                 Dictionary<string, string> JSONdata = JsonConvert.DeserializeObject<Dictionary<string,string>>(stringData);
-                string ResponseText1;
-                JSONdata.TryGetValue("d", out ResponseText1);
-                ResponseText1 = ResponseText1.Replace("\\r", "\r");
-                ResponseText1 = ResponseText1.Replace("\\n", "\n");
-                ResponseText1 = ResponseText1.Replace("\\", "");
+                string responseText;
+                JSONdata.TryGetValue("d", out responseText);
+                responseText = responseText.Replace("\\r", "\r");
+                responseText = responseText.Replace("\\n", "\n");
+                responseText = responseText.Replace("\\", "");
 
                 // Success is decided by a substring test. Any reply text that contains "true"
                 // anywhere counts as success, and an HTTP error body without a "d" member throws
                 // and returns false.
-                if(ResponseText1.Contains("true"))
+                if(responseText.Contains("true"))
                 {
                     return true;
                     
@@ -371,13 +371,13 @@ namespace CyroTix
                 
                 var stringData = await response.Content.ReadAsStringAsync();
                 Dictionary<string, string> JSONdata = JsonConvert.DeserializeObject<Dictionary<string,string>>(stringData);
-                string ResponseText1;
-                JSONdata.TryGetValue("d", out ResponseText1);
-                ResponseText1 = ResponseText1.Replace("\\r", "\r");
-                ResponseText1 = ResponseText1.Replace("\\n", "\n");
-                ResponseText1 = ResponseText1.Replace("\\", "");
+                string responseText;
+                JSONdata.TryGetValue("d", out responseText);
+                responseText = responseText.Replace("\\r", "\r");
+                responseText = responseText.Replace("\\n", "\n");
+                responseText = responseText.Replace("\\", "");
 
-                if(ResponseText1.Contains("true"))
+                if(responseText.Contains("true"))
                 {
                     return true;
                     
@@ -408,10 +408,10 @@ namespace CyroTix
 
                 var stringMessages = await response.Content.ReadAsStringAsync();
                 Dictionary<string, string> JSONdata = JsonConvert.DeserializeObject<Dictionary<string,string>>(stringMessages);
-                string ResponseText1;
-                JSONdata.TryGetValue("d", out ResponseText1);
+                string responseText;
+                JSONdata.TryGetValue("d", out responseText);
 
-				var root = JsonConvert.DeserializeObject<List<Dictionary<string,string>>>(ResponseText1);
+				var root = JsonConvert.DeserializeObject<List<Dictionary<string,string>>>(responseText);
                 // The message list ends with the same trailing paging element as the other lists.
                 for(int i = 0; i <(root.Count) - 1; i++)
                 {
@@ -439,10 +439,10 @@ namespace CyroTix
 					string cliente;
                     dict.TryGetValue("nomeEntidade", out cliente);
 
-					string mediaURL;
-                    // The "refImovel" value is stored in Imovel; it is not a media address despite
-                    // the variable name.
-                    dict.TryGetValue("refImovel", out mediaURL);
+					string refImovel;
+                    // The "refImovel" value is stored in Imovel.
+
+                    dict.TryGetValue("refImovel", out refImovel);
 
                     string readStatus;
                     dict.TryGetValue("lido", out readStatus);
@@ -481,7 +481,7 @@ namespace CyroTix
                     /// Set this for easy of identification of who sent the Mensagem
                     m.NomeEnviado = NomeEnviado.ToString();
                     m.Message = message;
-                    m.Imovel = mediaURL;
+                    m.Imovel = refImovel;
                     m.Cliente = cliente;
                     m.IdCliente = IdEntidade.ToString();
                     m.IdImovel = IdImovel.ToString();
@@ -547,12 +547,12 @@ namespace CyroTix
 
                 var stringData = await response.Content.ReadAsStringAsync();
                 Dictionary<string, string> JSONdata = JsonConvert.DeserializeObject<Dictionary<string,string>>(stringData);
-                string ResponseText1;
-                JSONdata.TryGetValue("d", out ResponseText1);
+                string responseText;
+                JSONdata.TryGetValue("d", out responseText);
 
                 // Only a "true" answer means the message was sent. A refusal, or an error status
                 // whose body has no "d", gives false, as does a network failure or timeout.
-                return ResponseText1 == "true";
+                return responseText == "true";
             }
             catch (Exception)
             {

@@ -69,13 +69,13 @@ namespace CyroTix
                     string url = genericurl + "/MobileLoginGet.aspx?Entidade=" + App.UserEmpresa + "&Email=" + App.UserId + "&PassWord=" + Uri.EscapeDataString(App.UserPass);
                     client.BaseAddress = new Uri(url);
                     Database.WebException(OcultarPassword(url));
-                    HttpResponseMessage httpResponNo = await client.GetAsync("");
-                    string statusCode = httpResponNo.StatusCode.ToString();
+                    HttpResponseMessage httpResponse = await client.GetAsync("");
+                    string statusCode = httpResponse.StatusCode.ToString();
 
                     Database.WebException(statusCode);
 
                     // Anything but a 200 that answers "OK" is a refusal and falls through to clearing the credentials.
-                    if (statusCode == "OK" && (await httpResponNo.Content.ReadAsStringAsync()).Trim() == "OK")
+                    if (statusCode == "OK" && (await httpResponse.Content.ReadAsStringAsync()).Trim() == "OK")
                     {
                         success = true;
                         return success;
@@ -108,14 +108,13 @@ namespace CyroTix
             HttpClient client = new HttpClient();
             string url = genericurl + "/MobileLoginGet.aspx?RecPass=1&Entidade=" + empresa + "&Email=" + user;
             client.BaseAddress = new Uri(url);
-            HttpResponseMessage httpResponNo = await client.GetAsync("");
-            httpResponNo.EnsureSuccessStatusCode();
-            string statusCode = httpResponNo.StatusCode.ToString();
+            HttpResponseMessage httpResponse = await client.GetAsync("");
+            httpResponse.EnsureSuccessStatusCode();
+            string statusCode = httpResponse.StatusCode.ToString();
 
             if (statusCode == "OK")
             {
-                HttpContent content = httpResponNo.Content;
-                string val = await content.ReadAsStringAsync();
+                string val = await httpResponse.Content.ReadAsStringAsync();
                 if (val.Contains("OK"))
                 { 
                     success = true;
@@ -135,17 +134,16 @@ namespace CyroTix
                 + "?User=" + App.UserEmpresa + "%26" + App.UserId + "%26" + Uri.EscapeDataString(App.UserPass);
             client.BaseAddress = new Uri(url);
             Database.WebException(OcultarPassword(url));
-            HttpResponseMessage httpResponNo = await client.GetAsync("");
-            httpResponNo.EnsureSuccessStatusCode();
+            HttpResponseMessage httpResponse = await client.GetAsync("");
+            httpResponse.EnsureSuccessStatusCode();
 
-            string statusCode = httpResponNo.StatusCode.ToString();
+            string statusCode = httpResponse.StatusCode.ToString();
             Database.WebException(statusCode);
 
             if (statusCode == "OK")
             {
 
-                HttpContent content = httpResponNo.Content;
-                val = await content.ReadAsStringAsync();
+                val = await httpResponse.Content.ReadAsStringAsync();
 
                 Database.WebException(val);
 
@@ -176,17 +174,16 @@ namespace CyroTix
             client.BaseAddress = new Uri(url);
 
             Database.WebException(OcultarPassword(url));
-            HttpResponseMessage httpResponNo = await client.GetAsync("");
-            httpResponNo.EnsureSuccessStatusCode();
+            HttpResponseMessage httpResponse = await client.GetAsync("");
+            httpResponse.EnsureSuccessStatusCode();
 
-            string statusCode = httpResponNo.StatusCode.ToString();
+            string statusCode = httpResponse.StatusCode.ToString();
             Database.WebException(statusCode);
 
             if (statusCode == "OK")
             {
 
-                HttpContent content = httpResponNo.Content;
-                val = await content.ReadAsStringAsync();
+                val = await httpResponse.Content.ReadAsStringAsync();
 
                 Database.WebException(val);
 
@@ -207,16 +204,15 @@ namespace CyroTix
                     + "&user=&visu=" + acedefich;
                 client.BaseAddress = new Uri(url);
                 Database.WebException(OcultarPassword(url));
-                HttpResponseMessage httpResponNo = await client.GetAsync("");
-                httpResponNo.EnsureSuccessStatusCode();
+                HttpResponseMessage httpResponse = await client.GetAsync("");
+                httpResponse.EnsureSuccessStatusCode();
 
-                string statusCode = httpResponNo.StatusCode.ToString();
+                string statusCode = httpResponse.StatusCode.ToString();
                 Database.WebException(statusCode);
 
                 if (statusCode == "OK")
                 {
-                    HttpContent content = httpResponNo.Content;
-                    val = await content.ReadAsStringAsync();
+                    val = await httpResponse.Content.ReadAsStringAsync();
 
                     Database.WebException(val);
                     Database.UserGetImovelDetalhe(val); 
@@ -302,17 +298,16 @@ namespace CyroTix
                 HttpClient client = new HttpClient();
                 client.BaseAddress = new Uri(url);
                 Database.WebException(OcultarPassword(url));
-                HttpResponseMessage httpResponNo = await client.GetAsync("");
-                httpResponNo.EnsureSuccessStatusCode();
+                HttpResponseMessage httpResponse = await client.GetAsync("");
+                httpResponse.EnsureSuccessStatusCode();
 
-                string statusCode = httpResponNo.StatusCode.ToString();
+                string statusCode = httpResponse.StatusCode.ToString();
                 Database.WebException(statusCode);
 
                 if (statusCode == "OK")
                 {
 
-                    HttpContent content = httpResponNo.Content;
-                    val = await content.ReadAsStringAsync();
+                    val = await httpResponse.Content.ReadAsStringAsync();
 
                     Database.WebException(val);
 
@@ -377,17 +372,16 @@ namespace CyroTix
                 HttpClient client = new HttpClient();
                 client.BaseAddress = new Uri(url);
                 Database.WebException(OcultarPassword(url));
-                HttpResponseMessage httpResponNo = await client.GetAsync("");
-                httpResponNo.EnsureSuccessStatusCode();
+                HttpResponseMessage httpResponse = await client.GetAsync("");
+                httpResponse.EnsureSuccessStatusCode();
 
-                string statusCode = httpResponNo.StatusCode.ToString();
+                string statusCode = httpResponse.StatusCode.ToString();
                 Database.WebException(statusCode);
 
                 if (statusCode == "OK")
                 {
 
-                    HttpContent content = httpResponNo.Content;
-                    val = await content.ReadAsStringAsync();
+                    val = await httpResponse.Content.ReadAsStringAsync();
 
                     Database.WebException(val);
 
@@ -452,17 +446,16 @@ namespace CyroTix
                 HttpClient client = new HttpClient();
                 client.BaseAddress = new Uri(url);
                 Database.WebException(OcultarPassword(url));
-                HttpResponseMessage httpResponNo = await client.GetAsync("");
-                httpResponNo.EnsureSuccessStatusCode();
+                HttpResponseMessage httpResponse = await client.GetAsync("");
+                httpResponse.EnsureSuccessStatusCode();
 
-                string statusCode = httpResponNo.StatusCode.ToString();
+                string statusCode = httpResponse.StatusCode.ToString();
                 Database.WebException(statusCode);
 
                 if (statusCode == "OK")
                 {
 
-                    HttpContent content = httpResponNo.Content;
-                    val = await content.ReadAsStringAsync();
+                    val = await httpResponse.Content.ReadAsStringAsync();
 
                     Database.WebException(val);
 
@@ -486,17 +479,16 @@ namespace CyroTix
                 + "&telefone=" + Uri.EscapeDataString(tlf ?? "") + "&Telemovel=" + Uri.EscapeDataString(tlm ?? "") + "&Email=" + Uri.EscapeDataString(ema ?? "");
             client.BaseAddress = new Uri(url);
             Database.WebException(OcultarPassword(url));
-            HttpResponseMessage httpResponNo = await client.GetAsync("");
-            httpResponNo.EnsureSuccessStatusCode();
+            HttpResponseMessage httpResponse = await client.GetAsync("");
+            httpResponse.EnsureSuccessStatusCode();
 
-            string statusCode = httpResponNo.StatusCode.ToString();
+            string statusCode = httpResponse.StatusCode.ToString();
             Database.WebException(statusCode);
 
             if (statusCode == "OK")
             {
 
-                HttpContent content = httpResponNo.Content;
-                val = await content.ReadAsStringAsync();
+                val = await httpResponse.Content.ReadAsStringAsync();
 
                 Database.WebException(val);
 
@@ -516,18 +508,17 @@ namespace CyroTix
                      App.UserId + "%26" + Uri.EscapeDataString(App.UserPass) + "&leada=" + idLead + "&newanga=" + idNewAngariador + "&mudaCli=" + mudaAngariadorCliente;
             client.BaseAddress = new Uri(url);
             Database.WebException(OcultarPassword(url));
-            HttpResponseMessage httpResponNo = await client.GetAsync("");
-            httpResponNo.EnsureSuccessStatusCode();
+            HttpResponseMessage httpResponse = await client.GetAsync("");
+            httpResponse.EnsureSuccessStatusCode();
 
-            string statusCode = httpResponNo.StatusCode.ToString();
+            string statusCode = httpResponse.StatusCode.ToString();
 
             Database.WebException(statusCode);
 
             if (statusCode == "OK")
             {
 
-                HttpContent content = httpResponNo.Content;
-                val = await content.ReadAsStringAsync();
+                val = await httpResponse.Content.ReadAsStringAsync();
                 Database.WebException(val);
 
                 return true;
@@ -546,17 +537,16 @@ namespace CyroTix
 
             client.BaseAddress = new Uri(url);
             Database.WebException(OcultarPassword(url));
-            HttpResponseMessage httpResponNo = await client.GetAsync("");
-            httpResponNo.EnsureSuccessStatusCode();
+            HttpResponseMessage httpResponse = await client.GetAsync("");
+            httpResponse.EnsureSuccessStatusCode();
 
-            string statusCode = httpResponNo.StatusCode.ToString();
+            string statusCode = httpResponse.StatusCode.ToString();
             Database.WebException(statusCode);
 
             if (statusCode == "OK")
             {
 
-                HttpContent content = httpResponNo.Content;
-                val = await content.ReadAsStringAsync();
+                val = await httpResponse.Content.ReadAsStringAsync();
 
                 Database.WebException(val);
 
@@ -576,17 +566,16 @@ namespace CyroTix
                      App.UserId + "%26" + Uri.EscapeDataString(App.UserPass) + "&Language=PORTUGUES";
             client.BaseAddress = new Uri(url);
             Database.WebException(OcultarPassword(url));
-            HttpResponseMessage httpResponNo = await client.GetAsync("");
-            httpResponNo.EnsureSuccessStatusCode();
+            HttpResponseMessage httpResponse = await client.GetAsync("");
+            httpResponse.EnsureSuccessStatusCode();
 
-            string statusCode = httpResponNo.StatusCode.ToString();
+            string statusCode = httpResponse.StatusCode.ToString();
             Database.WebException(statusCode);
 
             if (statusCode == "OK")
             {
 
-                HttpContent content = httpResponNo.Content;
-                val = await content.ReadAsStringAsync();
+                val = await httpResponse.Content.ReadAsStringAsync();
 
                 Database.WebException(val);
 
