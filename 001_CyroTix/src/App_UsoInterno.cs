@@ -459,7 +459,6 @@ namespace CyroTix
             };
         }
 
-
         /// <summary>
         /// Runs without being awaited from the button. On success it shows a 1000 ms toast and
         /// returns to the previous page. On failure it stays on the page with an alert.

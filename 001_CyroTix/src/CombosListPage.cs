@@ -67,7 +67,6 @@ namespace CyroTix
                 if (e.SelectedItem != null)
                 {
                     Navigation.PushAsync(new CombosDetalhePage(((e.SelectedItem as Combinacao).Id)));
-
                 }
                 // Clearing the selection lets the same row be tapped again; this re-raises
                 // ItemSelected with null, which the null check ignores.

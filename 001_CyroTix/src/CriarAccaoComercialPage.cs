@@ -232,7 +232,6 @@ namespace CyroTix
 		{
 			view.HorizontalOptions = LayoutOptions.FillAndExpand;
 			return new StackLayout() { HorizontalOptions = LayoutOptions.FillAndExpand, Children = { new Label { Text = nome, FontSize = 11, TextColor = Global.JALVIROSilverColor, VerticalTextAlignment = TextAlignment.Center }, view } };
-
 		}
 
         /// <summary>

@@ -509,7 +509,6 @@ namespace CyroTix
 					view
 				}
 			};
-
 		}
 
 		/// <summary>

@@ -94,7 +94,6 @@ namespace CyroTix
             };
 
             interesse.ItemsSource = Global.database.GetInteresses().ToList();
-
             interesse.ItemDisplayBinding = new Binding("Nome" + CyroTix.Global.language);
             interesse.SelectedIndexChanged +=  (object sender, EventArgs e) =>
             {

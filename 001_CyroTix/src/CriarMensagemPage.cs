@@ -290,7 +290,6 @@ namespace CyroTix
             // answerId is null or blank for a new message and holds the id of the message being
             // replied to otherwise; the constructor uses the same test to choose the title.
             if (await webcalls.setMensagem(destinatariosString, Global.accaoImovel, Global.accaoEntidade, assunto.Text, descricao.Text, answerId))
-
             {
                 // The shared selections are cleared only on success, so after a failure the user
                 // can retry with the same client and property.

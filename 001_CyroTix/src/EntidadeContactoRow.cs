@@ -29,7 +29,6 @@ namespace CyroTix
 
             // Shows the contact value and is the single source read by the tap handler, OnCall
             // and OnEmail.
-
             valorLabel = new Label()
             {
                 FontSize = 15

@@ -215,7 +215,6 @@ namespace CyroTix
             {
 
                 if (await webcalls.GetImoveisProprietario(idcli, "0"))
-
                 {
                     // Replaces the initial empty source with the client's list only when the call
                     // reports success.

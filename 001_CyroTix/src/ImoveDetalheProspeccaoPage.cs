@@ -1060,7 +1060,6 @@ namespace CyroTix
         async public void GetDados()
         {
             if (await Global.CheckLogged())
-
             {
                 if (await webcalls.GetImovelProspeccaoDetalhe(Global.accaoImovel, canedit))
                 {

@@ -54,7 +54,6 @@ namespace CyroTix
 
         /// <summary>
         /// Resets the tile passed in, not this one.
-
         /// </summary>
         public void ChangeImage(TipoImovel tipoImovel){
             tipoImovel.IsSelected = false;

@@ -441,7 +441,6 @@ namespace CyroTix
 
 					string refImovel;
                     // The "refImovel" value is stored in Imovel.
-
                     dict.TryGetValue("refImovel", out refImovel);
 
                     string readStatus;
